@@ -1,0 +1,11 @@
+namespace Prilerel.Primitive
+{
+    /// <summary>
+    /// One pending voxel change, holding the cell and its new type byte.
+    /// </summary>
+    public struct ChangeQueueEntry
+    {
+        public Vector3i position;
+        public byte type;
+    }
+}
