@@ -5,7 +5,6 @@ using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.Generic;
 
 namespace SpaceMiner
 {

@@ -1,12 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SpaceMiner.GameObjects;
-using Prilerel.Graphics;
 using Prilerel;
-using Prilerel.Graphics.Overlay;
 using Prilerel.Primitive;
-using Prilerel.Render;
-using SpaceMiner.GameObjects.Cinematic;
 
 namespace SpaceMiner
 {

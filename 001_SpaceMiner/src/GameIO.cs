@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Prilerel.DebugUtil;
 using Prilerel.IO;
 
 namespace SpaceMiner

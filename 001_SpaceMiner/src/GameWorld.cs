@@ -29,7 +29,6 @@ using SpaceMiner.XM_TerrainSystem;
 using AiLab.WorldModel;
 using ZalbeTo;
 using Prilerel.ParticleSystems;
-using EffectVoxMap;
 using AiLab.EntityObjects;
 using Prilerel.GameObjects;
 using SpaceMiner.GameObjects.Mobs;

@@ -11,8 +11,6 @@ using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.GameObjects;
 using Prilerel.IO;
-using SpaceMiner.GameObjects.Structures;
-using SpaceMiner.GameObjects.Structures.Portals;
 using SpaceMiner.Networking;
 using Prilerel.GameObjects.Structures.Decorations;
 using SpaceMiner.GameObjects.Items;

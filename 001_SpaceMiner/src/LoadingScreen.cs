@@ -18,7 +18,6 @@ using System.Text;
 using SpaceMiner.Networking.NetMessages;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.GameObjects.Items.Modules;
-using SpaceMiner.XM_TerrainSystem.Generation;
 #endregion
 
 namespace SpaceMiner

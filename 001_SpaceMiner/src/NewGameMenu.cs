@@ -9,7 +9,6 @@ namespace SpaceMiner
 	using Prilerel.IO;
 	using Prilerel.Screens;
 	using Prilerel.Screens.Menu;
-	using CaldeLix;
 
 	/// <summary>
 	/// Lets the player choose the name, seed and difficulty of a new world and start it.

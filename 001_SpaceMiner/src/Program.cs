@@ -283,4 +283,16 @@ namespace SpaceMiner
             return check.Value;
         }
     }
+
+    /// <summary>
+    /// The start: hands the game to the engine, which runs it and reports what it throws.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            GameManager.Run<XenominerGame>();
+        }
+    }
 }

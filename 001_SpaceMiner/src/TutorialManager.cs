@@ -3,7 +3,6 @@ using System.Linq;
 using SpaceMiner.Screens.Tutorial;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework;
-using SpaceMiner.GameObjects.Player;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using Prilerel.Network;

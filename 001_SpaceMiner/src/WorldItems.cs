@@ -17,7 +17,6 @@ using Prilerel.GameObjects;
 using Prilerel.TerrainSystem;
 using ZalbeTo;
 using SpaceMiner.GameObjects.Items;
-using SpaceMiner.GameObjects.VoxelItems;
 using SpaceMiner.Networking.NetMessages;
 using AiLab.WorldModel;
 

@@ -2,30 +2,23 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
-using Prilerel.Screens.Camera;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using Prilerel.GameObjects;
-using Prilerel.Screens.Menu.Buttons;
 using Prilerel.World;
 using Prilerel.Audio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Prilerel.Utils;
 using Prilerel.Screens.Menu.MenuItems;
 using SpaceMiner.Networking.GameState;
 using SpaceMiner.GameObjects;
 using SpaceMiner.Screens;
-using SpaceMiner.GameObjects.Vehicles;
 using SpaceMiner.Networking;
-using SpaceMiner.Networking.Messages;
 using AiLab.WorldModel;
 
 
 
 using Microsoft.Xna.Framework.Net;
-using AiLab.Lidgren.Network;
-using SpaceMiner.Networking.GameMessages;
 using SpaceMiner.GameObjects.Items;
 
 

@@ -3,7 +3,6 @@
 using System;
 using Microsoft.Xna.Framework;
 
-using Prilerel.Interfaces;
 using Prilerel.Helpers;
 using Prilerel.Primitive;
 

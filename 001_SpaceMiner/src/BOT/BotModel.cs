@@ -1,6 +1,4 @@
 using System;
-using EffectVoxMap;
-using EffectVoxMap.Items;
 using Microsoft.Xna.Framework;
 using Prilerel;
 using Prilerel.Primitive;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using SpaceMiner.GameObjects.Items;
 using Microsoft.Xna.Framework.Input;
 using Prilerel.Audio;
-using SpaceMiner.GameObjects.UserInterface.Menu;
 using ZalbeTo;
 using Prilerel;
 using Microsoft.Xna.Framework.GamerServices;

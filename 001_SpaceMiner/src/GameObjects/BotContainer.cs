@@ -3,7 +3,6 @@ namespace SpaceMiner.GameObjects
     using System.Collections.Generic;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
-    using SpaceMiner.Network;
     using Prilerel.GameObjects;
     using Prilerel.Network;
     using Prilerel.Primitive;

@@ -1,5 +1,4 @@
 using SpaceMiner.GameObjects.Items;
-using Prilerel.Data;
 using Prilerel.IO;
 
 namespace SpaceMiner.GameObjects

@@ -1,8 +1,5 @@
 using System;
 using Prilerel.IO;
-using Prilerel.Graphics.Overlay;
-using SpaceMiner.GameObjects.UserInterface.Menu;
-using Prilerel.Objects;
 
 namespace SpaceMiner.GameObjects
 {

@@ -1,4 +1,3 @@
-using Prilerel.Objects;
 
 namespace SpaceMiner.GameObjects
 {

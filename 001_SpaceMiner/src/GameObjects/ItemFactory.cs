@@ -6,7 +6,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceMiner.Core1;
 using SpaceMiner.GameObjects.Actions;
 using SpaceMiner.GameObjects.Items;
 using Prilerel.IO;

@@ -4,7 +4,6 @@ using System.Reflection;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using System.Collections.Generic;
-using SpaceMiner.Achievements;
 using ZalbeTo;
 
 

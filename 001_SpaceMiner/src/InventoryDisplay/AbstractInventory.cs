@@ -5,12 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SpaceMiner.Dialog;
-using SpaceMiner.InventoryDisplay.Hud;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.BaseItems;
-using SpaceMiner.GameObjects.Ships.Components;
-using Prilerel.GraphicsHandlers;
 using Prilerel.Screens;
 using SpaceMiner;
 

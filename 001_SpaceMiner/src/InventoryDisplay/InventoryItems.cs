@@ -3,9 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SpaceMiner.GameObjects;
 using Prilerel;
 using Prilerel.Screens;
-using Prilerel.Rendering.Util;
 using ZalbeTo;
-using EffectVoxMap;
 using System.Text;
 
 namespace SpaceMiner.InventoryDisplay

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
-using Prilerel.Data;
 
 namespace SpaceMiner.Screens
 {

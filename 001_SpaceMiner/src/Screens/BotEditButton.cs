@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceMiner.GameObjects.Items.Powered.Forge;
 using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;

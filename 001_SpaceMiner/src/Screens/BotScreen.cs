@@ -13,18 +13,11 @@ using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.XnaCameras;
 using SpaceMiner.GameObjects.BotScripts;
-using SpaceMiner.GameObjects.VoxelChunks;
 using SpaceMiner.GameObjects.Items;
-using SpaceMiner.GameObjects.ParticleSystems;
-using SpaceMiner.GameObjects.Tutorial;
-using XenoMiner.Screens;
-using SpaceMiner.OptionsSettings;
 using AiLab;
 using Microsoft.Xna.Framework.GamerServices;
 using Prilerel.Audio;
-using Prilerel.Screens.UI;
 
 #endregion
 

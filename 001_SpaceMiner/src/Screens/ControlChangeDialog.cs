@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
-using Prilerel.Graphics;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 

@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Prilerel.Audio;
 using Prilerel.GlobalHelpers;
-using Prilerel.Model;
 using Prilerel.Screens.Menu;
-using SpaceMiner.Threads;
 
 namespace SpaceMiner.Screens
 {

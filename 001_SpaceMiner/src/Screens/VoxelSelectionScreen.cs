@@ -10,10 +10,6 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
 
 using Prilerel;
-using Prilerel.Controls;
-using Prilerel.Events;
-using Prilerel.Models;
-using Prilerel.Screens.Events;
 using Prilerel.Screens.Menu;
 using Prilerel.Screens;
 

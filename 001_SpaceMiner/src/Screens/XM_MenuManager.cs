@@ -1,6 +1,5 @@
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
-using Prilerel.Screens.Menu.Transitions;
 using SpaceMiner.IO;
 using Prilerel.Audio;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Ext;
 using SpaceMiner;
 using Prilerel;
 using Prilerel.IO;
 using Prilerel.Primitive;
-using Prilerel.Protection;
 using Prilerel.TerrainSystem;
 using Prilerel.World;
 using ZalbeTo;

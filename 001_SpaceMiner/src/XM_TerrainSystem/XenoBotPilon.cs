@@ -1,7 +1,6 @@
 using Prilerel;
 using Prilerel.Primitive;
 using Prilerel.Screens;
-using ModelViewerXnaAux;
 using Microsoft.Xna.Framework;
 using ZalbeTo;
 

@@ -3,24 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using Prilerel;
 using Prilerel.World;
-using Prilerel.Block;
 using Prilerel.TerrainSystem;
-using Prilerel.Interfaces;
 using Prilerel.IO;
 using Prilerel.GameObjects;
 using Prilerel.Primitive;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Prilerel.Rendering;
-using Prilerel.Rendering.Mesh;
-using Prilerel.Rendering.Effects;
 
 using AiLab.WorldModel;
 using AiLab.Primitive;
-using AiLab.Terrain;
 using SpaceMiner.XM_TerrainSystem.Biome_01;
-using XnaAux.Rendering.Effects;
 using SpaceMiner.GameObjects;
 
 namespace SpaceMiner.XM_TerrainSystem

@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Prilerel.IO;
 
-using Prilerel.ClassSystem.CharacterClasses;
 
 namespace Prilerel.ClassSystem
 {

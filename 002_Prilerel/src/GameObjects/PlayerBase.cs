@@ -4,7 +4,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
-using Prilerel.Graphics;
 using Prilerel.IO;
 using Prilerel.Network;
 using Prilerel.Primitive.Animated;

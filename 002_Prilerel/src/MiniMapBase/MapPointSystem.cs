@@ -1,5 +1,4 @@
 using Prilerel;
-using Prilerel.Voxel;
 
 namespace Prilerel.MiniMapBase
 {

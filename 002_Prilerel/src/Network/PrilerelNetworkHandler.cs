@@ -14,11 +14,9 @@ namespace Prilerel.Network
 	
 	using Prilerel;
 	using Prilerel.GameScreens;
-	using Prilerel.GameScreens.Screens;
 	using Prilerel.GameObjects;
 	using Prilerel.Input;
 	using Prilerel.Menu;
-	using Prilerel.Menu.Login;
 	using Prilerel.Messaging;
     using Prilerel.Network.IO;
 	using Prilerel.Screens;
@@ -26,7 +24,6 @@ namespace Prilerel.Network
 #else
 	using Prilerel.Primitive;
     using Prilerel.Primitive.Models;
-	using Prilerel.Graphics;
 #endif
 
 	public abstract class PrilerelNetworkHandler : ManagerBase

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Prilerel.GameObjects;
-using Prilerel.GameObjects.Inventory;
 
 namespace Prilerel.Primitive
 {

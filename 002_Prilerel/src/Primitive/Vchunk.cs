@@ -1,13 +1,8 @@
 using System;
-using Prilerel.Backend;
-using Prilerel.Core;
-using Prilerel.Block;
-using Prilerel.Textures;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Ionic.Zlib;
-using Prilerel.Screens.Core;
 
 
 namespace Prilerel.Primitive

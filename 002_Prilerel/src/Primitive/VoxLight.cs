@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
-using Prilerel.Glue.RenderingGlue;
 using Prilerel.TerrainSystem;
 
 namespace Prilerel.Primitive {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Prilerel.Content;
 using System.Threading;
 using Prilerel.Screens.Menu;
 

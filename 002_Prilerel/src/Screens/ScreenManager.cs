@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework.Input.Touch;
 using System.Collections.Generic;
 using Prilerel.Audio;

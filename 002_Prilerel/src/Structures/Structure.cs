@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Prilerel.Primitive;
 using Prilerel.World.FlowSystems;
 using ZalbeTo;
-using Prilerel.World.FlowSystems.Nodes;
 
 namespace Prilerel.Structures
 {

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Prilerel.Components;
 using Prilerel.GameObjects;
 using Prilerel.Primitive;
 using Prilerel.World;

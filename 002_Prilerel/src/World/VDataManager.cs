@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel.GameObjects;
-using Prilerel.Networking;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
 

@@ -11,8 +11,6 @@ using Prilerel.Primitive;
 using Prilerel.Structures;
 using Prilerel.TerrainSystem;
 using Prilerel.RenderProcessors;
-using Prilerel.SubSystems;
-using Prilerel.VirtualFileSystem;
 
 namespace Prilerel.World
 {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.GameObjects.GridItems.Signals;
 using Prilerel.Audio;
-using Prilerel.InstancedModels;
 using Prilerel.Primitive;
 using Prilerel.World;
 using ZalbeTo;

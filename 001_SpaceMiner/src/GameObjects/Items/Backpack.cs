@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Prilerel.IO;
 using System.Xml.Linq;
-using SpaceMiner.GameObjects.UserInterface.Menu;
-using Prilerel.Render;
 using Prilerel;
 using Microsoft.Xna.Framework;
 using ZalbeTo;

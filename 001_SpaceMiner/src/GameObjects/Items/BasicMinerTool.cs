@@ -9,7 +9,6 @@ using SpaceMiner.Screens.Hud;
 using Prilerel;
 using Prilerel.Audio;
 using Prilerel.Helpers;
-using Prilerel.Miscellaneous.Helpers;
 using Prilerel.Primitive;
 using Prilerel.ParticleSystems;
 using Prilerel.RenderProcessors;

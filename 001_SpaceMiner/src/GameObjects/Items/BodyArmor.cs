@@ -1,20 +1,14 @@
 using System;
 using ZalbeTo;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.UserInterface;
 using System.Xml.Linq;
 using SpaceMiner;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Prilerel.Audio;
-using SpaceMiner.GameObjects.UserInterface.Menu;
-using SpaceMiner.GameObjects.Cinematic;
-using SpaceMiner.GameObjects.Particles;
 using SpaceMiner.IO;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
-using SpaceMiner.GameObjects.Structures;
-using Prilerel.Render;
 using Prilerel.Primitive;
 
 namespace SpaceMiner.GameObjects.Items

@@ -1,4 +1,3 @@
-using SpaceMiner.GameInformation;
 using ZalbeTo;
 
 namespace SpaceMiner.GameObjects.Items

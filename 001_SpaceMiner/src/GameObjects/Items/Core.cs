@@ -1,7 +1,6 @@
 using System;
 using ZalbeTo;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.UserInterface;
 using System.Xml.Linq;
 using SpaceMiner;
 using Prilerel.Primitive;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prilerel.IO;
-using SpaceMiner.GameObjects.UserInterface.Menu;
-using Prilerel.Render;
 using Prilerel;
 using Microsoft.Xna.Framework;
 

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using SpaceMiner.GameInformation;
 using Prilerel.Primitive;
 using Prilerel.TerrainSystem;
 using ZalbeTo;

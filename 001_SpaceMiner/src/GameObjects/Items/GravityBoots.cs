@@ -1,6 +1,5 @@
 using System;
 using Prilerel;
-using Prilerel.Tools;
 using Microsoft.Xna.Framework.Input;
 using Prilerel.GameObjects;
 using Microsoft.Xna.Framework;

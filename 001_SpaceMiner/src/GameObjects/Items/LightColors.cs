@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
-using Prilerel.Geometry;
-using Prilerel.Graphics;
 using Prilerel.Primitive;
 using ZalbeTo;
 

@@ -3,8 +3,6 @@ using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
-using Prilerel.Geometry;
-using Prilerel.Graphics;
 using Prilerel.Primitive;
 using ZalbeTo;
 

@@ -1,5 +1,4 @@
 using System;
-using AiLab.Behaviours;
 using AiLab.EntityObjects;
 using Microsoft.Xna.Framework;
 using Prilerel.Audio;

@@ -5,13 +5,11 @@ using SpaceMiner;
 using SpaceMiner.GameObjects;
 using AiLab.EntityObjects;
 using AiLab.WorldModel;
-using EmbeddedResources;
 using SpaceMiner.GameObjects.Mobs;
 using ZalbeTo;
 using Prilerel;
 using Prilerel.Audio;
 using Prilerel.Primitive;
-using Prilerel.WorldAccess;
 
 namespace SpaceMiner.GameObjects.Mobs
 {

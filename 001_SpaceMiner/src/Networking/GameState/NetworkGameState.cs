@@ -3,18 +3,15 @@ using AiLab.Networking.Mobs;
 using AiLab.WorldModel;
 using Microsoft.Xna.Framework;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.HarvestItems;
 using SpaceMiner.GameObjects.Players;
 using SpaceMiner.Networking.NetMessages;
 using SpaceMiner.XM_TerrainSystem;
 using Prilerel;
-using Prilerel.DebugUtil;
 using Prilerel.GameObjects;
 using Prilerel.Network;
 using Prilerel.Network.IO;
 using Prilerel.Network.NetworkMessages;
 using Prilerel.Screens;
-using Prilerel.Screens.Debug;
 using Prilerel.Screens.Menu;
 
 namespace SpaceMiner.Networking.GameState

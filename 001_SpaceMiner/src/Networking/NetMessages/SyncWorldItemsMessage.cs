@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 using Prilerel.GameObjects;
-using Prilerel.GameObjects.Components;
 using Prilerel.Network;
 using Prilerel.IO;
 

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceMiner;
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.Player;
 using SpaceMiner.XM_TerrainSystem;
 using Prilerel.GameObjects;
 using Prilerel.ParticleSystems;

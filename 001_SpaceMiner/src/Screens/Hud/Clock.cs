@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
-using Prilerel.Interfaces;
 using Prilerel.GameObjects;
 using SpaceMiner.GameObjects;
 

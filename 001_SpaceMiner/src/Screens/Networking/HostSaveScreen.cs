@@ -10,10 +10,8 @@ using Microsoft.Xna.Framework.Storage;
 using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
-using Prilerel.Weapons;
 using Prilerel.World;
 using Prilerel.Network.PrilerelNetworkHandler;
-using Prilerel.Network.PrilerelNetworkHelpers.NetworkPlayer;
 
 namespace SpaceMiner.Screens.Networking
 {

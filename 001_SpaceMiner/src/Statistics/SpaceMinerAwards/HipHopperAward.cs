@@ -1,6 +1,5 @@
 namespace SpaceMiner.Statistics.SpaceMinerAwards
 {
-    using Prilerel.Statistics.Awards;
 
     public class HipHopperAward : XenominerAward
     {

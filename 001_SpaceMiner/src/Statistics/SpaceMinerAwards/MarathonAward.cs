@@ -1,6 +1,4 @@
 using SpaceMiner.Statistics;
-using Prilerel.Managers;
-using Prilerel.Statistics;
 using Prilerel.Primitive;
 using Microsoft.Xna.Framework;
 

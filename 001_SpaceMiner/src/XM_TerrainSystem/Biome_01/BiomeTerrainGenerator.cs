@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prilerel;
-using Prilerel.Debugger;
 using Prilerel.Primitive;
 using ZalbeTo;
 using Microsoft.Xna.Framework;

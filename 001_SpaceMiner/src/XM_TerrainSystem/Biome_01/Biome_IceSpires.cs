@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using ZalbeTo;
 using Prilerel.World;
-using Prilerel.Render;
 using Prilerel.Primitive;
 
 namespace SpaceMiner.XM_TerrainSystem.Biome_01

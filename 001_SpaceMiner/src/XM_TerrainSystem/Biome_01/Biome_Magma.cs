@@ -1,12 +1,9 @@
 using System;
-using System.Ext;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SpaceMiner;
 using Prilerel;
 using Prilerel.Primitive;
-using Prilerel.Protection;
-using Prilerel.SixDoF;
 using Prilerel.TerrainSystem;
 using Prilerel.World;
 using ZalbeTo;

@@ -6,17 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 
 using SpaceMiner.GameObjects;
-using SpaceMiner.GameObjects.BaseItems;
-using SpaceMiner.GameObjects.Weapons;
-using SpaceMiner.Screens.Menus;
-using SpaceMiner.Screens.Play;
-using SpaceMiner.Screens.Modes;
-using SpaceMiner.Screens.Nav;
-using SpaceMiner.ParticleEffects;
-using SpaceMiner.Dialog;
 using SpaceMiner.InventoryDisplay;
-using SpaceMiner.Races;
-using SpaceMiner.GameObjects.Ships.Components;
 using SpaceMiner.XM_TerrainSystem;
 using SpaceMiner.XM_TerrainSystem.Biome_01;
 using Prilerel;
@@ -24,7 +14,6 @@ using Prilerel.Primitive;
 using Prilerel.Network;
 using Prilerel.Screens;
 using Prilerel.World;
-using Prilerel.Threading;
 using ZalbeTo;
 
 namespace SpaceMiner.XM_TerrainSystem.Biome_01

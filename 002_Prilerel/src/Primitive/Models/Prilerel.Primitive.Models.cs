@@ -6,9 +6,7 @@ namespace Prilerel.Primitive.Models
 	using Prilerel.GameScreens;
 	using Prilerel.GameObjects;
 	using Prilerel.Menu;
-	using Prilerel.Menu.Login;
 	using Prilerel.Input;
-    using Prilerel.Graphics;
     using Prilerel.Primitive;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Avatar;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Prilerel.Audio;
-using Prilerel.Screens.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Prilerel.Audio;
 using Prilerel.IO;
-using Prilerel.Screens.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Prilerel.Screens.Draw.Controls;
 
 namespace Prilerel.Screens.Menu
 {

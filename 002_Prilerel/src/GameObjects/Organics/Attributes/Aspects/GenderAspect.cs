@@ -1,4 +1,3 @@
-using StockClasses.StockTypes.Bools;
 using Prilerel.GameObjects.Organics.Attributes.Traits;
 
 namespace Prilerel.GameObjects.Organics.Attributes.Aspects {
