@@ -97,7 +97,7 @@ namespace SpaceMiner
                 case QUIT:
                 // A button carrying the message box's cancel text also leads to the quit
                 // confirmation.
-                case Prilerel.Screens.Menu.MessageBox.CANCEL:
+                case Prilerel.Screens.Menu.MessageBox.CancelButton:
                     Quit();
                     break;
                 case NEWS:

@@ -84,7 +84,7 @@ namespace Prilerel
             InputState.ScreenBounds = new Rectangle(0, 0, width, height);
         }
 
-        protected override void OnExiting(object sender, EventArgs e)
+        protected override void OnExiting(object sender, ExitingEventArgs e)
         {
             // Call the base class
             base.OnExiting(sender, e);

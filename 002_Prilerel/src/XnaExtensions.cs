@@ -38,7 +38,7 @@ namespace Prilerel
         /// <param name="rectangle"></param>
         /// <param name="scale"></param>
         /// <returns></returns>
-        public static Rectangle Scale(this Rectangle rectangle, float scale, Boolean round)
+        public static Rectangle Scale(this Rectangle rectangle, float scale, Boolean round = false)
         {
             float x = rectangle.X * scale;
             float y = rectangle.Y * scale;

@@ -175,6 +175,11 @@ namespace Prilerel.Audio
             return soundBank.GetCue( type.ToString() );
         }
 
+        public static Cue PlayCue( SoundType type, bool replace = true )
+        {
+            return PlayCue( type, null, replace );
+        }
+
         public static Cue PlayCue( SoundType type, string cueName, bool replace )
         {
             if( type == SoundType.GameMusic && !PlayMusic )

@@ -377,7 +377,7 @@ namespace Prilerel.Screens
         /// </summary>
         /// <param name="screen">Screen.</param>
         /// <param name="removeThis">If set to <c>true</c> remove this.</param>
-        public void AddScreen(GameScreen screen, bool removeThis)
+        public void AddScreen(GameScreen screen, bool removeThis = false)
         {
             var man = this.ScreenManager;
             // With no manager nothing happens, not even the removal of this screen.

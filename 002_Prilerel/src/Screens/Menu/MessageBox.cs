@@ -114,7 +114,7 @@ namespace Prilerel.Screens.Menu
             SpriteBatch.DrawShadowString(Font, this.message, messagePosition, GameScreen.Scale, Color.White, TransitionAlpha);
         }
 
-        public static MessageBox Create(string title, string message, MessageType messageType, int offset)
+        public static MessageBox Create(string title, string message, MessageType messageType, int offset = -1)
         {
             string[] selections;
             switch(messageType)

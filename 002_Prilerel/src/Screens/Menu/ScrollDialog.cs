@@ -13,7 +13,7 @@ namespace Prilerel.Screens.Menu
         /// <summary>
         /// The text displayed for the Cancel button
         /// </summary>
-        protected const string CancelButton = "Cancel";
+        public const string CancelButton = "Cancel";
         private int minSelection;
         private Texture2D up;
         private Texture2D down;
