@@ -36,8 +36,8 @@ namespace SpaceMiner.XM_TerrainSystem
             int floorY = StructureLocation.Y;
             // The difference here is the vlock minus the structure, so -1 is the chunk on the
             // lower side. Local coordinates run from 0 to 15.
-            int xDiff = vlock.VLockX - (StructureLocation.X / VLockData.VBRICK_SIZE);
-            int zDiff = vlock.VLockZ - (StructureLocation.Z / VLockData.VBRICK_SIZE);
+            int xDiff = vlock.VLockX - (StructureLocation.X / VLockData.XZ_SIZE);
+            int zDiff = vlock.VLockZ - (StructureLocation.Z / VLockData.XZ_SIZE);
 
             // Looked up once and passed to every CreateWorldItem call made for this chunk.
             bool vlockChange = VLockChangeLog.VLockInLog(vlock);
@@ -103,9 +103,9 @@ namespace SpaceMiner.XM_TerrainSystem
                 SetVoxel(vlock, 10, floorY + WORKING_CENTER_HEIGHT + 1, 5, (byte)VoxelType.Zinc_Light);
                 SetVoxel(vlock, 10, floorY + WORKING_CENTER_HEIGHT + 1, 9, (byte)VoxelType.Zinc_Light);
 
-                // The centre of the chunk with z minus 1. When VBRICK_SIZE / 2 is 8, this is local
+                // The centre of the chunk with z minus 1. When XZ_SIZE / 2 is 8, this is local
                 // (8, 7), the centre used by BuildBridge and the ring walls.
-                Vector3 pos = new Vector3(vlock.VLockX * VLockData.VBRICK_SIZE + VLockData.VBRICK_SIZE / 2, floorY + WORKING_CENTER_HEIGHT + 1, vlock.VLockZ * VLockData.VBRICK_SIZE + VLockData.VBRICK_SIZE / 2 - 1);
+                Vector3 pos = new Vector3(vlock.VLockX * VLockData.XZ_SIZE + VLockData.XZ_SIZE / 2, floorY + WORKING_CENTER_HEIGHT + 1, vlock.VLockZ * VLockData.XZ_SIZE + VLockData.XZ_SIZE / 2 - 1);
                 CreateWorldItem("Xenotech Gravity Platform", pos, Vector3.UnitY, vlock, vlockChange);
                 
                 const int TOP_BLOCK = 92;
@@ -121,7 +121,7 @@ namespace SpaceMiner.XM_TerrainSystem
                 // and corner lights one block above.
                 for (i = TOP_BLOCK; i >= floorY + WORKING_CENTER_HEIGHT + 8; i -= heightBuild)
                 {
-                    pos = new Vector3(vlock.VLockX * VLockData.VBRICK_SIZE + VLockData.VBRICK_SIZE / 2, i, vlock.VLockZ * VLockData.VBRICK_SIZE + VLockData.VBRICK_SIZE / 2 - 1);
+                    pos = new Vector3(vlock.VLockX * VLockData.XZ_SIZE + VLockData.XZ_SIZE / 2, i, vlock.VLockZ * VLockData.XZ_SIZE + VLockData.XZ_SIZE / 2 - 1);
                     CreateWorldItem("Xenotech Gravity Platform", pos, Vector3.UnitY, vlock, vlockChange);
                     BuildBridge(vlock, i);
                     BuildBlock(vlock, i + 1, 3);
@@ -244,7 +244,7 @@ namespace SpaceMiner.XM_TerrainSystem
         /// </summary>
         private void BuildBridge(VLockData vlockData, int y)
         {
-            for (int i = 4; i < VLockData.VBRICK_SIZE / 2; i++)
+            for (int i = 4; i < VLockData.XZ_SIZE / 2; i++)
             {
                 SetVoxel(vlockData, 8 - i, y + 1, 6, (byte)VoxelType.Zinc_Light);
                 SetVoxel(vlockData, 8 - i, y + 1, 7, (byte)VoxelType.Xenium_Collider);
@@ -268,7 +268,7 @@ namespace SpaceMiner.XM_TerrainSystem
             SetVoxel(vlockData, 8, y + 1, 3, (byte)VoxelType.Mercury_Collider);
             SetVoxel(vlockData, 8, y + 1, 11, (byte)VoxelType.Mercury_Collider);
 
-            for (int i = 3; i < VLockData.VBRICK_SIZE / 2; i++)
+            for (int i = 3; i < VLockData.XZ_SIZE / 2; i++)
             {
                 SetVoxel(vlockData, 8 - i, y, 7, (byte)VoxelType.Zinc_Light);
                 SetVoxel(vlockData, 8 + i, y, 7, (byte)VoxelType.Zinc_Light);
@@ -313,7 +313,7 @@ namespace SpaceMiner.XM_TerrainSystem
 
             // A side effect of building the centre chunk. It is set again every time that chunk is
             // built.
-            GlobalHelpers.botPosition = new Vector3(vlockData.VLockX * VLockData.VBRICK_SIZE + VLockData.VBRICK_SIZE / 2, y, vlockData.VLockZ * VLockData.VBRICK_SIZE + 3.5f);
+            GlobalHelpers.botPosition = new Vector3(vlockData.VLockX * VLockData.XZ_SIZE + VLockData.XZ_SIZE / 2, y, vlockData.VLockZ * VLockData.XZ_SIZE + 3.5f);
         }
 
         /// <summary>

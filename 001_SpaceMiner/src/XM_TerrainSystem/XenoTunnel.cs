@@ -24,11 +24,11 @@ namespace SpaceMiner.XM_TerrainSystem
         public override void BuildStructure(VLockData vlock, XenominerBiome_TerrainSystem terrainSystem)
         {
             // zMiddle is used as the y centre of the tube.
-            const int xMiddle = VLockData.VBRICK_SIZE / 2;
+            const int xMiddle = VLockData.XZ_SIZE / 2;
             const int zMiddle = 80;
             const int width = 6;
 
-            for (int z = 0; z < VLockData.VBRICK_SIZE; z++)
+            for (int z = 0; z < VLockData.XZ_SIZE; z++)
             {
                 for (int x = xMiddle - width; x <= xMiddle + width; x++)
                 {

@@ -7,7 +7,7 @@ using Prilerel.Helpers;
 using Prilerel.World;
 using Prilerel.TerrainSystem;
 using Prilerel.Primitive;
-using Prilerel.Camera;
+using static Prilerel.Camera;
 
 namespace Prilerel.GameObjects
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Numerics;
 using Microsoft.Xna.Framework.GamerServices;
 using Prilerel;
 

@@ -31,7 +31,7 @@ namespace Prilerel.Helpers
         /// <param name="target">Target to compare to source with</param>
         /// <param name="threshold">Threshold for comparison</param>
         /// <returns>True if within 'x' of each other - Threshold.</returns>
-        public static bool CloseCompareVectors(Vector3 source, Vector3 target, float threshold)
+        public static bool CloseCompareVectors(this Vector3 source, Vector3 target, float threshold)
         {            
             // Each axis is checked on its own, so this tests a box around source, not a sphere:
             // (0,0,0) and (0.9,0.9,0.9) match at threshold 1.

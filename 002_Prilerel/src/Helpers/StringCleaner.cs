@@ -11,7 +11,7 @@ namespace Prilerel.Helpers
         /// </summary>
         /// <param name="inputString"></param>
         /// <returns></returns>
-        public static string GetCleanString(string inputString, SpriteFont spriteFont)
+        public static string GetCleanString(this string inputString, SpriteFont spriteFont)
         {
             char[] c = inputString.ToCharArray();
             char[] newC = new char[c.Length];
