@@ -77,10 +77,5 @@ namespace Prilerel
         {
             return new Vector3d(a.X * scale, a.Y * scale, a.Z * scale);
         }
-
-        public override string ToString()
-        {
-            return String.Format("{0}|{1}|{2}", X, Y, Z);
-        }
     }
 }

@@ -1,13 +1,11 @@
 using System;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics.PackedVector;
 
 namespace Prilerel.Primitive
 {
     /// <summary>
     /// A light colour as three bytes (red, green, blue). Saved as X|Y|Z text and as three bytes.
     /// </summary>
-    public struct Vector3b : IEquatable<Vector3b>
+    public struct Vector3b
     {
         public byte X;
         public byte Y;
@@ -21,15 +19,16 @@ namespace Prilerel.Primitive
         }
 
         /// <summary>
-        /// Unpacks a voxel type's LightColor, a Bgr565 value: 5 bits red, 6 green, 5 blue, each
-        /// scaled to 0-255, so 0xF800 gives (255, 0, 0).
+        /// Unpacks a voxel type's LightColor, a light value as the chunk light data holds it: four
+        /// 4-bit channels, sunlight in bits 0-3, then red, green and blue. Each colour channel is
+        /// scaled to 0-255 (times 17), so 0xF0F0 gives (255, 0, 255) and a byte shifted right by
+        /// 4 gives the channel back.
         /// </summary>
-        public Vector3b(ushort packedColor)
+        public Vector3b(ushort lightValue)
         {
-            Vector3 color = new Bgr565 { PackedValue = packedColor }.ToVector3() * 255f;
-            X = (byte)Math.Round(color.X);
-            Y = (byte)Math.Round(color.Y);
-            Z = (byte)Math.Round(color.Z);
+            X = (byte)(((lightValue >> 4) & 15) * 17);
+            Y = (byte)(((lightValue >> 8) & 15) * 17);
+            Z = (byte)(((lightValue >> 12) & 15) * 17);
         }
 
         public String Serialize()
@@ -44,36 +43,6 @@ namespace Prilerel.Primitive
         {
             String[] parts = text.Split('|');
             return new Vector3b(Byte.Parse(parts[0]), Byte.Parse(parts[1]), Byte.Parse(parts[2]));
-        }
-
-        public static bool operator ==(Vector3b a, Vector3b b)
-        {
-            return a.X == b.X && a.Y == b.Y && a.Z == b.Z;
-        }
-
-        public static bool operator !=(Vector3b a, Vector3b b)
-        {
-            return !(a == b);
-        }
-
-        public bool Equals(Vector3b other)
-        {
-            return this == other;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Vector3b && this == (Vector3b)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return X | (Y << 8) | (Z << 16);
-        }
-
-        public override string ToString()
-        {
-            return Serialize();
         }
     }
 }

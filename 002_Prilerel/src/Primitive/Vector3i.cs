@@ -102,10 +102,5 @@ namespace Prilerel.Primitive
         {
             return HashCode.Combine(X, Y, Z);
         }
-
-        public override string ToString()
-        {
-            return String.Format("{0}|{1}|{2}", X, Y, Z);
-        }
     }
 }
