@@ -58,7 +58,7 @@ namespace SpaceMiner.Screens
             {Keys.F10, "F10"},
             {Keys.F11, "F11"},
             {Keys.F12, "F12"},
-            {Keys.Capital, "Caps"},
+            {Keys.CapsLock, "Caps"},
             {Keys.OemTilde, "~"}
         };
 
