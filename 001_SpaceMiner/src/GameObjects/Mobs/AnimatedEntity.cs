@@ -48,7 +48,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
             // Call AnimatedModel to draw.
 
-            _model.Draw(player.Camera, world2, world.LightDir, world.SunLevel(this.Position), LookVector, _cameraVector,
+            ((AnimatedModel)_model).Draw(player.Camera, world2, world.LightDir, world.SunLevel(this.Position), LookVector, _cameraVector,
                         playerColor, lightModifier, world.LightLevel(this.Position), world.Brightness);
         }
 
@@ -68,14 +68,14 @@ namespace SpaceMiner.GameObjects.Mobs
 
             // Update internal animation (lol).
 
-            _model.Update(gameTime);
+            ((AnimatedModel)_model).Update(gameTime);
         }
 
         protected void SetAnimation()
         {
             // New method to set up AnimatedModel aciton.
 
-            _model.PlayClipSegment(AniFrameStart[(byte)CurrentAnimation], AniFrameEnd[(byte)CurrentAnimation],
+            ((AnimatedModel)_model).PlayClipSegment(AniFrameStart[(byte)CurrentAnimation], AniFrameEnd[(byte)CurrentAnimation],
                                    LoopAnimation);
 
             // Computes the length of this animation in seconds.

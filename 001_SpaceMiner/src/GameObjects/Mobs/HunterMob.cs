@@ -47,7 +47,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
             _entityType = (byte)EntityBase.EntityTypes.HUNTER;
 
-            _model.setAnimationModel(_model, _model.Clips[(int)AnimationType.IDLE]);
+            ((AnimatedModel)_model).setAnimationModel((AnimatedModel)_model, ((AnimatedModel)_model).Clips[(int)AnimationType.IDLE]);
 
             queuedSound = SoundType.spacewolf_idle_k1;
             InitBaseStats();

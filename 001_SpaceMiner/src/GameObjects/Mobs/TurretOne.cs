@@ -21,7 +21,7 @@ namespace SpaceMiner.GameObjects.Mobs
             _model = new AnimatedModel((AnimatedModel)BaseModel.GetModel("VENATOR"));
             _entityType = 2;
 
-            _model.setAnimationModel(_model, _model.Clips[0]);
+            ((AnimatedModel)_model).setAnimationModel((AnimatedModel)_model, ((AnimatedModel)_model).Clips[0]);
 
             queuedSound = Prilerel.Audio.SoundType.no_sound;
 

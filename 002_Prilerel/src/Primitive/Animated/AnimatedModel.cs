@@ -267,7 +267,7 @@ namespace Prilerel.Primitive.Animated
             PlayClipSegment(0, 0, loop, loopLastFrame, interrupt);
         }
 
-        public void PlayClipSegment(int frameStart, int frameEnd, bool loop, bool loopLast, bool interrupt)
+        public void PlayClipSegment(int frameStart, int frameEnd, bool loop, bool loopLast = false, bool interrupt = false)
         {
             // Calls made before LoadContent or the cloning constructor have set up a player are
             // ignored.
