@@ -65,7 +65,7 @@ namespace Prilerel
         {
             int width = 1280, height = 720;
             // The title is used twice in the path, once for each of the two folder levels.
-            string gameOptionsFileName = string.Format("{0}\\SavedGames\\{1}\\{1}\\AllPlayers\\Options.xml", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Title);
+            string gameOptionsFileName = string.Format("{0}\\SavedGames\\{1}\\{1}\\AllPlayers\\Options.xml", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Title).Replace('\\', Path.DirectorySeparatorChar);
             bool isFullScreen = false;
             if (File.Exists(gameOptionsFileName))
             {

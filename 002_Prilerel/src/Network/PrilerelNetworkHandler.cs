@@ -5,7 +5,6 @@ namespace Prilerel.Network
     using System.Threading;
 	
 	using Microsoft.Xna.Framework;
-	using Microsoft.Xna.Framework.Avatar;
 	using Microsoft.Xna.Framework.Content;
 	using Microsoft.Xna.Framework.Input;
 	using Microsoft.Xna.Framework.GamerServices;

@@ -9,7 +9,6 @@ namespace Prilerel.Primitive.Models
 	using Prilerel.Input;
     using Prilerel.Primitive;
 	using Microsoft.Xna.Framework;
-	using Microsoft.Xna.Framework.Avatar;
 	using Microsoft.Xna.Framework.Content;
 	using Microsoft.Xna.Framework.Input;
 	using Microsoft.Xna.Framework.GamerServices;
