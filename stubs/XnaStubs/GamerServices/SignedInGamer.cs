@@ -30,7 +30,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             remove { }
         }
 
-        public PlayerIndex PlayerIndex { get; private set; }
+        internal PlayerIndex PlayerIndex { get; private set; }
 
         public GamerPresence Presence { get; private set; }
 

@@ -5,11 +5,6 @@ namespace Microsoft.Xna.Framework.Net
 {
     public class NetworkSessionEndedEventArgs : EventArgs
     {
-        public NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason)
-        {
-            EndReason = endReason;
-        }
-
         public NetworkSessionEndReason EndReason { get; private set; }
     }
 }

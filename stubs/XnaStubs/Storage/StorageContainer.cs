@@ -12,14 +12,11 @@ namespace Microsoft.Xna.Framework.Storage
     {
         readonly string _path;
 
-        internal StorageContainer(string displayName, string path)
+        internal StorageContainer(string path)
         {
-            DisplayName = displayName;
             _path = path;
             Directory.CreateDirectory(_path);
         }
-
-        public string DisplayName { get; private set; }
 
         public bool IsDisposed { get; private set; }
 

@@ -71,7 +71,7 @@ namespace Microsoft.Xna.Framework.Storage
             if (!IsConnected)
                 throw new InvalidOperationException("The storage device is not connected: " + _rootPath);
             string displayName = (string)((CompletedAsyncResult)result).Result;
-            return new StorageContainer(displayName, Path.Combine(_rootPath, "SavedGames", GameTitle, displayName, "AllPlayers"));
+            return new StorageContainer(Path.Combine(_rootPath, "SavedGames", GameTitle, displayName, "AllPlayers"));
         }
 
         /// <summary>
