@@ -29,6 +29,13 @@ namespace SpaceMiner
         /// <summary>
         /// SIZE stays last so it equals the number of tutorials. New entries go above it.
         /// </summary>
-        SIZE
+        SIZE,
+
+        /// <summary>
+        /// Other names for the tutorials above; they are not counted in SIZE.
+        /// </summary>
+        CraftingMenu = Crafting,
+        CraftingContainment = Crafting,
+        Digging = Mining1
     }
 }

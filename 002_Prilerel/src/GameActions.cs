@@ -33,6 +33,29 @@ namespace Prilerel
         HelmetUp,
         HelmetDown,
         HelmetRight,
-        HelmetLeft
+        HelmetLeft,
+
+        /// <summary>
+        /// Other names the game uses for the actions above; each keeps its action's number.
+        /// </summary>
+        OpenInventory = Inventory,
+        toggleNightVision = FlashLight,
+        MoveBackward = MoveBack,
+        MoveLeft = StrafeLeft,
+        MoveRight = StrafeRight,
+        toggleGravityBoots = Jetpack,
+        Up = GravityUp,
+        Down = GravityDown,
+        ShiftLeft = GravityLeft,
+        ShiftRight = GravityRight,
+        GRAVITY_UP = GravityUp,
+        GRAVITY_DOWN = GravityDown,
+        GRAVITY_LEFT = GravityLeft,
+        GRAVITY_RIGHT = GravityRight,
+        RemoveFromInventory = Drop,
+        XENOMINER_ZOOM = HelmetUp,
+        XENO_ZOOM_IN = HelmetDown,
+        XENO_BOOST_MINIMAP = HelmetRight,
+        XENO_REDUCE_MINIMAP = HelmetLeft
     }
 }

@@ -9,7 +9,14 @@ namespace Prilerel
         NONE, // not pressed at all, has always been against this key or has not just been pressed and the change has been consumed
         NEW_PRESS,
         HELD,
-        RELEASED // just released, that is this is the first update we have seen not-pressed since being pressed
+        RELEASED, // just released, that is this is the first update we have seen not-pressed since being pressed
+
+        DOWN = NEW_PRESS,
+        JustPressed = NEW_PRESS,
+        Pressed = NEW_PRESS,
+        DOWNLOOP = HELD,
+        Released = RELEASED,
+        UP = RELEASED
     }
 
 }

@@ -10,6 +10,12 @@ namespace Prilerel.GameObjects
         Up,
         Down,
         Left,
-        Right
+        Right,
+
+        DEFAULT = Reset,
+        UP = Up,
+        DOWN = Down,
+        LEFT = Left,
+        RIGHT = Right
     }
 }

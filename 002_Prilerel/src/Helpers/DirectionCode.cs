@@ -12,6 +12,9 @@ namespace Prilerel.Helpers
         LEFT,
         RIGHT,
         UP,
-        DOWN
+        DOWN,
+
+        FRONT = FORWARD,
+        BACK = BACKWARD
     }
 }

@@ -113,7 +113,78 @@ TERRAIN_GEN_INFORM_HOST = 18,
 
         INIT_ERROR = 254,
 
-        OVERRIDE = 255
+        OVERRIDE = 255,
+
+        /// <summary>
+        /// No code above fits a kick request. 73 lies past the codes that NetworkGameState
+        /// compares by number (up to 72).
+        /// </summary>
+        MSG_GATHER_KICK_REQUEST = 73,
+
+        /// <summary>
+        /// Other names the code uses for the codes above. Each shares its code's byte, so the
+        /// switch in NetworkGameState still sees every code once.
+        /// </summary>
+        MSG_CLIENT_REQUEST_INFO = SYNCREQUEST,
+        WorldInfo = SYNCWORLDINFO,
+        MSG_HOST_RWI = SYNCWORLDINFO,
+        VLockChangeLog = SYNCVLOCKLOG,
+        MSG_BROADCASTED_LOCK_LOG = SYNCVLOCKLOG,
+        Player = SYNCPLAYERFILE,
+        MSG_GATHER_RESPONSE = SYNCPLAYERFILE,
+        MSG_HOST_RV = SYNCPLAYERFILE,
+        WorldItemsSync = SYNCWORLDITEMS,
+        SyncItems = SYNCWORLDITEMS,
+        MSG_HOST_RSCI = SYNCWORLDITEMS,
+        BiomeTypeLog = SYNCBIOMETYPELOG,
+        NetCode_RqBiomeTypes = SYNCBIOMETYPELOG,
+        MSG_HOST_RS = SYNCBIOMETYPELOG,
+        MSG_HOST_AUTOSAVE = AUTOSAVEPLAYERFILE,
+        SyncUniqueID = SYNC_UNIQUEID,
+        MSG_HOST_MobInfoSync = SYNC_UNIQUEID,
+        MSG_HOST_FIN = HOST_ENDS_GAME,
+        MSG_POSITION_UPDATE = PLAYER_POSITION_BROADCAST,
+        ItemDrop_Drop = DROPITEM_DROP,
+        MSG_DROP_DROP = DROPITEM_DROP,
+        DropItem_PickUp = DROPITEM_PICKUP,
+        MSG_DROP_PICKUP = DROPITEM_PICKUP,
+        DropItem_Ack = DROPITEM_ACK,
+        MSG_DROP_ACK = DROPITEM_ACK,
+        DropItem_Rewind = DROPITEM_REWIND,
+        MSG_DROP_REWIND = DROPITEM_REWIND,
+        DropItem_Delete = DROPITEM_DELETE,
+        MSG_DROP_DELETE = DROPITEM_DELETE,
+        RemoveVoxel = REMOVE_VOXEL,
+        MSG_REMOVEVOXEL_PROPOSE = REMOVE_VOXEL,
+        RemoveVoxel_Ack = REMOVE_VOXEL_ACK,
+        MSG_REMOVEVOXEL_ACK = REMOVE_VOXEL_ACK,
+        RemoveVoxel_Rewind = REMOVE_VOXEL_REWIND,
+        MSG_REMOVEVOXEL_REWIND = REMOVE_VOXEL_REWIND,
+        SetVoxel = SETVOXEL,
+        MSG_SETVOXEL_PROPOSE = SETVOXEL,
+        SetVoxel_Ack = SETVOXEL_ACK,
+        MSG_SETVOXEL_ACK = SETVOXEL_ACK,
+        SetVoxel_Rewind = SETVOXEL_REWIND,
+        MSG_SETVOXEL_REWIND = SETVOXEL_REWIND,
+        NetCode_RqClientUpdateTerrain = TERRAIN_GEN_UPDATE_CLIENTS,
+        MSG_NOTIFY_CLIENT = TERRAIN_GEN_UPDATE_CLIENTS,
+        NetCode_RqHostUpdateTerrain = TERRAIN_GEN_INFORM_HOST,
+        MSG_NOTIFY_HOST = TERRAIN_GEN_INFORM_HOST,
+        DoorStateChanged = DOOROPERATE,
+        MSG_WORLDCHANGE_DOOR_OPERATE = DOOROPERATE,
+        UpdateBotPos = BOTPOSITION,
+        MSG_BOT_POSITION = BOTPOSITION,
+        UpdateBotRot = BOTROTATION,
+        MSG_BOT_ROTATION = BOTROTATION,
+        SyncGameTime = TIMEOFDAY,
+        MSG_SENDING_GAMETIME = TIMEOFDAY,
+        DoorInteract = DOORCHANGESIZE,
+        MSG_MAP_INTERACT_DOOR = DOORCHANGESIZE,
+        LifeModeSetting = UPDATE_LIFE_MODE,
+        NetCode_Settings = UPDATE_LIFE_MODE,
+        MSG_HOST_BEGIN_GAME = START_GAME_AS_HOST,
+        MSG_QUIT = HOST_DISCONNECT,
+        MSG_GAMER_QUIT = PLAYER_DISCONNECT,
     }
 
 
@@ -134,20 +205,35 @@ TERRAIN_GEN_INFORM_HOST = 18,
         /// <summary>
         /// Does not find in server list
         /// </summary>
-        InviteOnly
+        InviteOnly,
+
+        Friend = FriendsOnly,
+        Open = Public,
+        Private = InviteOnly
     }
 
     public enum SessionProperties
     {
         Privacy,
-        Difficulty
+        Difficulty,
+
+        Setting_GameMode = Difficulty
     }
 
+    /// <summary>
+    /// Failed and Player mean no change, like the None that ToggleObserver returns.
+    /// </summary>
     public enum ObserverMode : byte
     {
         None,
         On,
         Off,
-        PermanentOff
+        PermanentOff,
+
+        Enable = On,
+        Disable = Off,
+        Force = PermanentOff,
+        Failed = None,
+        Player = None
     }
 }

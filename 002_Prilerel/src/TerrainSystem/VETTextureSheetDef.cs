@@ -11,7 +11,12 @@ namespace Prilerel.TerrainSystem
         /// <summary>
         /// The style tells how tiles are arranged on the sheet.
         /// </summary>
-        public enum SheetStyle { NORMAL_ALIGNED , COLOR62, COLOR126, NORMAL_UNALIGNED }
+        /// <summary>
+        /// The Packed names pair each style with the effect EffectVoxMap picks for it: the aligned
+        /// effect for NORMAL_ALIGNED, the plain normal effect for NORMAL_UNALIGNED, none for COLOR126.
+        /// </summary>
+        public enum SheetStyle { NORMAL_ALIGNED , COLOR62, COLOR126, NORMAL_UNALIGNED,
+            PackedBasic = NORMAL_ALIGNED, Color_6x2 = COLOR62, PackedNormal = COLOR126, PackedNormal_Aligned = NORMAL_UNALIGNED }
         private string _textureSetName;
         private SheetStyle _sheetStyle;
 

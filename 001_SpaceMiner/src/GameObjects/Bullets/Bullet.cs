@@ -14,7 +14,7 @@ namespace SpaceMiner.GameObjects.Bullets
 {
     public class Bullet
     {
-        public enum BulletType { NONE, PistolBullet, RifleBullet, MachineGunBullet, RocketBullet, Pick_0 };
+        public enum BulletType { NONE, PistolBullet, RifleBullet, MachineGunBullet, RocketBullet, Pick_0, Pick = Pick_0 };
 
         /// <summary>
         /// Indexed by BulletType ordinal, so it must stay aligned with the enum.

@@ -7,5 +7,7 @@ namespace Prilerel.Screens.Menu
 	{
 		Ok,
 		YesNo,
+
+		OK = Ok,
 	}
 }

@@ -1,8 +1,8 @@
 namespace SpaceMiner.GameObjects
 {
     /// <summary>
-    /// Prilerel.Items.GearType lists the same members in the same order, so values match: None is 0
-    /// through Battery at 9.
+    /// Prilerel.Items.GearType lists the same first members in the same order, so values match: None
+    /// is 0 through Battery at 9.
     /// </summary>
     public enum GearType
     {
@@ -15,6 +15,27 @@ namespace SpaceMiner.GameObjects
         Belt,
         Tool,
         Item,
-        Battery
+        Battery,
+
+        /// <summary>
+        /// Matches no gear, not even None.
+        /// </summary>
+        NotGear,
+
+        /// <summary>
+        /// Other names the game uses for the slots above.
+        /// </summary>
+        Helmet = Head,
+        BodyArmor = Body,
+        EVA = Body,
+        Suit = Body,
+        Boots = Feet,
+        Backpack = Storage,
+        ThrusterPack = Tank,
+        Flashlight = Belt,
+        Pick = Tool,
+        Drill = Tool,
+        All = Tool,
+        PowerPack = Battery
     }
 }
