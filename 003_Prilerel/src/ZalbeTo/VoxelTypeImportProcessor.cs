@@ -249,7 +249,7 @@ namespace ZalbeTo
         /// Holds the count of the contiguous types above. It must stay below 0x80, or the values
         /// would collide with SWITCH.
         /// </summary>
-        MAX = GLACIAL_ICE + 1,
+        MAX = Tungsten + 1,
 
         /// <summary>
         /// From here, Door_Closing and RefinedIron fill the explicit jumps at 0x82 and 0x89.
