@@ -9,11 +9,9 @@ namespace Prilerel.TerrainSystem
     public class VETTextureSheetDef
     {
         /// <summary>
-        /// The style tells how tiles are arranged on the sheet.
-        /// </summary>
-        /// <summary>
-        /// The Packed names pair each style with the effect EffectVoxMap picks for it: the aligned
-        /// effect for NORMAL_ALIGNED, the plain normal effect for NORMAL_UNALIGNED, none for COLOR126.
+        /// The style tells how tiles are arranged on the sheet. The Packed names pair each
+        /// style with the effect EffectVoxMap picks for it: the aligned effect for NORMAL_ALIGNED,
+        /// the plain normal effect for NORMAL_UNALIGNED, none for COLOR126.
         /// </summary>
         public enum SheetStyle { NORMAL_ALIGNED , COLOR62, COLOR126, NORMAL_UNALIGNED,
             PackedBasic = NORMAL_ALIGNED, Color_6x2 = COLOR62, PackedNormal = COLOR126, PackedNormal_Aligned = NORMAL_UNALIGNED }
