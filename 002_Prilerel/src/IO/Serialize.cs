@@ -94,7 +94,8 @@ namespace Prilerel.IO
 
     static public object DeserializeXMLFile( string fileName, System.Type type )
     {
-      FileStream file = new FileStream( fileName, FileMode.Open, FileAccess.Read, FileShare.Read );
+      // Content paths are written with backslashes; this OS separates folders with '/'.
+      FileStream file = new FileStream( fileName.Replace( '\\', Path.DirectorySeparatorChar ), FileMode.Open, FileAccess.Read, FileShare.Read );
       XmlSerializer serializer = new XmlSerializer( type );
       object instance = serializer.Deserialize( XmlReader.Create( file, SafeReaderSettings() ) );
 
