@@ -103,9 +103,22 @@ def png(path, w, h, rgba):
                 chunk(b'IDAT', zlib.compress(raw, 9)) + chunk(b'IEND', b''))
 
 
+def sources():
+    # The builder takes two sources that differ only in letter case for one (HUD/Outter_Rings1 and
+    # Hud/Outter_rings1 are both loaded), so the later one gets its own file name.
+    seen, result = set(), {}
+    for name in sorted(T):
+        source = 'Textures/%s.png' % name
+        if source.lower() in seen:
+            source = 'Textures/%s~2.png' % name
+        seen.add(source.lower())
+        result[name] = source
+    return result
+
+
 def main():
-    for name, (w, h, rgba) in T.items():
-        png('Textures/%s.png' % name, w, h, rgba)
+    for name, source in sources().items():
+        png(source, *T[name])
     # Embedded in the game assembly (SpaceMiner.csproj), read by StaticResources.
     png('background.png', 1280, 720, SKY)
     png('titleScreenCopyright.png', 512, 32, CLEAR)
@@ -119,10 +132,10 @@ def main():
         lines += ['#begin ' + data, '/importer:XmlImporter', '/processor:PassThroughProcessor', '/build:' + data, '']
     for copy in sorted(glob.glob('WorldTextures/*.xml')):
         lines += ['#begin ' + copy, '/copy:' + copy, '']
-    for name in sorted(T):
-        lines += ['#begin Textures/%s.png' % name, '/importer:TextureImporter', '/processor:TextureProcessor',
+    for name, source in sorted(sources().items()):
+        lines += ['#begin ' + source, '/importer:TextureImporter', '/processor:TextureProcessor',
                   '/processorParam:ColorKeyEnabled=False', '/processorParam:PremultiplyAlpha=True',
-                  '/processorParam:TextureFormat=Color', '/build:Textures/%s.png;%s.png' % (name, name), '']
+                  '/processorParam:TextureFormat=Color', '/build:%s;%s.png' % (source, name), '']
     with open('Content.mgcb', 'w') as f:
         f.write('\n'.join(lines))
 

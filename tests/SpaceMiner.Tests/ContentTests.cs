@@ -14,7 +14,9 @@ namespace SpaceMiner.Tests
 {
     /// <summary>
     /// The shipped content (001_SpaceMiner/Content, copied next to the tests) read the way the game reads it.
+    /// ItemBoundsLieInsideTheItemSheet makes a GraphicsDevice and needs DISPLAY (Xvfb).
     /// </summary>
+    [Collection("GraphicsDevice")]
     public class ContentTests
     {
         private static ContentManager NewContent()
