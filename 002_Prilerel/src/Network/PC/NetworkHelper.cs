@@ -1,11 +1,34 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Xml;
 
 namespace Prilerel.Network.PC
 {
     public static class NetworkHelper
     {
+        private static string publicIPAddressUrl;
+
+        /// <summary>
+        /// Address of the web service that answers a caller's public IP address. Unless set here
+        /// first, it is read from Settings.XML, Settings/Server/General/PublicIPAddressUrl.
+        /// </summary>
+        public static string PublicIPAddressUrl
+        {
+            get
+            {
+                if (publicIPAddressUrl == null)
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.XmlResolver = null;
+                    doc.Load("Settings.XML");
+                    publicIPAddressUrl = doc.SelectSingleNode("Settings/Server/General/PublicIPAddressUrl").InnerText;
+                }
+                return publicIPAddressUrl;
+            }
+            set { publicIPAddressUrl = value; }
+        }
+
         public static string GetLocalIPAddress()
         {
             // Returns the first IPv4 address only; IPv6 addresses are skipped.
@@ -27,9 +50,9 @@ namespace Prilerel.Network.PC
         {
             string ip;
             // The service's response body is returned as is, with no trimming or checks.
-            WebRequest request = WebRequest.Create("http://www.makers.example/ipaddress/");
             try
             {
+                WebRequest request = WebRequest.Create(PublicIPAddressUrl);
                 using (WebResponse response = request.GetResponse())
                 using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
                 {
@@ -39,7 +62,7 @@ namespace Prilerel.Network.PC
             catch (Exception e)
             {
                 Logger.Log(e);
-                // Any failure, including network errors, is logged and turned into this message.
+                // Any failure, including a missing setting or network errors, is logged and turned into this message.
                 ip = "Error obtaining public IP Address";
             }
             return ip;
