@@ -1,0 +1,48 @@
+using System;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Prilerel.Audio;
+using Xunit;
+
+namespace SpaceMiner.Tests
+{
+    public class AudioTests
+    {
+        static AudioTests()
+        {
+            // The name XenominerGame hands to PrilerelGame; Settings.XML comes from the working folder.
+            AudioManager.LoadAudioContent("spaceminer");
+        }
+
+        [Fact]
+        public void EverySoundTypePlaysAndStops()
+        {
+            foreach (SoundType type in Enum.GetValues(typeof(SoundType)))
+            {
+                Cue cue = AudioManager.PlayCue(type, null, true);
+                Assert.True(cue.IsPlaying, type.ToString());
+
+                AudioManager.StopSound(type, true);
+                Assert.True(cue.IsStopped, type.ToString());
+            }
+        }
+
+        [Fact]
+        public void GameMusicKeepsPlayingUntilStopped()
+        {
+            AudioManager.DefaultPlayMusic = true;
+            AudioManager.PlayTitleMusic();
+            Cue music = AudioManager.PlayCue(SoundType.GameMusic, null, false);
+
+            // The placeholder wave lasts 0.1 s; music loops past its end.
+            Thread.Sleep(300);
+            AudioManager.Update(new GameTime());
+            Assert.Equal(GameEmotion.TitleMusic.ToString(), music.Name);
+            Assert.True(music.IsPlaying);
+
+            AudioManager.StopGameMusic(false);
+            Assert.True(music.IsStopped);
+        }
+    }
+}
