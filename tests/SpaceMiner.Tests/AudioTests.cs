@@ -7,6 +7,11 @@ using Xunit;
 
 namespace SpaceMiner.Tests
 {
+    /// <summary>
+    /// A disposed Game shuts MonoGame's audio down for the whole process, so these run in the
+    /// collection of the tests that make a Game, never beside them.
+    /// </summary>
+    [Collection("GraphicsDevice")]
     public class AudioTests
     {
         static AudioTests()
