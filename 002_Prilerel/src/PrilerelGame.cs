@@ -263,7 +263,7 @@ namespace Prilerel
             bool ignore = IsNetworkSupported;
           
             ScreenManager.AddScreen(new BackgroundScreen(), null);
-            ScreenManager.AddScreen(new GameStartScreen(newIOFailure), null);
+            ScreenManager.AddScreen(new Screens.Menu.StartupSignInScreen(newIOFailure), null);
             ParticleSystemManager.Manager.StartManager(false);
 
         }

@@ -303,7 +303,7 @@ namespace Prilerel.GameObjects
         /// <param name="ignore"></param>
         /// <param name="ignore2"></param>
         /// <param name="ingore4"></param>
-        public virtual void DrawPlayer(Prilerel.Graphics.Camera camera, GameTime gameTime, float ignore, Vector3 ignore2, Vector4 ingore4) { }
+        public virtual void DrawPlayer(Prilerel.Camera camera, GameTime gameTime, float ignore, Vector3 ignore2, Vector4 ingore4) { }
 
         #endregion
 

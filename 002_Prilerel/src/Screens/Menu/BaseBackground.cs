@@ -53,7 +53,7 @@ namespace Prilerel.Screens.Menu
             
         }
 
-        protected void SetSourceBounds(Rectangle[] source)
+        protected void SetSourceBounds(params Rectangle[] source)
         {
             // Converted to nullable because SpriteBatch.Draw takes a Rectangle? as its source.
             this.source = source == null ? null : Array.ConvertAll(source, r => (Rectangle?)r);
