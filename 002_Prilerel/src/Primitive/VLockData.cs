@@ -262,13 +262,13 @@ namespace Prilerel.Primitive
             for (int i = 0; i < VLockData.CHUNKS; i++)
                 this.Chunks[i].Init(this, new Vector3(lowerX, (i << VLockData.CHUNK_SHIFT), lowerZ));
 
-            // HasData stays false, so GetVoxel already returns VerifyTempMustRegen from its check.
+            // HasData stays false, so GetVoxel already returns ERROR (254) from its check.
             // The fill is what GetVoxel_Forced and direct readers of VoxelData see.
             if (this.ErrorVlock)
             {
                 for (int i = 0; i < XZ_SIZE * XZ_SIZE * Y_SIZE; i++)
                 {
-                    this.VoxelData[i] = (byte)global::Prilerel.Voxel.VoxType.VerifyTempMustRegen;
+                    this.VoxelData[i] = (byte)global::ZalbeTo.VoxelType.ERROR;
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace Prilerel.Primitive
         public byte GetVoxel(Vector3i voxPos)
         {
             if (this.HasData == false)
-                return (byte)global::Prilerel.Voxel.VoxType.VerifyTempMustRegen;
+                return (byte)global::ZalbeTo.VoxelType.ERROR;
 
             // Masking lets world coordinates be passed directly. x and z wrap modulo 16 and y
             // modulo 128, so x -1 maps to 15.
@@ -291,7 +291,7 @@ namespace Prilerel.Primitive
         public byte GetVoxel(int x, int y, int z)
         {
             if (this.HasData == false)
-                return (byte)global::Prilerel.Voxel.VoxType.VerifyTempMustRegen;
+                return (byte)global::ZalbeTo.VoxelType.ERROR;
 
             return this.VoxelData[(x & XZ_MASK) + ((z & XZ_MASK) << 4) + ((y & Y_MASK) << 8)];
         }

@@ -17,7 +17,7 @@ namespace Prilerel.World
         private GraphicsDevice graphicsDevice;
         private VertexLightProcessor vertexLightProcessor;
         private TerrainGenerator terrainGenerator;
-        private ChunkBufferBuilder bufferBuilder;
+        private ChunkFaceBuilder bufferBuilder;
         private VET_TerrainSystem terrainSystem;
         private List<Vector3i> generatedPositions = new List<Vector3i>();
         private List<Vector3i> loggedPositions = new List<Vector3i>();
@@ -30,7 +30,7 @@ namespace Prilerel.World
             this.terrainGenerator = generator;
             this.terrainSystem = terrainSystem;
             this.vertexLightProcessor = new VertexLightProcessor();
-            this.bufferBuilder = new ChunkBufferBuilder();
+            this.bufferBuilder = new ChunkFaceBuilder();
         }
 
         public void WakeUp()
@@ -54,7 +54,7 @@ namespace Prilerel.World
                     {
                         // The non-short-circuit '|' makes sure both builders always run, even when
                         // the primary build already returned true.
-                        if (this.bufferBuilder.BuildPrimaryBuffers(this.graphicsDevice, this.dataManager, chunk) | this.bufferBuilder.BuildSecondaryBuffers(this.graphicsDevice, this.dataManager, chunk))
+                        if (this.bufferBuilder.BuildSolidFaces(this.graphicsDevice, this.dataManager, chunk) | this.bufferBuilder.BuildGlassFaces(this.graphicsDevice, this.dataManager, chunk))
                         {
                             chunk.VNeedSwap = true;
                         }
