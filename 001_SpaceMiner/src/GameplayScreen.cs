@@ -12,7 +12,6 @@ using Prilerel.Screens.Menu;
 using SpaceMiner.GameObjects;
 using Prilerel.IO;
 using SpaceMiner.Networking;
-using Prilerel.GameObjects.Structures.Decorations;
 using SpaceMiner.GameObjects.Items;
 using Microsoft.Xna.Framework.Input;
 using Prilerel.Network;
@@ -250,7 +249,7 @@ namespace SpaceMiner
 				//Draw stuff above world and below hud (like player name tags!)
 				World.DrawPlayerNames(spriteBatch);
 				// secondPass is only assigned while ShowHud is true, which also guards this call.
-				WorldTreeBurnedPostProcess.Instance.Draw(secondPass, doNoisePostProcess, GetPostProcessTransitionAlpha(gameTime), gameTime);
+				HudEffectRenderer.Instance.DrawHudSphere(secondPass, doNoisePostProcess, GetPostProcessTransitionAlpha(gameTime), gameTime);
 				hudScreen.DrawDirectToScreen(spriteBatch, gameTime, hasLostFocus);
 			}
 			spriteBatch.End();
