@@ -263,7 +263,7 @@ namespace Prilerel.RenderProcessors
 
         /// <summary>
         /// Gives an idle VLock its next piece of work, in order: generation, its pending edits,
-        /// light, air, buffers. Light and buffers wait until every wanted neighbour has data, and
+        /// light, buffers, air. Light and buffers wait until every wanted neighbour has data, and
         /// edits wait until the neighbourhood is idle, because these read the neighbours.
         /// </summary>
         private void QueueNextTask(VLockData vlock)
@@ -313,15 +313,15 @@ namespace Prilerel.RenderProcessors
                 vlock.Action = VLockData.VLOCK_ACTION.PROP_LIGHT;
                 PropLightQueue.QueueTask(vlock);
             }
-            else if (!vlock.IsPressurized)
-            {
-                vlock.Action = VLockData.VLOCK_ACTION.PROP_AIR;
-                PropAirQueue.QueueTask(vlock);
-            }
             else if (AnyChunkDirty(vlock))
             {
                 vlock.Action = VLockData.VLOCK_ACTION.GEN_VBUFFS;
                 VBuffQueue.QueueTask(vlock);
+            }
+            else if (!vlock.IsPressurized)
+            {
+                vlock.Action = VLockData.VLOCK_ACTION.PROP_AIR;
+                PropAirQueue.QueueTask(vlock);
             }
         }
 
