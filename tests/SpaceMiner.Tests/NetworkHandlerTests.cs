@@ -18,6 +18,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void ClientFindsAndJoinsHostSessionAndMessagesCrossBothWays()
         {
+            Prilerel.GlobalHelpers.GameTitle = "SpaceMiner";
             var host = new NetworkHandler_PC();
             var client = new NetworkHandler_PC();
             host.ThisGamer = new NetworkGamer_PC(new ConnectionDescription { GamerTag = "Host" }, null, true, 0);

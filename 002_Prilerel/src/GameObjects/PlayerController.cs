@@ -1099,12 +1099,12 @@ namespace Prilerel.GameObjects
             bodyVoxels[2].Set(bodyPoints[2]);
             bodyVoxels[3].Set(bodyPoints[3]);
 
-            bodyVoxelTypes[0] = World.VoxelAt(bodyVoxels[0]);
-            bodyVoxelTypes[1] = World.VoxelAt(bodyVoxels[1]);
+            bodyVoxelTypes[0] = (VoxelType)World.VoxelAt(bodyVoxels[0]);
+            bodyVoxelTypes[1] = (VoxelType)World.VoxelAt(bodyVoxels[1]);
             if (bodyVoxels[1] != bodyVoxels[2])
             {
                 bodyPointCount++;
-                bodyVoxelTypes[2] = World.VoxelAt(bodyVoxels[2]);
+                bodyVoxelTypes[2] = (VoxelType)World.VoxelAt(bodyVoxels[2]);
                 // FootVoxel takes the lower body point's cell only when a third point is counted;
                 // otherwise the cell one past that point along down is used.
                 FootVoxel = bodyVoxelTypes[0];
@@ -1112,11 +1112,11 @@ namespace Prilerel.GameObjects
             else
             {
                 Vector3i forwardsOne = new Vector3i(bodyPoints[0] + pDown);
-                FootVoxel = World.VoxelAt(forwardsOne);
+                FootVoxel = (VoxelType)World.VoxelAt(forwardsOne);
             }
 
-            feetVoxel = World.VoxelAt(new Vector3i(pointAtFeet));
-            bodyVoxelTypes[3] = World.VoxelAt(bodyVoxels[3]);
+            feetVoxel = (VoxelType)World.VoxelAt(new Vector3i(pointAtFeet));
+            bodyVoxelTypes[3] = (VoxelType)World.VoxelAt(bodyVoxels[3]);
 
             OnNeighbor = false;
             //nothing directly underfoot, check whether we are standing on the edge of a neighbouring block
@@ -1205,14 +1205,14 @@ namespace Prilerel.GameObjects
                     {
                         // The first nearby block is checked; if it is empty and two edges apply,
                         // the second and then the corner block are tried.
-                        neighborVoxel = World.VoxelAt(bodyVoxels[0] + edgeOffsets[0] + toNegativeVector);
+                        neighborVoxel = (VoxelType)World.VoxelAt(bodyVoxels[0] + edgeOffsets[0] + toNegativeVector);
                     }
                     if (VET_TerrainSystem._voxelCodex.Walkable[(int)neighborVoxel] && whichNextAndAdjacent == 2)
                     {
-                        neighborVoxel = World.VoxelAt(bodyVoxels[0] + edgeOffsets[1] + toNegativeVector);
+                        neighborVoxel = (VoxelType)World.VoxelAt(bodyVoxels[0] + edgeOffsets[1] + toNegativeVector);
                         if (VET_TerrainSystem._voxelCodex.Walkable[(int)neighborVoxel])
                         {
-                            neighborVoxel = World.VoxelAt(bodyVoxels[0] + edgeOffsets[0] + edgeOffsets[1] + toNegativeVector);
+                            neighborVoxel = (VoxelType)World.VoxelAt(bodyVoxels[0] + edgeOffsets[0] + edgeOffsets[1] + toNegativeVector);
                         }
                     }
 

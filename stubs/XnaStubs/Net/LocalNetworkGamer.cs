@@ -21,5 +21,24 @@ namespace Microsoft.Xna.Framework.Net
         public void EnableSendVoice(NetworkGamer remoteGamer, bool enable)
         {
         }
+
+        /// <summary>
+        /// Sends to the session's other gamers. Sessions here hold only this machine's gamers and
+        /// no LIVE service carries packets, so nothing is sent and nothing arrives.
+        /// </summary>
+        public void SendData(PacketWriter data, SendDataOptions options)
+        {
+        }
+
+        public bool IsDataAvailable
+        {
+            get { return false; }
+        }
+
+        public int ReceiveData(PacketReader data, out NetworkGamer sender)
+        {
+            sender = null;
+            return 0;
+        }
     }
 }
