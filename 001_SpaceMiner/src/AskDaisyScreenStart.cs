@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 
 using SpaceMiner.GameObjects;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 

@@ -9,7 +9,7 @@ using SpaceMiner.IO;
 using Prilerel.GameObjects;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
-using Prilerel.PrilerelResources;
+using static Prilerel.PrilerelResources;
 
 /// <summary>
 /// Draws the minimap into a 224x224 render target in DrawToRenderTargets, then puts that texture on

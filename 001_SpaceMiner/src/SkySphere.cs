@@ -5,7 +5,7 @@ namespace SpaceMiner
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;
     using Prilerel.GameObjects;
-    using GlobalRandom = Prilerel.GlobalHelpers.GlobalRandom;
+    using static Prilerel.GlobalHelpers;
     using Prilerel.ParticleSystems;
     using Prilerel.World;
 

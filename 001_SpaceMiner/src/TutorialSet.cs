@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SpaceMiner.GameObjects;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 
 namespace SpaceMiner
 {

@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Prilerel.RenderProcessors;
 using Prilerel.Network;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Audio;
 using System.Diagnostics;
 using Prilerel.GameObjects;

@@ -10,7 +10,7 @@ using SpaceMiner.GameObjects.Actions;
 using SpaceMiner.GameObjects.Items;
 using Prilerel.IO;
 using ZalbeTo;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using System.Xml.Linq;
 
 #endregion

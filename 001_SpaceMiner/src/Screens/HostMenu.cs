@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prilerel.GameObjects;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel.Network;
 using Prilerel.Network.XNA;
 using Prilerel.Network.IO;

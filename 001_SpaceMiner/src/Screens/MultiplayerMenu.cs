@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Prilerel.Network;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.IO;

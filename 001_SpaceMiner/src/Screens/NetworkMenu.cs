@@ -9,7 +9,7 @@ using Prilerel.Helpers;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using Prilerel.Network.IO;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using SpaceMiner.Screens.Backgrounds;
 
 

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Prilerel.Audio;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Screens.Menu;
 
 namespace SpaceMiner.Screens

@@ -7,7 +7,7 @@ using Prilerel;
 using Prilerel.GameObjects;
 using Prilerel.Primitive;
 using Prilerel.ParticleSystems;
-using SpaceMiner.EffectVoxMap;
+using static SpaceMiner.EffectVoxMap;
 
 
 namespace SpaceMiner.GameObjects.Bullets

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Linq;
 using AiLab.WorldModel.LifeManager;
 using Microsoft.Xna.Framework;
-using SpaceMiner.EffectVoxMap;
+using static SpaceMiner.EffectVoxMap;
 using SpaceMiner.GameObjects.Bullets;
 using SpaceMiner.GameObjects.Players;
 using SpaceMiner.Screens.Hud;

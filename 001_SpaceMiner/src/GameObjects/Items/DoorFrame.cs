@@ -5,7 +5,7 @@ using System.Text;
 using Prilerel;
 using Prilerel.Primitive;
 using Microsoft.Xna.Framework;
-using SpaceMiner.EffectVoxMap;
+using static SpaceMiner.EffectVoxMap;
 using SpaceMiner.Networking;
 using SpaceMiner.Networking.NetMessages;
 using SpaceMiner.Networking.NetMessages.WorldChange;

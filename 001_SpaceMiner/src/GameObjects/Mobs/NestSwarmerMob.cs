@@ -1,8 +1,8 @@
 using AiLab.EntityObjects;
 using Microsoft.Xna.Framework;
-using SpaceMiner.GameWorld;
+using static SpaceMiner.GameWorld;
 using Prilerel.Audio;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 
 namespace SpaceMiner.GameObjects.Mobs

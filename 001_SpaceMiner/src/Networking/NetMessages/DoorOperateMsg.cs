@@ -1,9 +1,9 @@
 using System;
-using SpaceMiner.GameObjects.Items.DoorFrame;
+using static SpaceMiner.GameObjects.Items.DoorFrame;
 using Prilerel.IO;
 using Prilerel.Network;
 using Prilerel.Primitive;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 
 namespace SpaceMiner.Networking.NetMessages
 {

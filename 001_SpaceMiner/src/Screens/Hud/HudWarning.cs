@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SpaceMiner.GameObjects;
 using Prilerel;
 using Prilerel.Screens;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 
 namespace SpaceMiner.Screens.Hud
 {

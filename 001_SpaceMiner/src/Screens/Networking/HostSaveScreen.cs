@@ -11,7 +11,7 @@ using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using Prilerel.World;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 
 namespace SpaceMiner.Screens.Networking
 {
