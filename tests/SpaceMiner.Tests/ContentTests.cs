@@ -74,7 +74,8 @@ namespace SpaceMiner.Tests
         [Fact]
         public void ItemBoundsLieInsideTheItemSheet()
         {
-            using (var game = new Game())
+            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
+            var game = new Game();
             {
                 var graphics = new GraphicsDeviceManager(game);
                 ((IGraphicsDeviceManager)graphics).CreateDevice();
