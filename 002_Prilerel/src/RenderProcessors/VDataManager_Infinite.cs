@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Prilerel.GameObjects;
 using Prilerel.Primitive;
+using Prilerel.Structures;
 using Prilerel.World;
 using ZalbeTo;
 
@@ -169,8 +170,9 @@ namespace Prilerel.RenderProcessors
         }
 
         /// <summary>
-        /// Marks the VLocks the workers finished as idle. A VLock that has just been generated
-        /// changes the light of its lit neighbours, so they are lit again.
+        /// Marks the VLocks the workers finished as idle. A VLock that has just been generated gets
+        /// its vents as air sources and changes the light of its lit neighbours, so they are lit
+        /// again.
         /// </summary>
         private void FinalizeTasks()
         {
@@ -178,7 +180,10 @@ namespace Prilerel.RenderProcessors
             while ((vlock = FinalizeQueue.DeQueueTask()) != null)
             {
                 if (vlock.Action == VLockData.VLOCK_ACTION.GENERATING)
+                {
+                    AddVentSources(vlock);
                     Relight(vlock, false);
+                }
                 vlock.Action = VLockData.VLOCK_ACTION.NONE;
             }
         }
@@ -326,21 +331,43 @@ namespace Prilerel.RenderProcessors
         }
 
         /// <summary>
-        /// A vent placed is an air source, at no strength until its structure turns it on; a vent
-        /// removed stops being one.
+        /// A vent placed is an air source; a vent removed stops being one.
         /// </summary>
         private static void ApplyAirSource(VLockData vlock, SetVoxelCommand command)
         {
-            SetAirPropogationCommand source = new SetAirPropogationCommand() { Position = command.Position };
             if (command.VType == (byte)VoxelType.VENT)
-            {
-                source.SAType = SetAirPropogationCommand.saType.SET_VOX;
-                vlock.SetAirSource(source);
-            }
+                AddVentSource(vlock, command.Position);
             else if (vlock.GetVoxel(command.Position) == (byte)VoxelType.VENT)
-            {
                 vlock.RemoveAirSource(command.Position);
+        }
+
+        /// <summary>
+        /// Vents come back with a generated VLock (from the change log), so they become air sources
+        /// again.
+        /// </summary>
+        private static void AddVentSources(VLockData vlock)
+        {
+            for (int i = 0; i < vlock.VoxelData.Length; i++)
+            {
+                if (vlock.VoxelData[i] == (byte)VoxelType.VENT)
+                    AddVentSource(vlock, new Vector3i((vlock.VLockX << 4) + (i & 15), i >> 8, (vlock.VLockZ << 4) + ((i >> 4) & 15)));
             }
+        }
+
+        /// <summary>
+        /// The source blows at the strength VentStructure gives a vent: 15 while its structure is
+        /// viable, else none until the structure's SET_VENT_STRENGTH command arrives.
+        /// </summary>
+        private static void AddVentSource(VLockData vlock, Vector3i position)
+        {
+            SetAirPropogationCommand source = new SetAirPropogationCommand() { Position = position, SAType = SetAirPropogationCommand.saType.SET_VOX };
+            if (World.World.WORLD != null && World.World.WORLD.StructFlowSystem != null)
+            {
+                Structure vent = World.World.WORLD.StructFlowSystem.FindStructure(position);
+                if (vent != null && vent.IsViable && !vent.isMined)
+                    source.Strength = 15;
+            }
+            vlock.SetAirSource(source);
         }
 
         /// <summary>
