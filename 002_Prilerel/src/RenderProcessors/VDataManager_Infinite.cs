@@ -291,7 +291,7 @@ namespace Prilerel.RenderProcessors
                         vlock.SetAirSource(_localAirCommands[i]);
                 }
                 _localAirCommands.Clear();
-                vlock.IsPressurized = false;
+                Repressurize(vlock);
             }
 
             if (vlock.PendingSetVoxelCommands > 0 && NeighbourhoodIdle(vlock))
@@ -307,7 +307,7 @@ namespace Prilerel.RenderProcessors
                 _localCommands.Clear();
                 VertexLightProcessor.SetLightHeights(vlock);
                 Relight(vlock, true);
-                vlock.IsPressurized = false;
+                Repressurize(vlock);
             }
 
             if (!NeighboursHaveData(vlock))
@@ -390,6 +390,22 @@ namespace Prilerel.RenderProcessors
                     {
                         neighbour.IsLit = false;
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Air spreads across the borders too, so the VLock and its neighbours get a new air pass.
+        /// </summary>
+        private void Repressurize(VLockData vlock)
+        {
+            for (int dz = -1; dz <= 1; dz++)
+            {
+                for (int dx = -1; dx <= 1; dx++)
+                {
+                    VLockData neighbour = null;
+                    if (ContainsVlock(vlock.VLockX + dx, vlock.VLockZ + dz, ref neighbour))
+                        neighbour.IsPressurized = false;
                 }
             }
         }
