@@ -30,6 +30,9 @@ namespace Prilerel
         /// </summary>
         public ErrorReporter(string title, Exception e) : base(string.Empty, null, false)
         {
+            // MonoGame DesktopGL deletes a disposed game's GL context in the next game's loop, after
+            // SDL has been restarted, which crashes; the failed game's context is let go instead.
+            ((System.Collections.IList)typeof(GraphicsDevice).GetField("_disposeContexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             titleReport = string.Format(titleReport, title);
             if (e != null)
             {

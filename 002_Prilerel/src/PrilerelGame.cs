@@ -241,14 +241,16 @@ namespace Prilerel
 
             ScreenManager.ClearScreens(true);
 
-            PrilerelNetworkHandler.NetworkHandler.StopNetwork();
+            // The handler and particle manager are null in the error report when the game failed
+            // before LoadContent set them up.
+            PrilerelNetworkHandler.NetworkHandler?.StopNetwork();
 
             GlobalHelpers.tutorialsTemp = null;
 
             CleanupResources();
 
             StorageContainerIO.DeInit();
-            ParticleSystemManager.Manager.StopManager(false);
+            ParticleSystemManager.Manager?.StopManager(false);
 
             VLockChangeLog.FlushLog();
             WorldAvatarList.Flush();

@@ -279,7 +279,9 @@ namespace Prilerel.Audio
         /// <param name="gameTime">Time elapsed since the last update</param>
         public static void Update( GameTime gameTime )
         {
-            audioEngine.Update();
+            // No engine when no audio was loaded, as in the error report.
+            if( audioEngine != null )
+                audioEngine.Update();
             UpdateFade( gameTime );
         }
 
