@@ -74,8 +74,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void ItemBoundsLieInsideTheItemSheet()
         {
-            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
-            var game = new Game();
+            using (var game = new Game())
             {
                 var graphics = new GraphicsDeviceManager(game);
                 ((IGraphicsDeviceManager)graphics).CreateDevice();

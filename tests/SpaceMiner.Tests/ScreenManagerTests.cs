@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Prilerel.Audio;
 using Prilerel.Screens;
 using Xunit;
 
@@ -15,13 +14,10 @@ namespace SpaceMiner.Tests
         [Fact]
         public void ScreensShowInTheOrderAddedAndExitScreenRemovesOne()
         {
-            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
-            var game = new Game();
+            using (var game = new Game())
             {
                 var graphics = new GraphicsDeviceManager(game);
                 ((IGraphicsDeviceManager)graphics).CreateDevice();
-                // The manager updates the audio engine each frame, as in the game.
-                AudioManager.LoadAudioContent("spaceminer");
                 var manager = new ScreenManager(game);
                 var frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
 
