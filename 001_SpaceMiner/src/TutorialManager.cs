@@ -3,6 +3,7 @@ using System.Linq;
 using SpaceMiner.Screens.Tutorial;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework;
+using static SpaceMiner.GameObjects.Player;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using Prilerel.Network;

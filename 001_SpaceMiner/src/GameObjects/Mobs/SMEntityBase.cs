@@ -120,7 +120,7 @@ namespace SpaceMiner.GameObjects.Mobs
             Vector3.Normalize(Player.PlayerOne.PlayerController.Camera.LookVector + Player.PlayerOne.PlayerController.PersonalDown * .2f);
             
             float lightScale;
-            Color lightColor = Player.PlayerOne.GetLightColor(out lightScale);
+            Color lightColor = new Color(Player.PlayerOne.GetLightColor(out lightScale));
 
             Matrix entityWorld = Matrix.CreateWorld(Position - player.PlayerController.Camera.position, Rotation, Vector3.Up);
 

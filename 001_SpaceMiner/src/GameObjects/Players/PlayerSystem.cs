@@ -120,7 +120,7 @@ namespace SpaceMiner.GameObjects.Players
         /// Network folder. If a host sent player data, it is unpacked, becomes PlayerOne and is
         /// saved locally.
         /// </summary>
-        public static Player GetPlayer(string worldName, PrilerelNetworkGamer gamer, NetworkMessage playerData)
+        public static Player GetPlayer(string worldName, PrilerelNetworkGamer gamer, NetworkMessage playerData = null)
         {
             Player player = null;
 
@@ -143,7 +143,7 @@ namespace SpaceMiner.GameObjects.Players
                 // They are the host get the player
                 player = new Player(gamer, false);
 
-                player.UnpackMessage((byte[]) playerData.Buffer);
+                player.UnpackMessage(playerData.Buffer);
                 Player.PlayerOne = player;
                 PlayerIO playerIO = new PlayerIO(player, gamer);
                 playerIO.Save(worldName);
