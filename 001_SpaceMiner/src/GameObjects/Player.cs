@@ -641,10 +641,19 @@ namespace SpaceMiner.GameObjects
             if (SubSystem.HandleInput(input, playerIndex, gameTime))
                 return;
 
+            // Moving along the hotbar puts the old item away and takes up the new one.
+            var selected = HotItems.CurrentItem;
             if (input.IsNewButtonPress(Buttons.RightShoulder, playerIndex) || input.IsNewKeyPress(ActionMap.Map[GameActions.TabRight], playerIndex) || input.IsMouseWheelScrolledDown())
                 HotItems.Next();
             else if (input.IsNewButtonPress(Buttons.LeftShoulder, playerIndex) || input.IsNewKeyPress(ActionMap.Map[GameActions.TabLeft], playerIndex) || input.IsMouseWheelScrolledUp())
                 HotItems.Previous();
+            if (selected != HotItems.CurrentItem)
+            {
+                var switchable = selected as ISwitchSelect;
+                if (switchable != null)
+                    switchable.Switch(false);
+                HotItems.Update(HotItems.CurrentItem);
+            }
 
             if (input.IsNewButtonPress(Buttons.Y, playerIndex) || input.IsNewKeyPress(ActionMap.Map[GameActions.Inventory], playerIndex))
             {
@@ -728,7 +737,7 @@ namespace SpaceMiner.GameObjects
             Logger.AddOxygen(hours);
             if (PersonalStore == null || !PersonalStore.Breathe(ref hours))
             {
-                AudioManager.PlaySound(SoundType.CantBreathe);
+                AudioManager.PlayCue(SoundType.CantBreathe, null, false);
                 TakeDamage(SuffocationDamagePerSecond * dt);
             }
             UpdateWarnings();
@@ -742,7 +751,10 @@ namespace SpaceMiner.GameObjects
 
             var tool = GetTool();
             if (tool != null)
+            {
+                tool.Targeted((float)gameTime.ElapsedGameTime.TotalMilliseconds);
                 tool.Update(gameTime);
+            }
 
             var helmet = GetEquipedItem(GearType.Helmet) as Helmet;
             if (helmet != null)

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework.Storage;
+using Prilerel.IO;
+using Prilerel.Network;
+using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.Players;
+using SpaceMiner.IO;
+using Xunit;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// The player as the game makes it: PlayerSystem creates the host's player, with the default
+    /// kit saved, in a storage folder of its own.
+    /// </summary>
+    public class PlayerTests : IDisposable
+    {
+        const string World = "World1";
+        static readonly PrilerelNetworkGamer Host = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
+
+        readonly string _personal = StorageDevice.RootPath;
+        readonly string _root = Path.Combine(Path.GetTempPath(), "PlayerTests-" + Guid.NewGuid().ToString("N"));
+
+        public PlayerTests()
+        {
+            Directory.CreateDirectory(_root);
+            StorageDevice.RootPath = _root;
+            StorageContainerIO.InitializeDevice();
+            StorageContainerIO.InitializeStorageContainer("Xenominer");
+        }
+
+        public void Dispose()
+        {
+            StorageContainerIO.DeInit();
+            StorageDevice.RootPath = _personal;
+            if (Directory.Exists(_root))
+                Directory.Delete(_root, true);
+        }
+
+        static string[] Inventory(Player player)
+        {
+            return player.GetItems().Select(item => item.Name + " x" + item.Amount).OrderBy(name => name).ToArray();
+        }
+
+        [Fact]
+        public void NewLocalPlayerLosesTheDamageFromFullHitPoints()
+        {
+            var player = PlayerSystem.GetPlayer(World, Host);
+
+            player.TakeDamage(30f);
+            player.TakeDamage(80f);
+
+            Assert.Same(player, Player.PlayerOne);
+            Assert.Equal(0f, player.HitPoints);
+            Assert.Equal(110f, player.Logger.HealthLost);
+        }
+
+        [Fact]
+        public void SavedPlayerLoadsBackWithTheSameInventory()
+        {
+            var player = PlayerSystem.GetPlayer(World, Host);
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Copper Bar", 7)));
+            Assert.True(new PlayerIO(player).Save(World));
+
+            var loaded = new Player(Host, false);
+            Assert.True(new PlayerIO(loaded).Load(World));
+
+            Assert.True(loaded.IsLoaded);
+            Assert.Contains("Copper Bar x7", Inventory(loaded));
+            Assert.Equal(Inventory(player), Inventory(loaded));
+        }
+
+        [Fact]
+        public void PlayerSentOverTheNetworkArrivesWithTheSameInventory()
+        {
+            var player = PlayerSystem.GetPlayer(World, Host);
+            var message = player.PackMessage(NetCode.MSG_GATHER_RESPONSE);
+            message.Buffer = new DynamicCustomBinaryBuffer(message.Buffer.Data);
+
+            var received = new Player(Host, message);
+
+            Assert.Equal(Inventory(player), Inventory(received));
+            Assert.Equal(player.GetEquipment().Select(gear => gear.Name), received.GetEquipment().Select(gear => gear.Name));
+        }
+    }
+}
