@@ -119,6 +119,7 @@ namespace SpaceMiner.GameObjects
         {
             get { return FullHitPoints; }
         }
+
         public float RadLevel { get; private set; }
         public int PlayerLevel { get; set; }
         public string LastPackMenu { get; set; }
@@ -440,7 +441,10 @@ namespace SpaceMiner.GameObjects
                 AddToInventory(old, false, true);
 
             UpdateRadResistance();
-            SubSystem.UpdateItems();
+            // Only gear with controls is listed in the subsystem; swapping tanks or batteries
+            // leaves the selection alone.
+            if (gear.HasInteraction || (old != null && old.HasInteraction))
+                SubSystem.UpdateItems();
         }
 
         /// <summary>
@@ -661,12 +665,12 @@ namespace SpaceMiner.GameObjects
                 return;
             }
 
-            if (input.IsNewButtonPress(Buttons.X, playerIndex) || input.IsNewKeyPress(ActionMap.Map[GameActions.Interact], playerIndex))
-                ObjectIntersect(true, InteractionType.XInteract);
-
             // Observers look around but do not act on the world.
             if (IsObserver)
                 return;
+
+            if (input.IsNewButtonPress(Buttons.X, playerIndex) || input.IsNewKeyPress(ActionMap.Map[GameActions.Interact], playerIndex))
+                ObjectIntersect(true, InteractionType.XInteract);
 
             var dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
             var primary = Max(input.GetRightTriggerState(playerIndex, 0.5f), input.GetLeftMouseState());
