@@ -84,7 +84,7 @@ namespace Prilerel
             InputState.ScreenBounds = new Rectangle(0, 0, width, height);
         }
 
-        protected override void OnExiting(object sender, EventArgs e)
+        protected override void OnExiting(object sender, ExitingEventArgs e)
         {
             // Call the base class
             base.OnExiting(sender, e);
@@ -263,7 +263,7 @@ namespace Prilerel
             bool ignore = IsNetworkSupported;
           
             ScreenManager.AddScreen(new BackgroundScreen(), null);
-            ScreenManager.AddScreen(new GameStartScreen(newIOFailure), null);
+            ScreenManager.AddScreen(new Screens.Menu.StartupSignInScreen(newIOFailure), null);
             ParticleSystemManager.Manager.StartManager(false);
 
         }
