@@ -499,11 +499,16 @@ namespace SpaceMiner.GameObjects
             if (item == null)
                 return false;
 
-            bool added = (hotbar && HotItems.Add(item)) || (PersonalStore != null && PersonalStore.Add(item));
+            bool onHotbar = hotbar && HotItems.Add(item);
+            bool added = onHotbar || (PersonalStore != null && PersonalStore.Add(item));
             if (added)
                 item.SetOwner(this);
             else if (dropOnFull)
                 Drop(item);
+
+            // An item landing in the selected slot is taken up at once.
+            if (onHotbar)
+                HotItems.Update(item);
 
             return added;
         }
@@ -814,6 +819,7 @@ namespace SpaceMiner.GameObjects
             {
                 HotItems.Deserialize(hotbar);
                 HotItems.SetOwner(this);
+                HotItems.Update(HotItems.CurrentItem);
             }
 
             if (PersonalStore != null)
@@ -871,6 +877,7 @@ namespace SpaceMiner.GameObjects
 
             HotItems.UnPack(buffer);
             HotItems.SetOwner(this);
+            HotItems.Update(HotItems.CurrentItem);
             if (PersonalStore != null)
                 PersonalStore.Setup();
         }
