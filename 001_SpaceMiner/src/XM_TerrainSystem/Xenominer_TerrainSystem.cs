@@ -125,8 +125,8 @@ namespace SpaceMiner.XM_TerrainSystem
         }
         public override void Initialize(uint worldSeed, BiomeTypeLogger biomeTypeLog)
         {
-            _terrainGeneratorA = new global::ClassicTerrainGenerator();
-            _terrainGeneratorB = new global::ClassicTerrainGenerator();
+            _terrainGeneratorA = new RockLavaTerrainGenerator();
+            _terrainGeneratorB = new RockLavaTerrainGenerator();
  
         }
     }

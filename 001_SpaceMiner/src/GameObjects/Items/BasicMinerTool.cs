@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Linq;
-using AiLab.WorldModel.LifeManager;
+using static AiLab.WorldModel.LifeManager;
 using Microsoft.Xna.Framework;
 using SpaceMiner.EffectVoxMap;
 using SpaceMiner.GameObjects.Bullets;

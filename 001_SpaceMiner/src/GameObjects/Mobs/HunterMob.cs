@@ -2,11 +2,11 @@ using System;
 using AiLab.EntityObjects;
 using Microsoft.Xna.Framework;
 using Prilerel.Audio;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 using Prilerel.Primitive.Animated;
 using Prilerel.World;
-using SpaceMiner.GameWorld;
+using static SpaceMiner.GameWorld;
 using SpaceMiner.XM_TerrainSystem;
 
 namespace SpaceMiner.GameObjects.Mobs

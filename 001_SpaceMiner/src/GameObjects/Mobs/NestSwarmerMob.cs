@@ -1,8 +1,8 @@
 using AiLab.EntityObjects;
 using Microsoft.Xna.Framework;
-using SpaceMiner.GameWorld;
+using static SpaceMiner.GameWorld;
 using Prilerel.Audio;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 
 namespace SpaceMiner.GameObjects.Mobs
@@ -18,7 +18,7 @@ namespace SpaceMiner.GameObjects.Mobs
             this.Position = pos;
             this._entityID = id;
             this._model = BaseModel.GetModel("NESTSWARMER");
-            this._entityType = (byte)MobType.NestSwarmerMob;
+            this._entityType = (byte)EntityTypes.NestSwarmerMob;
             // The egg-laying sound stays queued until some other sound is triggered.
             this.queuedSound = SoundType.NSMLayEgg;
             this.InitBaseStats();
