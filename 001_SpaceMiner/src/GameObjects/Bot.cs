@@ -10,6 +10,7 @@ using Prilerel.Audio;
 using Prilerel.GameObjects;
 using Prilerel.Network;
 using Prilerel.Primitive;
+using SpaceMiner.Screens.Hud;
 
 namespace SpaceMiner.GameObjects
 {
@@ -263,12 +264,12 @@ namespace SpaceMiner.GameObjects
 
             if (Item == null)
             {
-                Debug.ShowMessage("Found unknown item");
-                Debug.ShowMessage("Analyzing...");
+                HudMessages.QueueMessage("Found unknown item");
+                HudMessages.QueueMessage("Analyzing...");
             }
             else if (done)
             {
-                Debug.ShowMessage("[Bot] Returned to Inventory");
+                HudMessages.QueueMessage("[Bot] Returned to Inventory");
                 Item.Deployed = false;
                 NetworkMessage nwMsg = NetworkBot.PackPositionMessage(Vector3.Zero);
                 nwMsg.Gamer_From = PrilerelNetworkHandler.NetworkHandler.ThisGamer;
@@ -582,7 +583,7 @@ namespace SpaceMiner.GameObjects
                     }
                     else
                     {
-                        Debug.ShowMessage("[Bot] Finished");
+                        HudMessages.QueueMessage("[Bot] Finished");
                         remove = true;
                     }
                 }
@@ -730,12 +731,12 @@ namespace SpaceMiner.GameObjects
         public bool ActuallyRemove(Vector3i target)
         {
             bool ret = false;
-            SpaceMiner.ZalbeTo.VoxelType voxelType = (SpaceMiner.ZalbeTo.VoxelType)SpaceMiner.GameWorld.GAMEWORLD.world.VoxelAt(target);
+            ZalbeTo.VoxelType voxelType = (ZalbeTo.VoxelType)SpaceMiner.GameWorld.GAMEWORLD.world.VoxelAt(target);
             // A containment block ends the whole script: the bot flags itself for return instead
             // of retrying.
             if (voxelType == ZalbeTo.VoxelType.BLOCK)
             {
-                Debug.ShowMessage("[Bot] Can not dig Containments.  Returning to Owner.", 30);
+                HudMessages.QueueMessage("[Bot] Can not dig Containments.  Returning to Owner.", 30);
                 this.remove = true;
                 return false;
             }
@@ -852,15 +853,15 @@ namespace SpaceMiner.GameObjects
             {
                 SpaceMiner.GameWorld.GAMEWORLD.Drop(item, Position + new Vector3(0.5f, 0.5f, 0.5f), Vector3.Down);
                 if (item is VoxelStackItem)
-                    Debug.ShowMessage("[Bot] Dug up and dropped " + ItemFactory.GetName(item.VoxType), 30);
+                    HudMessages.QueueMessage("[Bot] Dug up and dropped " + ItemFactory.GetName(item.VoxType), 30);
                 else
-                    Debug.ShowMessage("[Bot] Dug up and dropped " + item.DrawName, 30);
+                    HudMessages.QueueMessage("[Bot] Dug up and dropped " + item.DrawName, 30);
             }
             else
                 if (item is VoxelStackItem)
-                    Debug.ShowMessage("[Bot] Dug up " + ItemFactory.GetName(item.VoxType), 30);
+                    HudMessages.QueueMessage("[Bot] Dug up " + ItemFactory.GetName(item.VoxType), 30);
                 else
-                    Debug.ShowMessage("[Bot] Dug up " + item.DrawName, 30);
+                    HudMessages.QueueMessage("[Bot] Dug up " + item.DrawName, 30);
 
             Player.PlayerOne.Logger.BlocksBotRemoved();
         }

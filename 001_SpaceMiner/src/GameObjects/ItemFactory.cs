@@ -594,7 +594,7 @@ namespace SpaceMiner.GameObjects
         /// same startIndex, or the slots shift. A startIndex at or past the end writes nothing.
         /// </summary>
         public static void PackItems(DynamicCustomBinaryBuffer buffer, BaseItem[] items,
-            int startIndex)
+            int startIndex = 0)
         {
             for (int i = startIndex; i < items.Length; i++ )
             {

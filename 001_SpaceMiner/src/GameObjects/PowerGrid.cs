@@ -11,7 +11,7 @@ namespace SpaceMiner.GameObjects
     {
         readonly List<GridItem> items = new List<GridItem>();
          Dictionary<int, GridItem> connectedGrid = new Dictionary<int, GridItem>(100);
-         List<Items.Relay> relaysInRange = new List<GameObjects.Items.Relay>(40);
+         List<Relay> relaysInRange = new List<Relay>(40);
 
         /// <summary>
         /// Renumbers item network IDs for a new host. The top byte of an ID holds the owning host,

@@ -48,9 +48,9 @@ namespace SpaceMiner.IO
             foreach (BaseItem item in items)
             {
                 // Items whose name is not in the table are left as they are.
-                if (ItemFactory._itemsByName.ContainsKey(item.Name))
+                if (ItemFactory.dictionary.ContainsKey(item.Name))
                 {
-                    BaseItem master = ItemFactory._itemsByName[item.Name];
+                    BaseItem master = ItemFactory.dictionary[item.Name];
                     VoxelType type = master.VoxType;
                     short id = master.ItemId;
 

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SpaceMiner.GameObjects;
+using Prilerel;
 using Prilerel.Screens;
 using SpaceMiner;
 

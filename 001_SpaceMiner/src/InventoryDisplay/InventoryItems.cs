@@ -5,6 +5,7 @@ using Prilerel;
 using Prilerel.Screens;
 using ZalbeTo;
 using System.Text;
+using static SpaceMiner.EffectVoxMap;
 
 namespace SpaceMiner.InventoryDisplay
 {

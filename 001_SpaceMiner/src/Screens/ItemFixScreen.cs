@@ -9,6 +9,7 @@ using Prilerel;
 using Prilerel.Audio;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using MessageBox = Prilerel.Screens.Menu.MessageBox;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.Screens;
 

@@ -44,7 +44,7 @@ namespace SpaceMiner.GameObjects.Actions
             }
 
             var info = countRecharged == 1 ? "Battery recharged" : String.Format("{0} Batteries rechaged", countRecharged);
-            MessageBox.Alert(info, 30f);
+            HudMessages.QueueMessage(info, 30f);
             AudioManager.PlaySound(SoundType.BatteryRecharge);
         }
 

@@ -54,7 +54,7 @@ namespace SpaceMiner.GameObjects.Actions
             // Only exactly one tank reads "Tank filled"; zero shows "0 Tanks filled". The sound
             // and HUD message play either way.
             string filledText = tanksFilled == 1 ? "Tank filled" : string.Format("{0} Tanks filled", tanksFilled);
-            HudMessage.Show(filledText, 30f);
+            SpaceMiner.Screens.Hud.HudMessages.QueueMessage(filledText, 30f);
             Prilerel.Audio.AudioManager.PlaySound(Prilerel.Audio.SoundType.recharge_station_fill);
 
             player.UpdateWarnings();

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Linq;
-using AiLab.WorldModel.LifeManager;
+using static AiLab.WorldModel.LifeManager;
 using Microsoft.Xna.Framework;
 using static SpaceMiner.EffectVoxMap;
 using SpaceMiner.GameObjects.Bullets;
@@ -472,9 +472,9 @@ namespace SpaceMiner.GameObjects.Items
                             if (!VET_TerrainSystem._voxelCodex.IsModel[(byte)activeVoxel])
                             {
                                 Vector3 pos = CurrentTargetVoxel.Value.asVector3() + new Vector3(0.5f, 0.5f, 0.5f);
-                                ParticleSystemTask.Construct_ExplosionSmokeMedium(pos, Color.WhiteSmoke, 4.0f, 5);
+                                ParticleSystemTask.Construct_ExplosionSmokeMedium(pos, Color.WhiteSmoke, 4.0f, 5, 0);
 
-                                ParticleSystemTask.Construct_ExplosionSmokeAccent(pos, _derezBurst, 2.0f, 2);
+                                ParticleSystemTask.Construct_ExplosionSmokeAccent(pos, _derezBurst, 2.0f, 2, 0);
                             }
                         }
                     }
@@ -626,7 +626,7 @@ namespace SpaceMiner.GameObjects.Items
         {
             Vector3 bulletVector = Vector3.Normalize(targetPoint - ToolTip);
             // The bullet spawns 0.3 units behind the tool tip along its flight direction.
-            BulletSpawner.SpawnBullet(Bullet.BulletType.Pick, toolTip - 0.3f * bulletVector, targetPoint, hitVoxel, false);
+            BulletManager.FireBullet(Bullet.BulletType.Pick_0, toolTip - 0.3f * bulletVector, targetPoint, hitVoxel, false);
         }
 
         public void ResetPrimary()
@@ -688,7 +688,7 @@ namespace SpaceMiner.GameObjects.Items
                 int emits = (int)extraEmitter;
                 extraEmitter -= emits;
                 ParticleSystemTask.Construct_EmitBeamContactPoint(emits, primaryCollisionPoint, lastVoxelNormal,
-                    _derezCore, _derezPlasma);
+                    _derezCore, _derezPlasma, 0);
 
                 return (primaryBlastTime > time);
             }

@@ -205,7 +205,7 @@ namespace SpaceMiner.GameObjects.Items
                     // Left holding the last shot's target when several shots fire in one frame.
                     CurrentTargetVoxel = targetVoxel;
 
-                    GameWorld.AddBullet(Bullet.BulletType.MachineGunBullet, ToolTip, terrainIntersect,
+                    BulletManager.FireBullet(Bullet.BulletType.MachineGunBullet, ToolTip, terrainIntersect,
                         CurrentTargetVoxel != null, true);
                     ParticleSystemTask.Construct_MuzzlePuff(ToolTip, Vector3.Normalize(terrainIntersect - ToolTip), 1F, 0);
                 }
@@ -262,7 +262,7 @@ namespace SpaceMiner.GameObjects.Items
 
         protected void FireBullet(Vector3 toolTip, Vector3 targetPoint, bool hitVoxel, bool procIntersect)
         {
-            GameWorld.AddBullet(Bullet.BulletType.MachineGunBullet, toolTip, targetPoint, hitVoxel, procIntersect);
+            BulletManager.FireBullet(Bullet.BulletType.MachineGunBullet, toolTip, targetPoint, hitVoxel, procIntersect);
             ParticleSystemTask.Construct_MuzzlePuff(ToolTip, Vector3.Normalize(targetPoint - toolTip), 1F, 0);
         }
     }

@@ -67,7 +67,7 @@ namespace SpaceMiner.GameObjects.Items
             if (PrilerelNetworkHandler.NetworkHandler.IsNetworkGame) {
                 // Only the look vector is sent, not the target point; each receiver redoes the ray
                 // cast in Net_Fire.
-                var message = NetMessages.Message_FireOnce.PackMessage(((WorldAvatar) Player.PlayerOne).UniqueId, Bullet.BulletType.PistolBullet, Player.PlayerOne.Camera.LookVector);
+                var message = SpaceMiner.Networking.NetMessages.Message_FireOnce.PackMessage(((WorldAvatar) Player.PlayerOne).UniqueId, Bullet.BulletType.PistolBullet, Player.PlayerOne.Camera.LookVector);
 
                 message.Gamer_From = PrilerelNetworkHandler.NetworkHandler.ThisGamer;
                 message.Broadcast = true;
@@ -98,8 +98,8 @@ namespace SpaceMiner.GameObjects.Items
         /// </summary>
         protected void FireBullet(Vector3 toolTip, Vector3 targetPoint, bool hitVoxel, bool procIntersects) {
             BulletManager.FireBullet(Bullet.BulletType.PistolBullet, toolTip, targetPoint, hitVoxel, procIntersects);
-            ParticleSystemTask.Construct_MuzzleFlash(toolTip, Color.FromNonPremultiplied(255, 160, 64, 192));
-            ParticleSystemTask.Construct_MuzzlePuff(toolTip, Vector3.Normalize(targetPoint - toolTip));
+            ParticleSystemTask.Construct_MuzzleFlash(toolTip, Color.FromNonPremultiplied(255, 160, 64, 192), 1F, 0);
+            ParticleSystemTask.Construct_MuzzlePuff(toolTip, Vector3.Normalize(targetPoint - toolTip), 1F, 0);
         }
 
         public Pistol() {

@@ -129,7 +129,7 @@ public class Rifle : Weapon
 
 	protected void FireBullet(Vector3 toolTip, Vector3 targetPoint, bool hitVoxel, bool procIntersects)
 	{
-		global::BulletSpawner.SpawnBullet(Bullet.BulletType.RifleBullet, toolTip, targetPoint, hitVoxel, procIntersects);
+		global::BulletManager.FireBullet(Bullet.BulletType.RifleBullet, toolTip, targetPoint, hitVoxel, procIntersects);
 	}
 }
 }

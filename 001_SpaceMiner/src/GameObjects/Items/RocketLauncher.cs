@@ -153,7 +153,7 @@ namespace SpaceMiner.GameObjects.Items {
         protected void FireBullet(Vector3 toolTip, Vector3 targetPoint, bool hitVoxel, bool procIntersects) {
 
             // Create Bullet
-            Bullet.Fire(
+            BulletManager.FireBullet(
               Bullet.BulletType.RocketBullet,
               toolTip,
               targetPoint,

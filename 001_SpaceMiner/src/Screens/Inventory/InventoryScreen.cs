@@ -272,7 +272,7 @@ namespace SpaceMiner.Screens.Inventory
 				return;
 
 			// Look up inputs
-			PlayerIndex? controller;
+			PlayerIndex controller;
 
 			GameWorld world = GameWorld.GAMEWORLD;
 			if (world == null)
