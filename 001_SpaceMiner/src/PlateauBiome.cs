@@ -1,6 +1,6 @@
 using System;
 using SpaceMiner.XM_TerrainSystem.Biome_01;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 using Prilerel.TerrainSystem;
 using Prilerel.World;

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceMiner;
 using SpaceMiner.GameObjects;
+using static SpaceMiner.GameObjects.Player;
 using SpaceMiner.XM_TerrainSystem;
 using Prilerel.GameObjects;
 using Prilerel.ParticleSystems;

@@ -13,7 +13,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
 		private XenominerBiome_TerrainSystem terrainSystem;
 
 		private Biome[] biomes;
-		private Biome_Classic classicGen;
+		private RockLavaTerrainGenerator classicGen;
 
 		/// <summary>
 		/// Last index of the biomes array; BIOME_DEFAULT + 1 is the biome count.
@@ -25,14 +25,14 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
 
 			// The classic generator exists only when the log contains classic, which is also the
 			// only case that uses it.
-			if(terrainSystem.BiomeTypeLog.ContainsClassic)classicGen = new Biome_Classic();
+			if(terrainSystem.BiomeTypeLog.ContainsClassic)classicGen = new RockLavaTerrainGenerator();
 			this.biomes = new Biome[] {
-				new Biome_Ocean(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
+				new BadLandsBiome(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
 				new Biome_Crater(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
-				new Biome_Desert(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
+				new PlateauBiome(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
 				new Biome_SkyIsland(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
 				new Biome_Mountains(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
-				new Biome_IceCap(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
+				new Biome_IceSpires(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
 				new Biome_Magma(terrainSystem.OreDistributionMap, terrainSystem.RockDistributionMap),
 			};
 		}
@@ -48,7 +48,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
 			// A negative selection uses classic terrain when available, otherwise biome 1.
 			if(biome < 0) {
 				if(terrainSystem.BiomeTypeLog.ContainsClassic) {
-					classicGen.GenerateBiomeTerrain(vlock, mobSpawnPoints, weight1, weight2, weight3, uniquray);
+					classicGen.Gen_RockLaya(vlock, mobSpawnPoints, weight1, weight2, weight3, uniquray);
 					return;
 				}
 				biome = 1;

@@ -39,19 +39,19 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             Single ul, Single ur, Single ll, Single lr,
             Byte blendSurfaceType)
         {
-            // The world offset of this block, in bitmap cells, wraps every VLock.SIZE_16k blocks,
+            // The world offset of this block, in bitmap cells, wraps every VLockData.WORLD_WIDE blocks,
             // so the noise repeats at that period.
-            var x = (vlock.VLockX % VLock.SIZE_16k) * Voxelmap.BitmapDimension;
-            var y = (vlock.VLockZ % VLock.SIZE_16k) * Voxelmap.BitmapDimension;
+            var x = (vlock.VLockX % VLockData.WORLD_WIDE) * VLockData.XZ_SIZE;
+            var y = (vlock.VLockZ % VLockData.WORLD_WIDE) * VLockData.XZ_SIZE;
 
             var dh = _maxHeight - _baseHeight;
-            for (Single h = 0; h < Voxelmap.BitmapDimension; h++)
+            for (Single h = 0; h < VLockData.XZ_SIZE; h++)
             {
-                var cul = ul + (ll - ul) * h * VLock.UV_FLOAT_FRACTION;
-                var cur = ur + (lr - ur) * h * VLock.UV_FLOAT_FRACTION;
-                for (Single w = 0; w < Voxelmap.BitmapDimension; w++)
+                var cul = ul + (ll - ul) * h * (1f / VLockData.XZ_SIZE);
+                var cur = ur + (lr - ur) * h * (1f / VLockData.XZ_SIZE);
+                for (Single w = 0; w < VLockData.XZ_SIZE; w++)
                 {
-                    var uv = cul + (cur - cul) * w * VLock.UV_FLOAT_FRACTION;
+                    var uv = cul + (cur - cul) * w * (1f / VLockData.XZ_SIZE);
 
                     var height = PerlinSimplexNoise.noise((x + w) * 0.1f, (y + h) * 0.1f);
                     var worlNoise = PerlinSimplexNoise.noise((x + w) * 0.02f, (y + h) * 0.02f);
@@ -79,7 +79,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                     Single surfaceHeight = _baseHeight + worlNoise3 * dh;
 
                     var sulpho = 0;
-                    var surfaceType = (Byte)TerrainFacade.VoxelType.AIR;
+                    var surfaceType = (Byte)VoxelType.Air;
 
                     // A weight of 0 leaves the pure mountain height and the default fill.
                     if (uv != 0)
