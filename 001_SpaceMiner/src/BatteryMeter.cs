@@ -40,7 +40,7 @@ namespace SpaceMiner
             translation += new Vector3(100, 0, 0);
             matrix = Matrix.CreateScale(_meterBar.Width, _meterBar.Height, 1)*Matrix.CreateTranslation(translation);
 
-            EgoShader.Instance.DrawMeter(_meterBar, _meterGlow, Value, targetColor, matrix);
+            HudEffectRenderer.Instance.DrawTexturedGlow(_meterBar, _meterGlow, Value, targetColor, matrix);
 
             {
                 // i is incremented before use, so the first spare gets i=2. Spares go to (200,0),
@@ -60,7 +60,7 @@ namespace SpaceMiner
                         matrix = Matrix.CreateScale(_meterBar.Width, _meterBar.Height, 1)*Matrix.CreateTranslation(translation);
 
                         var color = GetColor(gameTime, battery.PercentPower);
-                        EgoShader.Instance.DrawMeter(_meterBar, _meterGlow, battery.PercentPower, color, matrix);
+                        HudEffectRenderer.Instance.DrawTexturedGlow(_meterBar, _meterGlow, battery.PercentPower, color, matrix);
                     }
                 }
             }

@@ -45,7 +45,7 @@ namespace SpaceMiner
                 PlayerIndex playerIndex;
                 if (input.IsMenuSelect(this.ControllingPlayer, out playerIndex) && this.TransitionPosition == 0)
                 {
-                    GameWorld.GameWorld.ResetRespawn();
+                    GameWorld.ResetRespawn();
                     this.ExitScreen();
                 }
             }

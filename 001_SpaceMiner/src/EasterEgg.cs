@@ -90,6 +90,12 @@ namespace SpaceMiner
 
     public class PressureReleaseEgg : InputEasterEgg
     {
+        // The tree holds no sequence for this egg: typing P R E S S U R E sets it off, again each time.
+        public PressureReleaseEgg()
+            : base(true, new[] { Keys.P, Keys.R, Keys.E, Keys.S, Keys.S, Keys.U, Keys.R, Keys.E }, new Buttons[0])
+        {
+        }
+
         public override void Award()
         {
             AudioManager.PlayCue(SoundType.sPRESSURE, null, true);

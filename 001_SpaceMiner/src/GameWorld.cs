@@ -34,6 +34,8 @@ using Prilerel.GameObjects;
 using SpaceMiner.GameObjects.Mobs;
 using SpaceMiner.Networking.NetMessages.WorldChange;
 using Prilerel.TerrainSystem;
+using SpaceMiner.Screens.Hud;
+using static SpaceMiner.EffectVoxMap;
 
 
 namespace SpaceMiner
@@ -521,24 +523,24 @@ namespace SpaceMiner
             {
                 _flags[0] = gameplayTime.Day;
                 AudioManager.PlayCue(Prilerel.Audio.SoundType.Instance, GameEmotion.SunRiseTextTimerStart.ToString(), true);
-                ChatBox.AddMessage("Local star rising, prepare for accelerated radiation bombardment.", 20);
+                HudMessages.QueueMessage("Local star rising, prepare for accelerated radiation bombardment.", 20);
             }
             else if (gameplayTime.Hour == 12 && gameplayTime.Day != _flags[1])
             {
                 _flags[1] = gameplayTime.Day;
-                ChatBox.AddMessage("Local star has achieved relative orbital zenith.", 20);
+                HudMessages.QueueMessage("Local star has achieved relative orbital zenith.", 20);
                 AudioManager.PlayCue(Prilerel.Audio.SoundType.Instance, GameEmotion.MaxSunTextTimerStart.ToString(), true);
             }
             else if (gameplayTime.Hour == 18 && gameplayTime.Day != _flags[2])
             {
                 _flags[2] = gameplayTime.Day;
                 AudioManager.PlayCue(Prilerel.Audio.SoundType.Instance, GameEmotion.SunSetTextTimerStart.ToString(), true);
-                ChatBox.AddMessage("Local star passing below the horizon.", 20);
+                HudMessages.QueueMessage("Local star passing below the horizon.", 20);
             }
             else if (gameplayTime.Hour == 0 && gameplayTime.Day != _flags[3])
             {
                 _flags[3] = gameplayTime.Day;
-                ChatBox.AddMessage("Local star has achieved relative orbital nadir", 20);
+                HudMessages.QueueMessage("Local star has achieved relative orbital nadir", 20);
                 AudioManager.PlayCue(Prilerel.Audio.SoundType.Instance, GameEmotion.MidnightTextTimerStart.ToString(), true);
             }
         }
@@ -761,8 +763,8 @@ namespace SpaceMiner
             WorldItems.DrawWorldItems(gameTime, Player.PlayerOne, Brightness, _drawFrustrum);
             SkySphere.Draw(Player.PlayerOne.PlayerController, DayLightLevel(), (float)gameplayTime.TimeOfDay.TotalHours);
             
-            SunSphere.Draw(Player.PlayerOne.PlayerController, (float)gameplayTime.TimeOfDay.TotalHours);
-            ShootingStar.Draw(gameTime, Player.PlayerOne.PlayerController);
+            PlanetRenderer.Draw(Player.PlayerOne.PlayerController, (float)gameplayTime.TimeOfDay.TotalHours);
+            AuroraRenderer.DrawAurora(gameTime, Player.PlayerOne.PlayerController);
             
             SkySphere.DrawAtmosphere(Player.PlayerOne.PlayerController, DayLightLevel(), (float)gameplayTime.TimeOfDay.TotalHours);
 
@@ -1353,7 +1355,7 @@ namespace SpaceMiner
             WorldItems.InitNetworkGameAsHost(Player.PlayerOne);
             _bots.InitNetworkGameAsHost(Player.PlayerOne);
 
-            ChatBox.AddMessage("[NETWORK GAME]");
+            HudMessages.QueueMessage("[NETWORK GAME]");
         }
 
         public void GameJoined()
@@ -1397,7 +1399,7 @@ namespace SpaceMiner
             netSave.Start();
 
 
-            ChatBox.AddMessage(string.Format("[SAVING {0}]", playerLists.GetNetworkGamerTag()));
+            HudMessages.QueueMessage(string.Format("[SAVING {0}]", playerLists.GetNetworkGamerTag()));
         }
 
         /// <summary>
@@ -1418,12 +1420,12 @@ namespace SpaceMiner
         public static void AnnouncePlayer(PlayerBase player)
         {
             if (player != null && player.GamerTag != null)
-                ChatBox.AddMessage(string.Format("[Network] Player {0} has connected.", player.GamerTag));
+                HudMessages.QueueMessage(string.Format("[Network] Player {0} has connected.", player.GamerTag));
         }
 
         public void RemoveNetworkPlayer(PrilerelNetworkGamer removeGamer)
         {
-            ChatBox.AddMessage(string.Format("[Network] Player {0} has disconnected.", removeGamer.Gamertag));
+            HudMessages.QueueMessage(string.Format("[Network] Player {0} has disconnected.", removeGamer.Gamertag));
 
             Player remove = WorldAvatarList.WorldAvatars.FindAvatar(
                 StringCleaner.GetCleanString(removeGamer.Gamertag, GameFonts.MediumFont)) as Player;

@@ -113,7 +113,7 @@ namespace SpaceMiner
 
             WorldData.SyncWorldItems();
 
-            worldIOManager.StartConversion(vlockFiles, new MyTerrainGenerator());
+            worldIOManager.StartConversion(vlockFiles, new RockLavaTerrainGenerator());
         }
 
         private LoadingState CurrentState

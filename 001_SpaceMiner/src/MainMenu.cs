@@ -113,7 +113,7 @@ namespace SpaceMiner
         {
             if (GlobalHelpers.IsTrial)
             {
-                return Prilerel.Screens.Menu.MessageBox.CreateOk("Promo Codes are not available in trial mode.", MainMenu.TitleYPos);
+                return Prilerel.Screens.Menu.MessageBox.CreateOk("Promo Codes are not available in trial mode.", TitleYPos);
             }
             return new Screens.PromoScreen();
         }

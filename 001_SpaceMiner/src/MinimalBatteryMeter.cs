@@ -38,7 +38,7 @@ namespace SpaceMiner
                 translation += new Vector3(0, 20, 0);
                 matrix = Matrix.CreateScale(MinimalBatteryMeter._meterBar.Width, MinimalBatteryMeter._meterBar.Height, 1)*Matrix.CreateTranslation(translation);
 
-                EgoShader.Instance.DrawMeter(MinimalBatteryMeter._meterBar, MinimalBatteryMeter._meterGlow, Value, targetColor, matrix);
+                HudEffectRenderer.Instance.DrawTexturedGlow(MinimalBatteryMeter._meterBar, MinimalBatteryMeter._meterGlow, Value, targetColor, matrix);
 
                 {
                     var i = 1;

@@ -46,7 +46,7 @@ namespace SpaceMiner
                 var translation = new Vector3(this.Position.X - 6, GameWorld.GAMEWORLD.graphicsDevice.Viewport.Height - VitalsMeter._healthBar.Height - this.Position.Y, 0);
                 matrix = Matrix.CreateScale(VitalsMeter._healthBar.Width + 20, VitalsMeter._healthBar.Height, 1)*Matrix.CreateTranslation(translation);
 
-                EgoShader.Instance.DrawHealthMeter(VitalsMeter._healthBar, matrix, _tracePos, targetColor, gameTime);
+                HudEffectRenderer.Instance.DrawTrace(VitalsMeter._healthBar, matrix, _tracePos, targetColor, gameTime);
             }
         }
     }

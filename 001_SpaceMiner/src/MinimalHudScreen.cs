@@ -22,11 +22,11 @@ namespace SpaceMiner
 
             // Location picks the group in ArrangeItems: 1 is the left row, 2 is the centred top
             // row, and 3 is not placed by either group.
-            this.Add(HudElement.Map, new SpaceMiner.Screens.Hud.MiniMap(screen) { Location = 3 });
+            this.Add(HudElement.Map, new MiniMapHud(screen) { Location = 3 });
             this.Add(HudElement.IncomingRadiation, new MinimalRadiationWave());
             this.Add(HudElement.LocalRadiation, new MinimalRadiationText());
             this.Add(HudElement.Clock, new Clock());
-            this.Add(HudElement.MessageBox, new MessageBox());
+            this.Add(HudElement.MessageBox, new HudMessages());
             this.Add(HudElement.Vitals, new MinimalVitalItem() { Location = 3 });
             this.Add(HudElement.Warning, new HudWarning(player, screen.Viewport));
             this.Add(HudElement.Hotbar, new HotbarHud(player.HotItems));

@@ -32,7 +32,7 @@ namespace SpaceMiner
                 translation += new Vector3(0, 20, 0);
                 matrix = Matrix.CreateScale(VitalsMeter._meterBar.Width, VitalsMeter._meterBar.Height, 1)*Matrix.CreateTranslation(translation);
 
-                EgoShader.Instance.DrawMeter(VitalsMeter._meterBar, VitalsMeter._meterGlow, Value, targetColor, matrix);
+                HudEffectRenderer.Instance.DrawTexturedGlow(VitalsMeter._meterBar, VitalsMeter._meterGlow, Value, targetColor, matrix);
                 
 
                 {

@@ -13,7 +13,7 @@ namespace SpaceMiner
 	/// <summary>
 	/// Lets the player choose the name, seed and difficulty of a new world and start it.
 	/// </summary>
-    public class NewGameMenu : CenterButtonDialog
+    public class NewGameMenu : ButtonDialog
     {
         #region Fields
 
@@ -228,7 +228,7 @@ namespace SpaceMiner
             GlobalHelpers.placedBot = false; //Fixes world blank on previous successful load
             // Trial games start the clock at a fixed time, and full games start it at StartTime.
             GlobalHelpers.GamePlayTimeTemp = GlobalHelpers.IsTrial ? new DateTime(1, 1, 1, 4, 15, 0) : GlobalHelpers.StartTime;
-			var gp = new GameplayScreen(this.ScreenManager, playerIndex, loadingGame: true);
+			var gp = new GameplayScreen(this.ScreenManager, playerIndex, createWorld: true);
 			LoadingScreen.LoadNew(gp);
         }
 		

@@ -37,7 +37,7 @@ namespace SpaceMiner
             translation += new Vector3(100, 0, 0);
             matrix = Matrix.CreateScale(_meterBar.Width, _meterBar.Height, 1)*Matrix.CreateTranslation(translation);
 
-            EgoShader.Instance.DrawMeter(_meterBar, _meterGlow, Value, targetColor, matrix);
+            HudEffectRenderer.Instance.DrawTexturedGlow(_meterBar, _meterGlow, Value, targetColor, matrix);
             
             {
                 var i = 1;
@@ -56,7 +56,7 @@ namespace SpaceMiner
 
                         // Spare tanks go through the same 20 threshold as the main value.
                         var color = GetColor(gameTime, tank.Amount);
-                        EgoShader.Instance.DrawMeter(_meterBar, _meterGlow, tank.Amount, color, matrix);
+                        HudEffectRenderer.Instance.DrawTexturedGlow(_meterBar, _meterGlow, tank.Amount, color, matrix);
                     }
                 }
             }

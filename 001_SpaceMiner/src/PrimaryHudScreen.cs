@@ -34,11 +34,11 @@ namespace SpaceMiner
 
             // Location picks the layout slot. 1 flows left to right along the top and 2 is centred
             // at the top; other values are placed explicitly or left where they are.
-            Add(HudItemKey.Map, new MapHudItem(screen) { Location = 3 });
+            Add(HudItemKey.Map, new MiniMapHud(screen) { Location = 3 });
             Add(HudItemKey.IncomingRadiation, new RadiationWave());
-            Add(HudItemKey.LocalRadiation, new LocalRadiationHudItem());
+            Add(HudItemKey.LocalRadiation, new ArtificialWater());
             Add(HudItemKey.Clock, new Clock());
-            Add(HudItemKey.MessageBox, new MessageBoxItem());
+            Add(HudItemKey.MessageBox, new HudMessages());
             Add(HudItemKey.Vitals, new VitalsItem { Location = 3 });
             Add(HudItemKey.Warning, new HudWarning(player, screen.Viewport));
             Add(HudItemKey.Hotbar, new HotbarHud(player.HotItems));

@@ -11,7 +11,7 @@ namespace SpaceMiner
     /// Lists the supported resolutions as radio buttons under one header per aspect ratio, laid out
     /// in columns, and stores the chosen one in the options.
     /// </summary>
-    public class ResolutionDialog : CenterButtonDialog
+    public class ResolutionDialog : ButtonDialog
     {
         private const string NAME_SET = "Set";
         private OptionsIO m_options;

@@ -136,7 +136,7 @@ namespace SpaceMiner
 				if (stringList.Count != 0) LoadingScreen.ConvertSave(base.ScreenManager, this.ControllingPlayer.Value, stringList); //Save exists but in old format
 				else
 				{
-					var gp = new GameplayScreen(this.ScreenManager, this.ControllingPlayer.Value, loadingGame: true);
+					var gp = new GameplayScreen(this.ScreenManager, this.ControllingPlayer.Value, createWorld: true);
 					LoadingScreen.LoadSave(gp);
 				}
 				_loading = false;

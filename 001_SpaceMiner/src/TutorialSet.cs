@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SpaceMiner.GameObjects;
 using static Prilerel.GlobalHelpers;
+using Prilerel;
 
 namespace SpaceMiner
 {

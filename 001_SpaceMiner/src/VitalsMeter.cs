@@ -145,7 +145,7 @@ namespace SpaceMiner
 	        // The unit quad is scaled to the texture size in pixels, with the width widened by 20.
 	        matrix = Matrix.CreateScale(_healthBar.Width+20, _healthBar.Height, 1)*Matrix.CreateTranslation(translation);
 
-            EgoShader.Instance.DrawHealthMeter(_healthBar, matrix, _tracePos, targetColor, gameTime);
+            HudEffectRenderer.Instance.DrawTrace(_healthBar, matrix, _tracePos, targetColor, gameTime);
 	    }
 
 	    /// <summary>

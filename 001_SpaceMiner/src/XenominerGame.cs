@@ -45,8 +45,8 @@ namespace SpaceMiner
 		protected override void LoadResources()
 		{
             SkySphere.LoadContent(GraphicsDevice, Content);
-            Class18.smethod_0(GraphicsDevice, Content);
-            Class27.smethod_0(GraphicsDevice, Content);
+            PlanetRenderer.LoadContent(GraphicsDevice, Content);
+            AuroraRenderer.Initialize(GraphicsDevice, Content);
             GameModels.LoadContent(GraphicsDevice, Content);
             StaticResources.LoadContent(Content);
             
@@ -63,7 +63,7 @@ namespace SpaceMiner
             AudioManager.AddStopScreenSound(SoundType.CacheFail);
 
             // Created after every content loader above; network state is initialized last.
-            Class37.class37_0 = new Class37(this);
+            HudEffectRenderer.Instance = new HudEffectRenderer(this);
 
             NetworkGameState.Initialize();
 		}
@@ -102,7 +102,7 @@ namespace SpaceMiner
             // The life system and network state are reset only after the world is gone.
             LifeManager.StopLifeSystem();
 
-            Class14.smethod_5();
+            BulletManager.Reset();
             NetworkGameState.NETWORKGameState.Reset();
 		}
 		

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Prilerel;
 using Prilerel.Primitive;
 using SpaceMiner.GameObjects;
+using static SpaceMiner.EffectVoxMap;
 
 namespace SpaceMiner.BOT
 {
@@ -38,7 +39,7 @@ namespace SpaceMiner.BOT
                 bot.Render (mView, mProjection, mWorld);
             }
 
-            if (glowCube = null)
+            if (glowCube == null)
             {
                 glowCube = new GlowCube(GlobalHelpers.screenManager.GraphicsDevice);
             }

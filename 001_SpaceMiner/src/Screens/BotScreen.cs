@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework.Content;
 using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using MessageBox = Prilerel.Screens.Menu.MessageBox;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.BotScripts;
 using SpaceMiner.GameObjects.Items;

@@ -13,6 +13,7 @@ using Prilerel.Network.IO;
 using Prilerel.Network.NetworkMessages;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using MessageBox = Prilerel.Screens.Menu.MessageBox;
 using Prilerel.Helpers;
 
 

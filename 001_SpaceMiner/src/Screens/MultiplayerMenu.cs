@@ -12,7 +12,7 @@ namespace SpaceMiner.Screens
     /// <summary>
     /// Host-setup dialog with an optional privacy picker and a Launch button.
     /// </summary>
-    public class MultiplayerMenu : CenterButtonDialog
+    public class MultiplayerMenu : ButtonDialog
     {
         /// <summary>
         /// PrivacyMenu returns its button text, which privacyValueToInt matches against these

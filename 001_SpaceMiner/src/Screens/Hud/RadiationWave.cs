@@ -8,7 +8,7 @@ using Prilerel;
 namespace SpaceMiner.Screens.Hud
 {
     /// <summary>
-    /// HUD readout of Value as a scrolling wave drawn by RadiationShader.
+    /// HUD readout of Value as a scrolling wave drawn by HudEffectRenderer.
     /// </summary>
     public class RadiationWave : HudItem
     {
@@ -57,7 +57,7 @@ namespace SpaceMiner.Screens.Hud
             // Scale is applied before translation, so the offset is not scaled.
             transform = Matrix.CreateScale((float)(_texture.Width+18), (float)_texture.Height, 1) * Matrix.CreateTranslation(translation);
             // The fourth argument grows with Value. For example, 0 gives 5 and 60 gives 7.
-            RadiationShader.Instance.DrawRadiationWave(_texture, transform, offset, Value / 30 + 5, GlobalHelpers.HudGreenColor);
+            HudEffectRenderer.Instance.DrawSineWave(_texture, transform, offset, Value / 30 + 5, GlobalHelpers.HudGreenColor);
         }
 
     }
@@ -81,7 +81,7 @@ namespace SpaceMiner.Screens.Hud
             Matrix transform = Matrix.Identity;
             Vector3 translation = new Vector3(Position.X - 6, GameWorld.GAMEWORLD.graphicsDevice.Viewport.Height - _texture.Height - Position.Y + 10, 0);
             transform = Matrix.CreateScale((float)(_texture.Width + 18), (float)_texture.Height, 1) * Matrix.CreateTranslation(translation);
-            RadiationShader.Instance.DrawRadiationWave(_texture, transform, offset, Value / 30 + 5, GlobalHelpers.HudGreenColor);
+            HudEffectRenderer.Instance.DrawSineWave(_texture, transform, offset, Value / 30 + 5, GlobalHelpers.HudGreenColor);
         }
 
     }
