@@ -1,10 +1,11 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
+using Prilerel;
 using Prilerel.IO;
+using Prilerel.Network;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.IO;
@@ -53,18 +54,28 @@ namespace SpaceMiner.Tests
         [Fact]
         public void SaveCopiesTheControlsAndWritesOptionsXml()
         {
-            using (var game = new Game())
+            using (var game = new XenominerGame())
             {
-                ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
-                GameFonts.Initialize<XenoMinerFonts>(new ContentManager(game.Services, "Content"));
+                // As the game's LoadContent: a device, the fonts, the network handler, the options.
+                GameManager.Game = game;
+                ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+                GameFonts.Initialize<XenoMinerFonts>(game.Content);
+                NetworkManager.Initialize();
                 OptionsIO.InitializeOptions();
                 SpriteFont font = XenoMinerFonts.MediumDigitalFont;
 
-                var dialog = new Dialog { ScreenManager = new ScreenManager(game) };
+                var dialog = new Dialog { ScreenManager = game.ScreenManager };
                 dialog.Put(new Checkbox(font, "Invert Y") { Selected = true });
                 dialog.Put(new Checkbox(font, "Music") { Selected = false });
                 dialog.Put(new Slider(font, "Brightness", 0, 100) { Value = 80 });
-                dialog.HandleClick(new Button(font, "Save"));
+                try
+                {
+                    dialog.HandleClick(new Button(font, "Save"));
+                }
+                finally
+                {
+                    GameManager.Game = null;
+                }
 
                 OptionsIO saved = OptionsIO.Options;
                 Assert.True(saved.InvertY);
