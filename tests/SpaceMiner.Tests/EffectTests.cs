@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// The effect and model placeholders in Content/ (written by ContentSource/Effects/make_effects.py
+    /// and ContentSource/Models) load on a real GraphicsDevice; needs DISPLAY (Xvfb).
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class EffectTests
+    {
+        // Every effect the code loads, the parameters it sets and the techniques it selects by name.
+        static readonly string[][] Effects =
+        {
+            new[] { "planeteffects", "xWorld xView xProjection xTexture xTexture2 LightDir", "Planet Ring" },
+            new[] { "hudEffects", "xView xProjection xWorld xTexture xTextureNorm xGlowThreshold xGlowColor LightDirection sineOffset sineFreq xTexture2 doNoise minimalHud fNoiseAmount fTimer prAmount LightColor AmbientColor", "Textured HudSphere StatusBar SineWave Trace TexturedGlow NormalMap" },
+            new[] { "Skyeffects", "blendAmount xWorld xView xProjection xTexture time", "" },
+            new[] { "AtmosphereEffects", "WorldViewProj v3LightDir v3CameraPos v3InvWavelength fCameraHeight fCameraHeight2 fInnerRadius fInnerRadius2 fOuterRadius fOuterRadius2 KrESun KmESun Kr4PI Km4PI g g2 fScale fScaleDepth fScaleOverScaleDepth fSkydomeRadius numSamples samples", "" },
+            new[] { "Auroraeffects", "xView xProjection xWorld xTexture blendAmount colorNoise wiggleNoise auroracolor1 auroracolor2 alphaAmount fTimer", "AuroraGlow" },
+            new[] { "RadiationBar", "value", "" },
+            new[] { "effects", VoxMap + " xNormal", "TexturedNormal TexturedTransparent " + VoxMapTechniques },
+            new[] { "WorldTextures/VoxMapEffect_Color62", VoxMap, "Textured TexturedTransparent " + VoxMapTechniques },
+            new[] { "WorldTextures/VoxMapEffect_ColorUnAlignedNorm", VoxMap + " xNormal", "TexturedNormal TexturedTransparent " + VoxMapTechniques },
+            new[] { "Modeleffects", "xWorld xView xProjection xColor xTexture xTextureNormal xSunDir xSunPower xLightPos xLightDir xLightColor xLightRadius xBrightness xAmbientColor xEyePosition xSunPos xLightPower", "Textured TexturedNormal" },
+            new[] { "ModelShaders/CustomSkinnedCollapsed", "Texture TextureNorm World WorldViewProj xEyePosition Bones xSunDir xSunPower xBrightness xLightDir xLightPos xLightColor xLightRadius xAmbientColor", "" },
+            new[] { "MinimapEffect", "xTexture xWorldViewProjection xColor", "Technique_MapDot TechniqueTextured_Disk TechniqueTextured" },
+            new[] { "PostProcessEffects", "fNoiseAmount fTimer iSeed", "PostProcessWiggle" },
+            new[] { "ParticleSystem/ParticleEffect", "xWorldViewProjection CurrentTime ViewportScale Duration SpritesWide2 Texture", "Particles" },
+        };
+        const string VoxMap = "xViewProjection xWorld xTexture xTextureCylinder xSunLight xSunPos xLightPos xLightDir xLightColor xLightRadius xBrightness xGlowRetical xGlowFace xCornerInColor xCenterOutColor xCrackColor xBeamColor xBeamPulseColor xBeamPulseInnerColor xBeamPointing xBeamPulsePosition xBeamPulseLength xPlayerY";
+        const string VoxMapTechniques = "GlowTexturedAllFaces GlowTextured Cylinder TexturedMiniMap";
+        // Drawn through SpriteBatch, whose vertex shader runs before their pixel-only passes.
+        static readonly string[] SpriteEffects = { "RadiationBar", "PostProcessEffects" };
+
+        sealed class HiddenGame : Game
+        {
+            public HiddenGame()
+            {
+                new GraphicsDeviceManager(this);
+            }
+        }
+
+        static void WithDevice(Action<GraphicsDevice, ContentManager> body)
+        {
+            using var game = new HiddenGame();
+            ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+            using var content = new ContentManager(game.Services, Path.Combine(AppContext.BaseDirectory, "Content"));
+            body(game.GraphicsDevice, content);
+        }
+
+        [Fact]
+        public void EveryEffectLoadsWithTheParametersAndTechniquesTheCodeUsesAndDraws()
+        {
+            WithDevice((device, content) =>
+            {
+                var triangle = new[] { new VertexPositionTexture(Vector3.Zero, Vector2.Zero), new VertexPositionTexture(Vector3.UnitX, Vector2.UnitX), new VertexPositionTexture(Vector3.UnitY, Vector2.UnitY) };
+                var texture = new Texture2D(device, 1, 1);
+                texture.SetData(new[] { Color.White });
+                using var spriteBatch = new SpriteBatch(device);
+                foreach (var e in Effects)
+                {
+                    Effect effect = content.Load<Effect>(e[0]);
+                    foreach (var name in e[1].Split(' '))
+                        Assert.True(effect.Parameters[name] != null, e[0] + " lacks parameter " + name);
+                    foreach (var name in e[2].Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                        Assert.True(effect.Techniques[name] != null, e[0] + " lacks technique " + name);
+                    // Drawing compiles and links each technique's GLSL; a fault throws here.
+                    foreach (EffectTechnique technique in effect.Techniques)
+                    {
+                        effect.CurrentTechnique = technique;
+                        if (Array.IndexOf(SpriteEffects, e[0]) >= 0)
+                        {
+                            spriteBatch.Begin(effect: effect);
+                            spriteBatch.Draw(texture, Vector2.Zero, Color.White);
+                            spriteBatch.End();
+                            continue;
+                        }
+                        technique.Passes[0].Apply();
+                        device.DrawUserPrimitives(PrimitiveType.TriangleList, triangle, 0, 1);
+                    }
+                }
+            });
+        }
+    }
+}
