@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -37,6 +36,19 @@ namespace SpaceMiner.Tests
         // Drawn through SpriteBatch, whose vertex shader runs before their pixel-only passes.
         static readonly string[] SpriteEffects = { "RadiationBar", "PostProcessEffects" };
 
+        // The static models BaseModel, SkySphere, PlanetRenderer and HudEffectRenderer load; all cast
+        // their mesh effects to BasicEffect.
+        static readonly string[] Models =
+        {
+            "SkySphere/sphere", "SkySphere/skysphere", "SkySphere/HelmetHemisphere",
+            "Objects/Plasma Cannon/plasma cannon", "Objects/Pistol/light-pistol_mesh", "Objects/SniperRifle/sniper-rifle_mesh",
+            "Objects/MachineGun/machine-gun_mesh", "Objects/RocketLauncher/rocket-launcher_mesh", "Objects/Aliens/NestSwarmer/horror_lod",
+            "Objects/Suit/space_full", "Objects/Bot/Bot_x", "Objects/Light/Light1", "Objects/altSolar/altSolar_x", "Objects/Core/Core",
+            "Objects/ContainmentUnit/ContainmentUnit", "Objects/Centriforge/Plasma_Genorator", "Objects/altRelay/Relay",
+            "Objects/newAntiGrav/space_port", "Objects/Crate/box", "Objects/Flare/Flare", "Objects/Cryobed/cryo simplified",
+            "Objects/Water Pump/Water Pump",
+        };
+
         sealed class HiddenGame : Game
         {
             public HiddenGame()
@@ -49,7 +61,7 @@ namespace SpaceMiner.Tests
         {
             using var game = new HiddenGame();
             ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
-            using var content = new ContentManager(game.Services, Path.Combine(AppContext.BaseDirectory, "Content"));
+            using var content = new ContentManager(game.Services, "Content");
             body(game.GraphicsDevice, content);
         }
 
@@ -83,6 +95,21 @@ namespace SpaceMiner.Tests
                         technique.Passes[0].Apply();
                         device.DrawUserPrimitives(PrimitiveType.TriangleList, triangle, 0, 1);
                     }
+                }
+            });
+        }
+
+        [Fact]
+        public void EveryStaticModelLoadsWithBasicEffectMeshes()
+        {
+            WithDevice((device, content) =>
+            {
+                foreach (string name in Models)
+                {
+                    // The code names them with backslashes.
+                    Model model = content.Load<Model>(name.Replace('/', '\\'));
+                    Assert.True(model.Meshes[0].Effects[0] is BasicEffect, name);
+                    Assert.True(model.Meshes[0].BoundingSphere.Radius > 0, name);
                 }
             });
         }

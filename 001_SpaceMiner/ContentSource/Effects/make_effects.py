@@ -127,7 +127,8 @@ EFFECTS = [
      + VOXMAP_TECHNIQUES),
 
     # Technique 0 is the plain one and technique 1 the normal-mapped one (BaseModel selects them
-    # by index, AnimatedModel by name).
+    # by index, AnimatedModel by name). The placeholder models carry no texture, so the models'
+    # effects draw a flat colour.
     ("Modeleffects",
      [("xWorld", "matrix"), ("xView", "matrix"), ("xProjection", "matrix"), ("xColor", "float4", WHITE),
       ("xTexture", "texture"), ("xTextureNormal", "texture"), ("xSunDir", "float3"), ("xSunPower", "float"),
@@ -135,7 +136,7 @@ EFFECTS = [
       ("xLightColor", "float4"), ("xLightRadius", "float"), ("xBrightness", "float"),
       ("xAmbientColor", "float4"), ("xEyePosition", "float3")],
      ["xWorld", "xView", "xProjection"],
-     [("Textured", ("tex", "xTexture", "xColor")), ("TexturedNormal", ("tex", "xTexture", "xColor"))]),
+     [("Textured", ("color", "xColor")), ("TexturedNormal", ("color", "xColor"))]),
 
     ("ModelShaders/CustomSkinnedCollapsed",
      [("Texture", "texture"), ("TextureNorm", "texture"), ("World", "matrix"), ("WorldViewProj", "matrix"),
@@ -143,7 +144,7 @@ EFFECTS = [
       ("xBrightness", "float"), ("xLightDir", "float3"), ("xLightPos", "float3"), ("xLightColor", "float4"),
       ("xLightRadius", "float"), ("xAmbientColor", "float4")],
      ["WorldViewProj"],
-     [("Skinned", ("tex", "Texture"))]),
+     [("Skinned", ("rgba", 0.6, 0.6, 0.6, 1.0))]),
 
     ("MinimapEffect",
      [("xTexture", "texture"), ("xWorldViewProjection", "matrix"), ("xColor", "float4", WHITE)],
