@@ -17,6 +17,17 @@ namespace ModelPipeline
     {
         public override NodeContent Import(string filename, ContentImporterContext context)
         {
+            string name = Path.GetFileNameWithoutExtension(filename);
+            var root = new NodeContent { Name = name + "_root", Identity = new ContentIdentity(filename) };
+            root.Children.Add(ReadMesh(filename, name, null));
+            return root;
+        }
+
+        /// <summary>
+        /// Reads the .obj into a mesh; with a skin bone name, every vertex is weighted wholly to it.
+        /// </summary>
+        public static MeshContent ReadMesh(string filename, string name, string skinBone)
+        {
             var positions = new List<Vector3>();
             var uvs = new List<Vector2>();
             var normals = new List<Vector3>();
@@ -38,7 +49,6 @@ namespace ModelPipeline
                 }
             }
 
-            string name = Path.GetFileNameWithoutExtension(filename);
             MeshBuilder builder = MeshBuilder.StartMesh(name);
             // .obj faces wind counter-clockwise; XNA's front faces are clockwise.
             builder.SwapWindingOrder = true;
@@ -46,16 +56,17 @@ namespace ModelPipeline
                 builder.CreatePosition(p);
             int uvChannel = builder.CreateVertexChannel<Vector2>(VertexChannelNames.TextureCoordinate(0));
             int normalChannel = builder.CreateVertexChannel<Vector3>(VertexChannelNames.Normal(0));
+            int weightChannel = skinBone == null ? -1 : builder.CreateVertexChannel<BoneWeightCollection>(VertexChannelNames.Weights(0));
             builder.SetMaterial(new BasicMaterialContent { Name = "Placeholder", DiffuseColor = new Vector3(0.8f) });
             foreach (int[] c in corners)
             {
                 builder.SetVertexChannelData(uvChannel, uvs[c[1]]);
                 builder.SetVertexChannelData(normalChannel, normals[c[2]]);
+                if (weightChannel >= 0)
+                    builder.SetVertexChannelData(weightChannel, new BoneWeightCollection { new BoneWeight(skinBone, 1f) });
                 builder.AddTriangleVertex(c[0]);
             }
-            var root = new NodeContent { Name = name + "_root", Identity = new ContentIdentity(filename) };
-            root.Children.Add(builder.FinishMesh());
-            return root;
+            return builder.FinishMesh();
         }
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
