@@ -2,6 +2,8 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Prilerel;
+using Prilerel.Primitive;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -36,11 +38,11 @@ namespace SpaceMiner.Tests
         // Drawn through SpriteBatch, whose vertex shader runs before their pixel-only passes.
         static readonly string[] SpriteEffects = { "RadiationBar", "PostProcessEffects" };
 
-        // The static models BaseModel, SkySphere, PlanetRenderer and HudEffectRenderer load; all cast
-        // their mesh effects to BasicEffect.
+        // The sky, planet and helmet models (SkySphere, PlanetRenderer, HudEffectRenderer cast their
+        // mesh effects to BasicEffect) and the static models GameModels loads through BaseModel.
+        static readonly string[] SkyModels = { @"SkySphere\sphere", @"SkySphere\skysphere", @"SkySphere\HelmetHemisphere" };
         static readonly string[] Models =
         {
-            "SkySphere/sphere", "SkySphere/skysphere", "SkySphere/HelmetHemisphere",
             "Objects/Plasma Cannon/plasma cannon", "Objects/Pistol/light-pistol_mesh", "Objects/SniperRifle/sniper-rifle_mesh",
             "Objects/MachineGun/machine-gun_mesh", "Objects/RocketLauncher/rocket-launcher_mesh", "Objects/Aliens/NestSwarmer/horror_lod",
             "Objects/Suit/space_full", "Objects/Bot/Bot_x", "Objects/Light/Light1", "Objects/altSolar/altSolar_x", "Objects/Core/Core",
@@ -96,20 +98,36 @@ namespace SpaceMiner.Tests
                         device.DrawUserPrimitives(PrimitiveType.TriangleList, triangle, 0, 1);
                     }
                 }
+
+                // The engine's own wrapper sets its parameters with the types it uses.
+                var minimap = new MiniMapEffect(content.Load<Effect>("MinimapEffect")) { Texture = texture, DotColor = Vector4.One };
+                minimap.CurrentTechnique.Passes[0].Apply();
             });
         }
 
         [Fact]
-        public void EveryStaticModelLoadsWithBasicEffectMeshes()
+        public void ModelsLoadAndRenderThroughBaseModelWithTheModelEffects()
         {
             WithDevice((device, content) =>
             {
+                foreach (string name in SkyModels)
+                    Assert.True(content.Load<Model>(name).Meshes[0].Effects[0] is BasicEffect, name);
+
+                BaseModel.LoadEffects(content);
+                Assert.IsType<CustomSkinnedEffectCollapsed>(BaseModel.g_skinnedEffect);
+                var normals = new Texture2D(device, 1, 1);
                 foreach (string name in Models)
                 {
-                    // The code names them with backslashes.
-                    Model model = content.Load<Model>(name.Replace('/', '\\'));
-                    Assert.True(model.Meshes[0].Effects[0] is BasicEffect, name);
-                    Assert.True(model.Meshes[0].BoundingSphere.Radius > 0, name);
+                    var model = new BaseModel();
+                    // GameModels names them with backslashes.
+                    model.LoadContent(device, content, name.Replace('/', '\\'), BlendState.NonPremultiplied, DepthStencilState.Default);
+                    Assert.True(model.ScaleNorm > 0 && !float.IsInfinity(model.ScaleNorm), name);
+                    model.remapModel();
+                    if (name.EndsWith("box"))
+                        model.remapModelNorms(normals);
+                    // Sets every parameter of Modeleffects and selects technique 0 (1 with normals).
+                    model.Render(Matrix.Identity, Matrix.Identity, Matrix.Identity, Vector3.Down, 1f, Color.White, new GameTime(),
+                        Vector3.Forward, Vector3.Zero, Vector4.One, 10f, 1f, true, 1f, Vector4.One);
                 }
             });
         }
