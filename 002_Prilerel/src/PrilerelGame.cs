@@ -65,7 +65,7 @@ namespace Prilerel
         {
             int width = 1280, height = 720;
             // The title is used twice in the path, once for each of the two folder levels.
-            string gameOptionsFileName = string.Format("{0}\\SavedGames\\{1}\\{1}\\AllPlayers\\Options.xml", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Title);
+            string gameOptionsFileName = string.Format("{0}\\SavedGames\\{1}\\{1}\\AllPlayers\\Options.xml", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Title).Replace('\\', Path.DirectorySeparatorChar);
             bool isFullScreen = false;
             if (File.Exists(gameOptionsFileName))
             {
@@ -84,7 +84,7 @@ namespace Prilerel
             InputState.ScreenBounds = new Rectangle(0, 0, width, height);
         }
 
-        protected override void OnExiting(object sender, EventArgs e)
+        protected override void OnExiting(object sender, ExitingEventArgs e)
         {
             // Call the base class
             base.OnExiting(sender, e);
@@ -241,14 +241,16 @@ namespace Prilerel
 
             ScreenManager.ClearScreens(true);
 
-            PrilerelNetworkHandler.NetworkHandler.StopNetwork();
+            // The handler and particle manager are null in the error report when the game failed
+            // before LoadContent set them up.
+            PrilerelNetworkHandler.NetworkHandler?.StopNetwork();
 
             GlobalHelpers.tutorialsTemp = null;
 
             CleanupResources();
 
             StorageContainerIO.DeInit();
-            ParticleSystemManager.Manager.StopManager(false);
+            ParticleSystemManager.Manager?.StopManager(false);
 
             VLockChangeLog.FlushLog();
             WorldAvatarList.Flush();
@@ -263,7 +265,7 @@ namespace Prilerel
             bool ignore = IsNetworkSupported;
           
             ScreenManager.AddScreen(new BackgroundScreen(), null);
-            ScreenManager.AddScreen(new GameStartScreen(newIOFailure), null);
+            ScreenManager.AddScreen(new Screens.Menu.StartupSignInScreen(newIOFailure), null);
             ParticleSystemManager.Manager.StartManager(false);
 
         }

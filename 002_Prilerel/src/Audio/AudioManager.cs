@@ -175,6 +175,11 @@ namespace Prilerel.Audio
             return soundBank.GetCue( type.ToString() );
         }
 
+        public static Cue PlayCue( SoundType type, bool replace = true )
+        {
+            return PlayCue( type, null, replace );
+        }
+
         public static Cue PlayCue( SoundType type, string cueName, bool replace )
         {
             if( type == SoundType.GameMusic && !PlayMusic )
@@ -274,7 +279,9 @@ namespace Prilerel.Audio
         /// <param name="gameTime">Time elapsed since the last update</param>
         public static void Update( GameTime gameTime )
         {
-            audioEngine.Update();
+            // No engine when no audio was loaded, as in the error report.
+            if( audioEngine != null )
+                audioEngine.Update();
             UpdateFade( gameTime );
         }
 

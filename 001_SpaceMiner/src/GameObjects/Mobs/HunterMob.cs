@@ -2,11 +2,11 @@ using System;
 using AiLab.EntityObjects;
 using Microsoft.Xna.Framework;
 using Prilerel.Audio;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 using Prilerel.Primitive.Animated;
 using Prilerel.World;
-using SpaceMiner.GameWorld;
+using static SpaceMiner.GameWorld;
 using SpaceMiner.XM_TerrainSystem;
 
 namespace SpaceMiner.GameObjects.Mobs
@@ -47,7 +47,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
             _entityType = (byte)EntityBase.EntityTypes.HUNTER;
 
-            _model.setAnimationModel(_model, _model.Clips[(int)AnimationType.IDLE]);
+            ((AnimatedModel)_model).setAnimationModel((AnimatedModel)_model, ((AnimatedModel)_model).Clips[(int)AnimationType.IDLE]);
 
             queuedSound = SoundType.spacewolf_idle_k1;
             InitBaseStats();
