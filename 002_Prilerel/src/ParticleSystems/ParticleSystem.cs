@@ -108,7 +108,7 @@ namespace Prilerel.ParticleSystems
             }
 
             indexBuffer =
-                new IndexBuffer(device, typeof(ushort), indices.Length, BufferUsage.WriteOnly);
+                new IndexBuffer(device, IndexElementSize.SixteenBits, indices.Length, BufferUsage.WriteOnly);
 
             indexBuffer.SetData(indices);
         }

@@ -63,7 +63,7 @@ namespace Prilerel.Primitive
 			VertexFaceBuffer = new VertexBuffer(graphics, VertexPositionNormalTexture.VertexDeclaration, vertexCount, BufferUsage.WriteOnly);
 			VertexFaceBuffer.SetData(m_vertices, 0, vertexCount);
 
-			IndexFaceBuffer = new IndexBuffer(graphics, typeof(ushort), indexCount, BufferUsage.WriteOnly);
+			IndexFaceBuffer = new IndexBuffer(graphics, IndexElementSize.SixteenBits, indexCount, BufferUsage.WriteOnly);
 			IndexFaceBuffer.SetData(m_indices, 0, indexCount);
 		}
 

@@ -107,7 +107,7 @@ namespace Prilerel.Primitive
 
             // 16-bit indices are enough because the cube has only 24 vertices; the type here must
             // match the UInt16 array.
-            indexBuffer = new IndexBuffer(graphics, typeof(UInt16), 36, BufferUsage.WriteOnly);
+            indexBuffer = new IndexBuffer(graphics, IndexElementSize.SixteenBits, 36, BufferUsage.WriteOnly);
             indexBuffer.SetData(m_indices, 0, 36);
         }
 

@@ -33,7 +33,7 @@ namespace Prilerel.Primitive
 
       VertexFaceBuffer = new VertexBuffer(graphics, VertexPositionNormalTexture.VertexDeclaration, 4, BufferUsage.WriteOnly);
       VertexFaceBuffer.SetData<VertexPositionNormalTexture>(m_vertices);
-      IndexFaceBuffer = new IndexBuffer(graphics, typeof(UInt16), 6, BufferUsage.WriteOnly);
+      IndexFaceBuffer = new IndexBuffer(graphics, IndexElementSize.SixteenBits, 6, BufferUsage.WriteOnly);
       IndexFaceBuffer.SetData(m_indices);
 
     }

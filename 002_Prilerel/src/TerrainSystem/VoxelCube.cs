@@ -138,7 +138,7 @@ namespace Prilerel.TerrainSystem
             vertexBuffer = new VertexBuffer(graphics, VertexVOXPositionLightTexture.VertexDeclaration, vertices.Length, BufferUsage.WriteOnly);
             vertexBuffer.SetData<VertexVOXPositionLightTexture>(vertices, 0, vertices.Length);
             // typeof(ushort) selects 16-bit indices, enough for 24 vertices.
-            indexBuffer = new IndexBuffer(graphics, typeof(ushort), indices.Length, BufferUsage.WriteOnly);
+            indexBuffer = new IndexBuffer(graphics, IndexElementSize.SixteenBits, indices.Length, BufferUsage.WriteOnly);
             indexBuffer.SetData(indices);
         }
 
