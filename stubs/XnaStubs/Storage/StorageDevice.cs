@@ -10,9 +10,10 @@ namespace Microsoft.Xna.Framework.Storage
     public sealed class StorageDevice
     {
         /// <summary>
-        /// The folder the device stands for: the user's Personal folder. Only tests set another.
+        /// The folder the device stands for: the user's Personal folder, made if missing (on Linux it is
+        /// ~/Documents, which .NET names only once it exists). Only tests set another.
         /// </summary>
-        internal static string RootPath { get; set; } = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        internal static string RootPath { get; set; } = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
 
         /// <summary>
         /// Raised when a device is found to have come or gone: here, when the device's folder is
