@@ -780,6 +780,26 @@ namespace SpaceMiner.GameObjects
                 tool.Draw(this, gameTime, brightness);
         }
 
+        /// <summary>
+        /// Draws another machine's player in the suit model, its feet 1.5 along its down (where
+        /// PlayerBase.Intersect tests it), facing where it looks, lit by the local player's lamp.
+        /// </summary>
+        public override void DrawPlayer(Prilerel.Camera camera, GameTime gameTime, float ignore, Vector3 ignore2, Vector4 ingore4)
+        {
+            var model = BaseModel.GetModel("NETWORKPLAYERS");
+            var world = SpaceMiner.GameWorld.GAMEWORLD;
+            Matrix orientation = Prilerel.Helpers.DirectionCodeDecoder.GetRenderRotMatrix(Camera.LookVector, PersonalDown);
+            Matrix transform = Matrix.CreateScale(model.ScaleNorm) * orientation *
+                               Matrix.CreateTranslation(Position + PersonalDown * 1.5f - camera.position);
+
+            float radius;
+            Vector4 lightColor = PlayerOne.GetLightColor(out radius);
+            Vector3 light = Vector3.Normalize(camera.LookVector + PlayerOne.PersonalDown * 0.2f);
+            Vector3 reflect = Vector3.Transform(new Vector3(0, 0.1f, 0), camera.cameraRotation);
+            model.Render(camera.viewMatrix, camera.projectionMatrix, transform, world.LightDir, world.DayLightLevel(), 1, gameTime,
+                light, reflect, lightColor, radius, 1, false, world.Brightness, world.LightLevel(Position));
+        }
+
         #endregion
 
         #region Save and load
