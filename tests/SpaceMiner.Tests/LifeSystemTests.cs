@@ -11,12 +11,18 @@ using Xunit;
 
 namespace SpaceMiner.Tests
 {
+    /// <summary>
+    /// A single-player game: no network handler, which NetworkHandlerTests sets.
+    /// </summary>
+    [Collection("NetworkHandler")]
     public class LifeSystemTests : IDisposable
     {
         private static readonly GameTime Tick = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(0.1));
+        private readonly PrilerelNetworkHandler _networkHandler = PrilerelNetworkHandler.NetworkHandler;
 
         public LifeSystemTests()
         {
+            PrilerelNetworkHandler.NetworkHandler = null;
             LifeManager.PeacefulMode = false;
             List<EntityBase> templates = new List<EntityBase> { new EntityBase { _entityType = (byte)EntityBase.EntityTypes.HUNTER } };
             LifeManager.StartLifeSystem(7, Vector3.Zero, templates);
@@ -27,6 +33,7 @@ namespace SpaceMiner.Tests
         {
             LifeManager.StopLifeSystem();
             LifeManager.PeacefulMode = false;
+            PrilerelNetworkHandler.NetworkHandler = _networkHandler;
         }
 
         [Fact]

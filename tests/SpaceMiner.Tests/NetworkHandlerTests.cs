@@ -9,6 +9,7 @@ using Xunit;
 
 namespace SpaceMiner.Tests
 {
+    [Collection("NetworkHandler")]
     public class NetworkHandlerTests
     {
         /// <summary>
