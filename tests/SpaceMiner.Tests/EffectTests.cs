@@ -1,9 +1,11 @@
 using System;
+using AnimationAux;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
 using Prilerel.Primitive;
+using Prilerel.Primitive.Animated;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -61,7 +63,8 @@ namespace SpaceMiner.Tests
 
         static void WithDevice(Action<GraphicsDevice, ContentManager> body)
         {
-            using var game = new HiddenGame();
+            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
+            var game = new HiddenGame();
             ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
             using var content = new ContentManager(game.Services, "Content");
             body(game.GraphicsDevice, content);
@@ -113,6 +116,8 @@ namespace SpaceMiner.Tests
                 foreach (string name in SkyModels)
                     Assert.True(content.Load<Model>(name).Meshes[0].Effects[0] is BasicEffect, name);
 
+                // The engine keeps these two per process; this test's device needs its own.
+                BaseModel.g_colorEffect = BaseModel.g_skinnedEffect = null;
                 BaseModel.LoadEffects(content);
                 Assert.IsType<CustomSkinnedEffectCollapsed>(BaseModel.g_skinnedEffect);
                 var normals = new Texture2D(device, 1, 1);
@@ -129,6 +134,30 @@ namespace SpaceMiner.Tests
                     model.Render(Matrix.Identity, Matrix.Identity, Matrix.Identity, Vector3.Down, 1f, Color.White, new GameTime(),
                         Vector3.Forward, Vector3.Zero, Vector4.One, 10f, 1f, true, 1f, Vector4.One);
                 }
+            });
+        }
+
+        [Fact]
+        public void TheAlienLoadsAsAnAnimatedModelWithItsModelExtraAndDraws()
+        {
+            WithDevice((device, content) =>
+            {
+                // The engine keeps these two per process; this test's device needs its own.
+                BaseModel.g_colorEffect = BaseModel.g_skinnedEffect = null;
+                BaseModel.LoadEffects(content);
+                var alien = new AnimatedModel();
+                alien.LoadContent(device, content, @"Objects\Aliens\Alien1\alien_anim_XNA_FBX", BlendState.NonPremultiplied, DepthStencilState.Default);
+                alien.remapSkinnedModel(null);
+
+                Assert.IsType<ModelExtra>(alien.Model.Tag);
+                Assert.IsType<CustomSkinnedEffectCollapsed>(alien.Model.Meshes[0].Effects[0]);
+                // HunterMob plays frame segments of clip 0 up to frame 500, at 30 frames a second.
+                Assert.True(alien.Clips[0].Duration >= 500 / 30.0);
+                // The mobs draw a copy, as HunterMob does.
+                var hunter = new AnimatedModel(alien);
+                hunter.PlayClipSegment(0, 40, true, false, false);
+                hunter.UpdateDPos(0.5f);
+                hunter.Draw(new Camera(), Matrix.Identity, Vector3.Down, 1f, Vector3.Forward, Vector3.Zero, Vector4.One, 10f, Vector4.One, 1f);
             });
         }
     }

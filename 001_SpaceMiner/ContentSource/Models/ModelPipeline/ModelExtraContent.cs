@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 namespace ModelPipeline
 {
     /// <summary>
-    /// Build-time form of the skinned model's Tag (AnimationAux.ModelExtra at run time).
+    /// Build-time form of the skinned model's Tag (AnimationAux.ModelExtra at run time), written by ModelExtraWriter.
     /// </summary>
     public class ModelExtraContent
     {
