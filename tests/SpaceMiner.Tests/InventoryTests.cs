@@ -1,8 +1,10 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
+using Prilerel;
+using Prilerel.Audio;
 using Prilerel.IO;
 using Prilerel.Network;
+using Prilerel.Screens;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using Xunit;
@@ -11,11 +13,33 @@ namespace SpaceMiner.Tests
 {
     /// <summary>
     /// Items, storage and crafting as the game makes them: items come from ItemFactory and recipes
-    /// from the shipped "Recipes" content through RecipeCodex.
+    /// from the shipped "Recipes" content through RecipeCodex. ItemFactory makes its items (the
+    /// pick's glow and model) on the screen manager's GraphicsDevice, so these need DISPLAY (Xvfb).
     /// </summary>
+    [Collection("GraphicsDevice")]
     public class InventoryTests
     {
         static readonly PrilerelNetworkGamer Gamer = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
+
+        sealed class HiddenGame : Game
+        {
+            public HiddenGame() { new GraphicsDeviceManager(this); Content.RootDirectory = "Content"; }
+        }
+
+        /// <summary>
+        /// What the game has loaded before it makes any item: the screen manager's device, sounds,
+        /// models and the item data.
+        /// </summary>
+        static Game NewScreenManager()
+        {
+            var game = new HiddenGame();
+            ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+            GlobalHelpers.screenManager = new ScreenManager(game);
+            AudioManager.LoadAudioContent("spaceminer");
+            GameModels.LoadContent(game.GraphicsDevice, game.Content);
+            ItemFactory.Initialize(game.Content);
+            return game;
+        }
 
         static Player NewPlayer()
         {
@@ -32,6 +56,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void BackpackHoldsWhatIsAddedAndRefusesWhenFull()
         {
+            using var game = NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("DayTrek II");
             var tank = ItemFactory.GetItem("o24u Tank");
 
@@ -48,7 +73,8 @@ namespace SpaceMiner.Tests
         [Fact]
         public void RecipeCraftsFromTheIngredientsHeldAndNotWhenOneShort()
         {
-            RecipeCodex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
+            using var game = NewScreenManager();
+            RecipeCodex.Initialize(game.Content);
             Recipe steelBar = RecipeCodex.Codex.Properties["Steel Bar"];
             var player = NewPlayer();
             player.AddToInventory(ItemFactory.GetItem("Iron Ore", 4));
@@ -67,6 +93,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void BackpackPackedToABufferUnpacksWithTheSameItems()
         {
+            using var game = NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("Outlander OpPack");
             backpack.Add(ItemFactory.GetItem("Iron Ore", 40));
             backpack.Add(ItemFactory.GetItem("Bigboy"));
