@@ -499,11 +499,16 @@ namespace SpaceMiner.GameObjects
             if (item == null)
                 return false;
 
-            bool added = (hotbar && HotItems.Add(item)) || (PersonalStore != null && PersonalStore.Add(item));
+            bool onHotbar = hotbar && HotItems.Add(item);
+            bool added = onHotbar || (PersonalStore != null && PersonalStore.Add(item));
             if (added)
                 item.SetOwner(this);
             else if (dropOnFull)
                 Drop(item);
+
+            // An item landing in the selected slot is taken up at once.
+            if (onHotbar)
+                HotItems.Update(item);
 
             return added;
         }
@@ -775,6 +780,26 @@ namespace SpaceMiner.GameObjects
                 tool.Draw(this, gameTime, brightness);
         }
 
+        /// <summary>
+        /// Draws another machine's player in the suit model, its feet 1.5 along its down (where
+        /// PlayerBase.Intersect tests it), facing where it looks, lit by the local player's lamp.
+        /// </summary>
+        public override void DrawPlayer(Prilerel.Camera camera, GameTime gameTime, float ignore, Vector3 ignore2, Vector4 ingore4)
+        {
+            var model = BaseModel.GetModel("NETWORKPLAYERS");
+            var world = SpaceMiner.GameWorld.GAMEWORLD;
+            Matrix orientation = Prilerel.Helpers.DirectionCodeDecoder.GetRenderRotMatrix(Camera.LookVector, PersonalDown);
+            Matrix transform = Matrix.CreateScale(model.ScaleNorm) * orientation *
+                               Matrix.CreateTranslation(Position + PersonalDown * 1.5f - camera.position);
+
+            float radius;
+            Vector4 lightColor = PlayerOne.GetLightColor(out radius);
+            Vector3 light = Vector3.Normalize(camera.LookVector + PlayerOne.PersonalDown * 0.2f);
+            Vector3 reflect = Vector3.Transform(new Vector3(0, 0.1f, 0), camera.cameraRotation);
+            model.Render(camera.viewMatrix, camera.projectionMatrix, transform, world.LightDir, world.DayLightLevel(), 1, gameTime,
+                light, reflect, lightColor, radius, 1, false, world.Brightness, world.LightLevel(Position));
+        }
+
         #endregion
 
         #region Save and load
@@ -814,6 +839,7 @@ namespace SpaceMiner.GameObjects
             {
                 HotItems.Deserialize(hotbar);
                 HotItems.SetOwner(this);
+                HotItems.Update(HotItems.CurrentItem);
             }
 
             if (PersonalStore != null)
@@ -871,6 +897,7 @@ namespace SpaceMiner.GameObjects
 
             HotItems.UnPack(buffer);
             HotItems.SetOwner(this);
+            HotItems.Update(HotItems.CurrentItem);
             if (PersonalStore != null)
                 PersonalStore.Setup();
         }
