@@ -28,7 +28,8 @@ namespace SpaceMiner.Tests
 
         /// <summary>
         /// What the game has loaded before it makes any item: the screen manager's device, sounds,
-        /// models and the item data.
+        /// models and the item data. The Game is not disposed: disposing a Game shuts MonoGame's
+        /// audio down for the whole test process.
         /// </summary>
         static Game NewScreenManager()
         {
@@ -56,7 +57,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void BackpackHoldsWhatIsAddedAndRefusesWhenFull()
         {
-            using var game = NewScreenManager();
+            NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("DayTrek II");
             var tank = ItemFactory.GetItem("o24u Tank");
 
@@ -73,7 +74,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void RecipeCraftsFromTheIngredientsHeldAndNotWhenOneShort()
         {
-            using var game = NewScreenManager();
+            var game = NewScreenManager();
             RecipeCodex.Initialize(game.Content);
             Recipe steelBar = RecipeCodex.Codex.Properties["Steel Bar"];
             var player = NewPlayer();
@@ -93,7 +94,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void BackpackPackedToABufferUnpacksWithTheSameItems()
         {
-            using var game = NewScreenManager();
+            NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("Outlander OpPack");
             backpack.Add(ItemFactory.GetItem("Iron Ore", 40));
             backpack.Add(ItemFactory.GetItem("Bigboy"));
