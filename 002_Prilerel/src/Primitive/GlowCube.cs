@@ -105,8 +105,8 @@ namespace Prilerel.Primitive
             vertexBuffer = new VertexBuffer(graphics, VertexPositionNormalTexture.VertexDeclaration, 24, BufferUsage.WriteOnly);
             vertexBuffer.SetData<VertexPositionNormalTexture>(m_vertices, 0, 24);
 
-            // 16-bit indices are enough because the cube has only 24 vertices; the size here must
-            // match the UInt16 array (MonoGame's IndexBuffer(Type) overload cannot size a type).
+            // 16-bit indices are enough because the cube has only 24 vertices; the type here must
+            // match the UInt16 array.
             indexBuffer = new IndexBuffer(graphics, IndexElementSize.SixteenBits, 36, BufferUsage.WriteOnly);
             indexBuffer.SetData(m_indices, 0, 36);
         }
