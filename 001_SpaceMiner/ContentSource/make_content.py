@@ -93,9 +93,14 @@ T['MenuTextures/Crafting/create-button'] = (128, 40, BUTTON)
 for i in range(21):
     T['MenuTextures/GroundScanner/Metal_Detector.%d' % i] = (256, 256, PANEL)
 
+SHEETS = ['Textures/MenuTextures/Dialog/Checkbox.png', 'Textures/MenuTextures/Dialog/radiobutton.png']
+
 
 def png(path, w, h, rgba):
     raw = b''.join(b'\x00' + bytes(rgba) * w for _ in range(h))
+    if path in SHEETS:  # 2 x 2 frames: the right column (Selected) has a mark, the bottom row (focus) is lit
+        cell = lambda x, y: WHITE if x >= w // 2 and w // 8 <= x % (w // 2) < w * 3 // 8 and h // 8 <= y % (h // 2) < h * 3 // 8 else (LIT if y >= h // 2 else rgba)
+        raw = b''.join(b'\x00' + b''.join(bytes(cell(x, y)) for x in range(w)) for y in range(h))
     chunk = lambda t, d: struct.pack('>I', len(d)) + t + d + struct.pack('>I', zlib.crc32(t + d) & 0xffffffff)
     os.makedirs(os.path.dirname(path) or '.', exist_ok=True)
     with open(path, 'wb') as f:

@@ -16,6 +16,7 @@ namespace SpaceMiner
         private const string NAME_SET = "Set";
         private OptionsIO m_options;
         private ButtonGroup m_buttons = new ButtonGroup();
+        private Button m_setButton;
 
         public ResolutionDialog(OptionsIO options) : base("Screen Resolution")
         {
@@ -55,9 +56,9 @@ namespace SpaceMiner
             }
             m_buttons.Select(MenuEntries[selectIndex] as RadioButton);
 
-            Button okButton = AddButton(NAME_SET);
+            m_setButton = AddButton(NAME_SET);
             base.LoadContent();
-            okButton.Position = new Vector2(CenterHorizontal(okButton), InnerBounds.Bottom - okButton.Height);
+            m_setButton.Position = new Vector2(CenterHorizontal(m_setButton), InnerBounds.Bottom - m_setButton.Height);
         }
 
         /// <summary>
@@ -73,7 +74,10 @@ namespace SpaceMiner
             for (int i = 0; i < MenuEntries.Count; i++)
             {
                 MenuEntry entry = MenuEntries[i];
-                if (yPosition + entry.Height > InnerBounds.Bottom)
+                // Set is pinned below the columns by LoadContent.
+                if (entry == m_setButton)
+                    continue;
+                if (yPosition + entry.Height > InnerBounds.Bottom - m_setButton.Height)
                 {
                     // The loop's increment makes this prevColumn. For example, with a header at 6
                     // and entry 10 overflowing, layout resumes at entry 6.
@@ -98,6 +102,15 @@ namespace SpaceMiner
                 }
             }
         }
+        /// <summary>
+        /// The entries keep the places LayoutMenu gave them; only their state is updated.
+        /// </summary>
+        protected override void UpdateMenu(GameTime gameTime)
+        {
+            for (int i = 0; i < MenuEntries.Count; i++)
+                MenuEntries[i].Update(this, i == MenuIndex, gameTime);
+        }
+
         public override void HandleClick(Button button)
         {
             if (button.Text == NAME_SET)
