@@ -18,7 +18,7 @@ namespace SpaceMiner
             {
                 int upgradeIndex = 0;
                 string fileName = string.Format("{0}\\SavedGames\\Xenominer\\Xenominer\\AllPlayers\\Options.xm",
-                    Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                    Environment.GetFolderPath(Environment.SpecialFolder.Personal)).Replace('\\', System.IO.Path.DirectorySeparatorChar);
 
                 string upgradeString = string.Empty;
                 if (File.Exists(fileName))

@@ -172,7 +172,7 @@ namespace SpaceMiner.Screens
                 try
                 {
                     var filePath = string.Format("{0}\\SavedGames\\Xenominer\\Xenominer\\AllPlayers\\Options.xm",
-                        Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                        Environment.GetFolderPath(Environment.SpecialFolder.Personal)).Replace('\\', System.IO.Path.DirectorySeparatorChar);
 
                     using (System.IO.FileStream fileStream = System.IO.File.Open(filePath, System.IO.FileMode.OpenOrCreate))
                     {
