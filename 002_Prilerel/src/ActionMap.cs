@@ -63,7 +63,7 @@ namespace Prilerel
         {
             return
                 string.Format(@"{0}\SavedGames\Xenominer\Xenominer\AllPlayers\KeyMaps.xml",
-                              Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                              Environment.GetFolderPath(Environment.SpecialFolder.Personal)).Replace('\\', Path.DirectorySeparatorChar);
         }
 
         private void Load()
