@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -14,8 +15,13 @@ namespace SpaceMiner.Tests
     [Collection("GraphicsDevice")]
     public class AudioTests
     {
-        static AudioTests()
+        public AudioTests()
         {
+            // A Game disposed by an earlier test shut OpenAL down but left SoundEffect's state at
+            // initialized; set it back so Initialize brings OpenAL up again, as a new game would.
+            FieldInfo state = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            state.SetValue(null, Enum.ToObject(state.FieldType, 0));
+            SoundEffect.Initialize();
             // The name XenominerGame hands to PrilerelGame; Settings.XML comes from the working folder.
             AudioManager.LoadAudioContent("spaceminer");
         }

@@ -63,8 +63,7 @@ namespace SpaceMiner.Tests
 
         static void WithDevice(Action<GraphicsDevice, ContentManager> body)
         {
-            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
-            var game = new HiddenGame();
+            using var game = new HiddenGame();
             ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
             using var content = new ContentManager(game.Services, "Content");
             body(game.GraphicsDevice, content);

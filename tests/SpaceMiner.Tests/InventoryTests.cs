@@ -28,8 +28,7 @@ namespace SpaceMiner.Tests
 
         /// <summary>
         /// What the game has loaded before it makes any item: the screen manager's device, sounds,
-        /// models and the item data. The Game is not disposed: disposing a Game shuts MonoGame's
-        /// audio down for the whole test process.
+        /// models and the item data.
         /// </summary>
         static Game NewScreenManager()
         {
@@ -57,7 +56,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void BackpackHoldsWhatIsAddedAndRefusesWhenFull()
         {
-            NewScreenManager();
+            using var game = NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("DayTrek II");
             var tank = ItemFactory.GetItem("o24u Tank");
 
@@ -74,7 +73,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void RecipeCraftsFromTheIngredientsHeldAndNotWhenOneShort()
         {
-            var game = NewScreenManager();
+            using var game = NewScreenManager();
             RecipeCodex.Initialize(game.Content);
             Recipe steelBar = RecipeCodex.Codex.Properties["Steel Bar"];
             var player = NewPlayer();
@@ -94,7 +93,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void BackpackPackedToABufferUnpacksWithTheSameItems()
         {
-            NewScreenManager();
+            using var game = NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("Outlander OpPack");
             backpack.Add(ItemFactory.GetItem("Iron Ore", 40));
             backpack.Add(ItemFactory.GetItem("Bigboy"));
