@@ -49,10 +49,6 @@ namespace SpaceMiner.Tests
                 new ClientConnectionsIO { LocalConnection = new ConnectionDescription { GamerTag = "Tester", IP = "127.0.0.1", Port = 14250 } }.Save();
                 StorageContainerIO.DeInit();
 
-                // The GL contexts of games that earlier tests disposed would be deleted in this game's
-                // first frame, after SDL has restarted, which crashes: let them go, as ErrorReporter does.
-                ((System.Collections.IList)typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice).GetField("_disposeContexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-
                 // As GameManager.Run does, but a failure fails the test instead of opening the
                 // error report.
                 using (var game = new WatchedGame())
