@@ -54,7 +54,8 @@ namespace SpaceMiner.Tests
         [Fact]
         public void SaveCopiesTheControlsAndWritesOptionsXml()
         {
-            using (var game = new XenominerGame())
+            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
+            var game = new XenominerGame();
             {
                 // As the game's LoadContent: a device, the fonts, the network handler, the options.
                 GameManager.Game = game;
