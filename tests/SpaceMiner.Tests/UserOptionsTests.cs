@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using Prilerel;
+using Prilerel.Audio;
 using Prilerel.IO;
 using Prilerel.Network;
 using Prilerel.Screens;
@@ -23,6 +24,9 @@ namespace SpaceMiner.Tests
     {
         readonly string _personal = StorageDevice.RootPath;
         readonly string _root = Path.Combine(Path.GetTempPath(), "UserOptionsTests-" + Guid.NewGuid().ToString("N"));
+        // Save turns the game's sound on or off: put back as found for the other tests.
+        readonly bool _music = AudioManager.PlayMusic, _sounds = AudioManager.PlaySounds;
+        readonly bool _defaultMusic = AudioManager.DefaultPlayMusic, _defaultSounds = AudioManager.DefaultPlaySound;
 
         /// <summary>
         /// Puts chosen controls on the dialog in place of LoadContent's full set.
@@ -45,6 +49,11 @@ namespace SpaceMiner.Tests
 
         public void Dispose()
         {
+            GameManager.Game = null;
+            AudioManager.PlayMusic = _music;
+            AudioManager.PlaySounds = _sounds;
+            AudioManager.DefaultPlayMusic = _defaultMusic;
+            AudioManager.DefaultPlaySound = _defaultSounds;
             StorageContainerIO.DeInit();
             StorageDevice.RootPath = _personal;
             if (Directory.Exists(_root))
@@ -54,43 +63,36 @@ namespace SpaceMiner.Tests
         [Fact]
         public void SaveCopiesTheControlsAndWritesOptionsXml()
         {
-            // Not disposed: disposing a Game shuts MonoGame's audio down for the whole test process.
+            // As the game's LoadContent: a device, the fonts and menu textures, the network handler,
+            // the options. Not disposed: disposing a Game shuts MonoGame's audio down for the whole
+            // test process.
             var game = new XenominerGame();
-            {
-                // As the game's LoadContent: a device, the fonts, the network handler, the options.
-                GameManager.Game = game;
-                ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
-                GameFonts.Initialize<XenoMinerFonts>(game.Content);
-                NetworkManager.Initialize();
-                OptionsIO.InitializeOptions();
-                SpriteFont font = XenoMinerFonts.MediumDigitalFont;
+            GameManager.Game = game;
+            ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+            GameFonts.Initialize<XenoMinerFonts>(game.Content);
+            LookAndFeel.LoadContent(game.Content);
+            NetworkManager.Initialize();
+            OptionsIO.InitializeOptions();
+            SpriteFont font = XenoMinerFonts.MediumDigitalFont;
 
-                var dialog = new Dialog { ScreenManager = game.ScreenManager };
-                dialog.Put(new Checkbox(font, "Invert Y") { Selected = true });
-                dialog.Put(new Checkbox(font, "Music") { Selected = false });
-                dialog.Put(new Slider(font, "Brightness", 0, 100) { Value = 80 });
-                try
-                {
-                    dialog.HandleClick(new Button(font, "Save"));
-                }
-                finally
-                {
-                    GameManager.Game = null;
-                }
+            var dialog = new Dialog { ScreenManager = game.ScreenManager };
+            dialog.Put(new Checkbox(font, "Invert Y") { Selected = true });
+            dialog.Put(new Checkbox(font, "Music") { Selected = false });
+            dialog.Put(new Slider(font, "Brightness", 0, 100) { Value = 80 });
+            dialog.HandleClick(new Button(font, "Save"));
 
-                OptionsIO saved = OptionsIO.Options;
-                Assert.True(saved.InvertY);
-                Assert.False(saved.PlayMusic);
-                Assert.Equal(80, saved.Brightness);
-                // With no Effects checkbox and no Sensitivity slider the values read false and 0.
-                Assert.False(saved.PlaySounds);
-                Assert.Equal(0, saved.Sensitivity);
+            OptionsIO saved = OptionsIO.Options;
+            Assert.True(saved.InvertY);
+            Assert.False(saved.PlayMusic);
+            Assert.Equal(80, saved.Brightness);
+            // With no Effects checkbox and no Sensitivity slider the values read false and 0.
+            Assert.False(saved.PlaySounds);
+            Assert.Equal(0, saved.Sensitivity);
 
-                var reread = new OptionsIO();
-                Assert.True(reread.Load());
-                Assert.True(reread.InvertY);
-                Assert.Equal(80, reread.Brightness);
-            }
+            var reread = new OptionsIO();
+            Assert.True(reread.Load());
+            Assert.True(reread.InvertY);
+            Assert.Equal(80, reread.Brightness);
         }
     }
 }
