@@ -64,9 +64,8 @@ namespace SpaceMiner.Tests
         public void SaveCopiesTheControlsAndWritesOptionsXml()
         {
             // As the game's LoadContent: a device, the fonts and menu textures, the network handler,
-            // the options. Not disposed: disposing a Game shuts MonoGame's audio down for the whole
-            // test process.
-            var game = new XenominerGame();
+            // the options.
+            using var game = new XenominerGame();
             GameManager.Game = game;
             ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
             GameFonts.Initialize<XenoMinerFonts>(game.Content);
