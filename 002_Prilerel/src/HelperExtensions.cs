@@ -27,7 +27,7 @@ namespace Prilerel
 		public static string GetValidPathName(this string text, SpriteFont font, Int32 maxLength)
 		{
 			//escapes any illegal chars
-			String illegalChars = "";
+			String illegalChars = new string(System.IO.Path.GetInvalidFileNameChars());
 			var regex = new Regex(string.Format("[{0}]", Regex.Escape(illegalChars)));
 			//we escape illegal chars then have the StringCleaner check for illegal/unsupported font chars
 			text = StringCleaner.GetCleanString(regex.Replace(text, ""),font);

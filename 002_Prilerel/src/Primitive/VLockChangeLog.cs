@@ -428,7 +428,10 @@ namespace Prilerel.Primitive
 
                     Vector3i worldPos = new Vector3i(worldX, worldY, worldZ);
                     Structure testStruct = World.World.WORLD.StructFlowSystem.FindStructure(worldPos);
-                    testStruct.ResetViability();
+                    // A structure placed while its vlock generates is queued for the world thread and
+                    // may not be registered yet; it starts not viable anyway.
+                    if (testStruct != null)
+                        testStruct.ResetViability();
                 }
 
 
