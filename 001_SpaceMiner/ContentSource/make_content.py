@@ -33,8 +33,8 @@ T = {
     'MenuTextures/Done_button_inactive': (128, 40, BUTTON), 'MenuTextures/Keyboard_Mapper': (900, 450, PANEL),
     'MenuTextures/XboxController': (900, 450, PANEL), 'MenuTextures/GroundScanner/selection': (64, 64, LIT),
     'MenuTextures/Inventory/inventory': (1000, 600, PANEL), 'MenuTextures/Inventory/inventory-popup': (300, 200, PANEL),
-    'MenuTextures/Inventory/itemDark': (48, 48, PANEL), 'MenuTextures/Inventory/itemLight': (48, 48, BUTTON),
-    'MenuTextures/Inventory/itemSelect': (48, 48, LIT), 'MenuTextures/Inventory/spaceman': (160, 300, BUTTON),
+    'MenuTextures/Inventory/itemDark': (58, 40, PANEL), 'MenuTextures/Inventory/itemLight': (58, 40, BUTTON),  # a cell: 8 with 3 px gaps in 488 x 40
+    'MenuTextures/Inventory/itemSelect': (58, 40, LIT), 'MenuTextures/Inventory/spaceman': (160, 300, BUTTON),
     'MenuTextures/Inventory/storageSlot': (48, 48, BUTTON),
     'MenuTextures/Networking/available-crew': (600, 400, PANEL), 'MenuTextures/Networking/mining-zones': (600, 400, PANEL),
     'MenuTextures/Networking/background-with-title-text': (960, 540, PANEL),
