@@ -30,7 +30,7 @@ namespace SpaceMiner.Tests
         /// What the game has loaded before it makes any item: the screen manager's device, sounds,
         /// models and the item data.
         /// </summary>
-        static Game NewScreenManager()
+        internal static Game NewScreenManager()
         {
             var game = new HiddenGame();
             ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();

@@ -15,6 +15,7 @@ namespace SpaceMiner.Tests
     /// The player as the game makes it: PlayerSystem creates the host's player, with the default
     /// kit saved, in a storage folder of its own.
     /// </summary>
+    [Collection("GraphicsDevice")]
     public class PlayerTests : IDisposable
     {
         const string World = "World1";
@@ -23,16 +24,24 @@ namespace SpaceMiner.Tests
         readonly string _personal = StorageDevice.RootPath;
         readonly string _root = Path.Combine(Path.GetTempPath(), "PlayerTests-" + Guid.NewGuid().ToString("N"));
 
+        readonly Microsoft.Xna.Framework.Game _game = InventoryTests.NewScreenManager();
+
         public PlayerTests()
         {
+            // As the game's LoadContent: the network handler the player's gear asks about trial mode.
+            NetworkManager.Initialize();
             Directory.CreateDirectory(_root);
             StorageDevice.RootPath = _root;
             StorageContainerIO.InitializeDevice();
             StorageContainerIO.InitializeStorageContainer("Xenominer");
+            // The world's folder, as a new world has, in a container listed as at start.
+            StorageContainerIO.GetDirectoryNamesOnStartup();
+            StorageContainerIO.UseStorageContainer((sc, world) => { sc.VerifyDirectory((string)world); return true; }, World);
         }
 
         public void Dispose()
         {
+            _game.Dispose();
             StorageContainerIO.DeInit();
             StorageDevice.RootPath = _personal;
             if (Directory.Exists(_root))
