@@ -35,6 +35,8 @@ using Prilerel.GameObjects;
 using SpaceMiner.GameObjects.Mobs;
 using SpaceMiner.Networking.NetMessages.WorldChange;
 using Prilerel.TerrainSystem;
+using SpaceMiner.Screens.Hud;
+using static SpaceMiner.EffectVoxMap;
 
 
 namespace SpaceMiner
@@ -763,7 +765,7 @@ namespace SpaceMiner
             SkySphere.Draw(Player.PlayerOne.PlayerController, DayLightLevel(), (float)gameplayTime.TimeOfDay.TotalHours);
             
             PlanetRenderer.Draw(Player.PlayerOne.PlayerController, (float)gameplayTime.TimeOfDay.TotalHours);
-            ShootingStar.Draw(gameTime, Player.PlayerOne.PlayerController);
+            AuroraRenderer.DrawAurora(gameTime, Player.PlayerOne.PlayerController);
             
             SkySphere.DrawAtmosphere(Player.PlayerOne.PlayerController, DayLightLevel(), (float)gameplayTime.TimeOfDay.TotalHours);
 
