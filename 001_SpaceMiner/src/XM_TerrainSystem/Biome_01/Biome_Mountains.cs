@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 
 using SpaceMiner.GameObjects;
+using SpaceMiner.InventoryDisplay;
 using SpaceMiner.XM_TerrainSystem;
 using SpaceMiner.XM_TerrainSystem.Biome_01;
 using Prilerel;
