@@ -7,6 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Prilerel.IO;
 using Prilerel.TerrainSystem;
 using SpaceMiner.XM_TerrainSystem;
+using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.Items;
 using Xunit;
 using ZalbeTo;
 
@@ -43,19 +45,16 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void EveryRecipeMakesAndNeedsShippedItems()
+        public void EveryShippedRecipeMakesAndNeedsItemsTheFactoryMakes()
         {
-            ContentManager content = NewContent();
-            var items = content.Load<Dictionary<string, ItemProperty>>("Items");
-            var recipes = content.Load<List<RecipeProperty>>("Recipes");
-
-            Assert.NotEmpty(recipes);
-            // RecipeCodex keys recipes by name and throws on a repeat.
-            Assert.Equal(recipes.Count, recipes.Select(recipe => recipe.RecipeName).Distinct().Count());
-            Assert.All(recipes, recipe =>
+            // As the game's LoadResources: ItemFactory.Initialize on the shipped content, then the recipes.
+            using var game = InventoryTests.NewScreenManager();
+            RecipeCodex.Initialize(game.Content);
+            Assert.NotEmpty(RecipeCodex.Codex.Properties);
+            Assert.All(RecipeCodex.Codex.RecipeList, recipe =>
             {
-                Assert.Contains(recipe.CraftItem.ItemName, items.Keys);
-                Assert.All(recipe.RequiredItems, required => Assert.Contains(required.ItemName, items.Keys));
+                Assert.NotNull(RecipeCodex.serialEntryToItem(recipe.CraftItem));
+                Assert.All(recipe.RequiredItems, required => Assert.NotNull(RecipeCodex.serialEntryToItem(required)));
             });
         }
 
