@@ -34,7 +34,9 @@ namespace SpaceMiner.Tests
             StorageDevice.RootPath = _root;
             StorageContainerIO.InitializeDevice();
             StorageContainerIO.InitializeStorageContainer("Xenominer");
-            // The world's folder, as a new world has, in a container listed as at start.
+            // The world's folder, as a new world has, in a container listed as at start, and the
+            // world open, so its files are listed.
+            Prilerel.GlobalHelpers.worldName = World;
             StorageContainerIO.GetDirectoryNamesOnStartup();
             StorageContainerIO.UseStorageContainer((sc, world) => { sc.VerifyDirectory((string)world); return true; }, World);
         }
@@ -42,6 +44,7 @@ namespace SpaceMiner.Tests
         public void Dispose()
         {
             _game.Dispose();
+            Prilerel.GlobalHelpers.worldName = null;
             StorageContainerIO.DeInit();
             StorageDevice.RootPath = _personal;
             if (Directory.Exists(_root))
