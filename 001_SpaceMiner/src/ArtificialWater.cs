@@ -27,7 +27,8 @@ namespace SpaceMiner
         }
 
         protected StringBuilder stringBuilder = new StringBuilder();
-        public override void Draw(SpriteBatch spriteBatch, GameTime gameTime)
+
+        protected void DrawValue(SpriteBatch spriteBatch)
         {
             // One StringBuilder is cleared and reused each frame.
             stringBuilder.Length = 0;
@@ -37,6 +38,11 @@ namespace SpaceMiner
             int offset = (int)Prilerel.Screens.GameFonts.MediumFont.MeasureString(stringBuilder).X;
             spriteBatch.DrawString(Prilerel.Screens.GameFonts.MediumFont, stringBuilder, new Vector2(725 - offset, 18), Color.Black);
             spriteBatch.DrawString(Prilerel.Screens.GameFonts.MediumFont, stringBuilder, new Vector2(724 - offset, 17), Prilerel.GlobalHelpers.HudGreenColor);
+        }
+
+        public override void Draw(SpriteBatch spriteBatch, GameTime gameTime)
+        {
+            DrawValue(spriteBatch);
 
             // The caller's batch must already have begun. It is ended so the meter can be drawn
             // with the effect, then restarted with a default Begin(), not with the caller's

@@ -39,7 +39,7 @@ namespace SpaceMiner.Tests
             World.WORLD = world;
             try
             {
-                VLockData vlock = Generate(1234, 2, 3);
+                VLockData vlock = TerrainTests.Generate(1234, 2, 3);
                 int surface = vlock.HeightMap[5 + 7 * 16];
                 Assert.NotEqual((byte)VoxelType.Air, vlock.GetVoxel_Forced(5, surface, 7));
 
@@ -47,7 +47,7 @@ namespace SpaceMiner.Tests
                 VLockChangeLog.LogChange(2 * 16 + 5, surface, 3 * 16 + 7, (byte)VoxelType.Air);
                 VLockChangeLog.LogChange(2 * 16 + 9, surface + 1, 3 * 16 + 9, structure);
 
-                vlock = Generate(1234, 2, 3);
+                vlock = TerrainTests.Generate(1234, 2, 3);
                 VLockChangeLog.ApplyLog(vlock, new List<Vector3i>(), new List<Vector3i>());
 
                 Assert.Equal((byte)VoxelType.Air, vlock.GetVoxel_Forced(5, surface, 7));
@@ -58,20 +58,6 @@ namespace SpaceMiner.Tests
                 World.WORLD = null;
                 VLockChangeLog.FlushLog();
             }
-        }
-
-        private static VLockData Generate(int worldSeed, int vlockX, int vlockZ)
-        {
-            var oreMap = new OreMap();
-            oreMap.Init(worldSeed);
-            var rockMap = new RockMap();
-            rockMap.Init(worldSeed);
-
-            var biome = new Biome_Mountains(oreMap, rockMap);
-            var vlock = new VLockData();
-            vlock.Init(vlockX, vlockZ, false);
-            biome.GenerateBiomeTerrain(vlock, 0f, 0f, 0f, 0f, (byte)biome.SurfaceType);
-            return vlock;
         }
     }
 }

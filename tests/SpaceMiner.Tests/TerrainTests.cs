@@ -17,7 +17,7 @@ namespace SpaceMiner.Tests
     [Collection("GraphicsDevice")]
     public class TerrainTests
     {
-        private static VLockData Generate(int worldSeed, int vlockX, int vlockZ)
+        internal static VLockData Generate(int worldSeed, int vlockX, int vlockZ)
         {
             var codex = new Xenominer_VoxelTypeCodex();
             codex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
