@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using Prilerel;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
@@ -235,6 +236,47 @@ namespace SpaceMiner.Tests
             float charge = battery.PowerAmount;
 
             Assert.Equal(charge, Charge(w, battery));
+        }
+
+        [Fact]
+        public void LightDiskLightsTheVoxelsAroundItInItsColour()
+        {
+            using var w = new DeviceWorld();
+            w.Place(ItemFactory.GetItem("Red Light"), 8, 64, 8);
+            w.Relight();
+
+            int light = w.Vlock.GetLight(10, 64, 8);
+            Assert.True(((light >> 4) & 15) > ((light >> 8) & 15), light.ToString("X"));
+        }
+
+        [Fact]
+        public void GravPadLiftsWhatIsAboveIt()
+        {
+            using var w = new DeviceWorld();
+            var above = new Vector3d(8.5, 67.5, 8.5);
+            bool lifted;
+            Vector3 falling = GravityUtility.ApplyGravity(above, Vector3.Zero, Vector3.Down, 0.1f, out lifted);
+            Assert.False(lifted);
+
+            w.Place(ItemFactory.GetItem("Xenotech Gravity Platform"), 8, 64, 8);
+            Vector3 velocity = GravityUtility.ApplyGravity(above, Vector3.Zero, Vector3.Down, 0.1f, out lifted);
+
+            Assert.True(lifted);
+            Assert.True(velocity.Y > falling.Y, velocity + " " + falling);
+        }
+
+        [Fact]
+        public void PlayerReachesTheirContainmentUnitThroughARelay()
+        {
+            using var w = new DeviceWorld();
+            var unit = (Containment)ItemFactory.GetItem("Stasis Containment Unit");
+            w.Place(unit, 2, 64, 2);
+            Assert.True(unit.Add(ItemFactory.GetItem("Iron Ore", 5)));
+            Assert.Empty(w.Player.GetExternalStorage(true));
+
+            w.Place(ItemFactory.GetItem("DataEnergy Relay 5x"), 14, 64, 14);
+
+            Assert.Same(unit, Assert.Single(w.Player.GetExternalStorage(true)));
         }
     }
 }
