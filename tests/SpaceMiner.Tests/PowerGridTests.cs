@@ -278,5 +278,17 @@ namespace SpaceMiner.Tests
 
             Assert.Same(unit, Assert.Single(w.Player.GetExternalStorage(true)));
         }
+
+        [Fact]
+        public void CoreAddsItsProcessingPowerWhereARelayReachesIt()
+        {
+            using var w = new DeviceWorld();
+            w.Place(ItemFactory.GetItem("Threadless Process Array"), 2, 64, 2);
+            Assert.Equal(1, w.GameWorld.GetProcessingPower(new Vector2(40, 40)));
+
+            w.Place(ItemFactory.GetItem("DataEnergy Relay 5x"), 14, 64, 14);
+
+            Assert.Equal(101, w.GameWorld.GetProcessingPower(new Vector2(40, 40)));
+        }
     }
 }
