@@ -1,0 +1,188 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Prilerel;
+using Prilerel.Network;
+using Prilerel.Screens;
+using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.Items;
+using SpaceMiner.Screens;
+using SpaceMiner.Screens.Crafting;
+using Xunit;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// Crafting through the pack's crafting screen and the gear the game puts on a new player
+    /// (Equipinator2000.DefaultEquip). Makes a GraphicsDevice and needs DISPLAY (Xvfb).
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class CraftingTests
+    {
+        static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
+        static readonly PrilerelNetworkGamer Gamer = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
+
+        /// <summary>
+        /// The crafting screen opened from the pack, with the recipe list and Select in reach.
+        /// </summary>
+        class PackForge : CraftingScreen
+        {
+            public PackForge(Player player) : base(player, 0, true) { }
+
+            /// <summary>
+            /// Moves down the page to the recipe and draws a frame, which reads the selection.
+            /// </summary>
+            public void Pick(string recipe)
+            {
+                while (!(ItemList.SelectedItem is RecipeEntry entry && entry.Recipe.Name == recipe))
+                    Assert.True(ItemList.MoveDown(), recipe);
+                _update = true;
+                Draw(Frame);
+            }
+
+            public void Press()
+            {
+                Select();
+                Draw(Frame);
+            }
+        }
+
+        /// <summary>
+        /// The game with its fonts and resources loaded as its LoadContent loads them.
+        /// </summary>
+        class Loaded : XenominerGame
+        {
+            public Loaded()
+            {
+                GameManager.Game = this;
+                ((IGraphicsDeviceManager)Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+                GlobalHelpers.screenManager = ScreenManager;
+                AudioTests.RestartAudio();
+                LoadFonts();
+                PrilerelResources.Load(GraphicsDevice, Content);
+                LoadResources();
+                NetworkManager.Initialize();
+                ScreenManager.Initialize();
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                GameManager.Game = null;
+                base.Dispose(disposing);
+            }
+        }
+
+        /// <summary>
+        /// The game loaded, and a new player kitted out by the Equipinator.
+        /// </summary>
+        static Game NewGame(out Player player)
+        {
+            var game = new Loaded();
+            player = new Player(Gamer, false);
+            Equipinator2000.DefaultEquip(player);
+            return game;
+        }
+
+        static PackForge OpenForge(Player player, string category)
+        {
+            player.LastPackMenu = category;
+            var forge = new PackForge(player);
+            GlobalHelpers.screenManager.AddScreen(forge, PlayerIndex.One);
+            return forge;
+        }
+
+        static int Held(Player player, string name)
+        {
+            return player.AvailableTypes(name).Amount;
+        }
+
+        [Fact]
+        public void CraftingScreenMakesTheRecipeAndTakesItsIngredients()
+        {
+            using var game = NewGame(out Player player);
+            player.AddToInventory(ItemFactory.GetItem("Surface Regolith", 5));
+            player.AddToInventory(ItemFactory.GetItem("Light Basalt", 2));
+            var forge = OpenForge(player, "Building");
+
+            // Concrete: 2 regolith and 1 basalt make 4. Select picks the recipe, then crafts one.
+            forge.Pick("Concrete");
+            forge.Press();
+            forge.Press();
+
+            Assert.Equal(4, Held(player, "Concrete"));
+            Assert.Equal(3, Held(player, "Surface Regolith"));
+            Assert.Equal(1, Held(player, "Light Basalt"));
+        }
+
+        [Fact]
+        public void CraftingScreenRefusesARecipeWithAnIngredientMissing()
+        {
+            using var game = NewGame(out Player player);
+            player.AddToInventory(ItemFactory.GetItem("Surface Regolith", 4));
+            var forge = OpenForge(player, "Building");
+
+            forge.Pick("Concrete");
+            forge.Press();
+            forge.Press();
+
+            Assert.Equal(0, Held(player, "Concrete"));
+            Assert.Equal(4, Held(player, "Surface Regolith"));
+        }
+
+        [Fact]
+        public void EquippingAFullTankRaisesTheOxygenTheHudReads()
+        {
+            using var game = NewGame(out Player player);
+            float hours = player.Tank.Capacity;
+            Assert.True(player.PersonalStore.Breathe(ref hours));
+            Assert.Equal(0, (int)player.Oxygen);
+
+            player.Equip((Tank)ItemFactory.GetItem("Bigboy"), true);
+
+            Assert.Equal(100, (int)player.Oxygen);
+        }
+
+        [Fact]
+        public void ARechargeCraftedChargesTheBatteryInsteadOfGoingToThePack()
+        {
+            using var game = NewGame(out Player player);
+            Assert.True(player.UsePower(100f));
+            player.AddToInventory(ItemFactory.GetItem("Copper Ore", 2));
+
+            // One Copper-Zinc Recharge is 100; the ExtreMax holds 250.
+            Assert.True(RecipeCodex.Codex.Properties["Copper-Zinc Recharge"].Craft(player, 1));
+
+            Assert.Equal(100, (int)player.BatteryLevel);
+            Assert.Equal(0, Held(player, "Copper Ore"));
+            Assert.Equal(0, Held(player, "Copper-Zinc Recharge"));
+        }
+
+        [Fact]
+        public void BreathingPastAnEmptyTankSwitchesToTheFullestInThePack()
+        {
+            using var game = NewGame(out Player player);
+            var spare = (Tank)ItemFactory.GetItem("RJ-45");
+            Assert.True(player.PersonalStore.GearSlots.Add(spare));
+
+            // The o24u's 6 hours run out and the last 2 come from the spare.
+            float hours = 8f;
+            Assert.True(player.PersonalStore.Breathe(ref hours));
+
+            Assert.Same(spare, player.Tank);
+            Assert.Equal(22f, player.GetHoursOfAir(), 3);
+        }
+
+        [Fact]
+        public void NanotechMedRestoresFullHealth()
+        {
+            using var game = NewGame(out Player player);
+            player.TakeDamage(40f);
+
+            var med = player.GetItems().OfType<NanotechMed>().Single();
+            Assert.True(med.Activate(player, Frame, 0f, false, PressState.DOWN, out bool used));
+
+            Assert.Equal(player.MaxHitPoints, player.HitPoints);
+            Assert.Equal(1, med.Amount);
+        }
+    }
+}
