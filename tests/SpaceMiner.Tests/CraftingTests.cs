@@ -7,7 +7,9 @@ using Prilerel.Screens;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.Screens;
+using SpaceMiner.InventoryDisplay;
 using SpaceMiner.Screens.Crafting;
+using SpaceMiner.Screens.Inventory;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -140,6 +142,28 @@ namespace SpaceMiner.Tests
             player.Equip((Tank)ItemFactory.GetItem("Bigboy"), true);
 
             Assert.Equal(100, (int)player.Oxygen);
+        }
+
+        [Fact]
+        public void TheInventoryFigureSwapsTheHelmetInItsLampSlot()
+        {
+            using var game = NewGame(out Player player);
+            var figure = new Avatar(player, new InventoryItems(GameFonts.SmallFont), null);
+            figure.LoadContent(game.Content);
+            figure.Initialize(new Rectangle(0, 0, 160, 300));
+            var phoenix = (Helmet)ItemFactory.GetItem("Phoenix Helm");
+            // As GameWorld sets the view up when play starts; taking a helmet off resets its zoom.
+            player.PlayerController.Camera.ResetCamera(game.GraphicsDevice.Viewport.AspectRatio);
+
+            // As InventoryScreen swaps a held helmet with the one worn: the lamp slot gives up the
+            // worn helmet and takes the held one.
+            Assert.True(figure.Select(new Point(100, 130)));
+            BaseItem worn = figure.Select();
+            Assert.True(figure.CanAdd(phoenix));
+            figure.Add(phoenix);
+
+            Assert.Equal("MineXL Helmet", worn.Name);
+            Assert.Same(phoenix, player.GetEquipedItem(GearType.Helmet));
         }
 
         [Fact]

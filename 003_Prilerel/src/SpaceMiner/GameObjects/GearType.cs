@@ -32,7 +32,7 @@ namespace SpaceMiner.GameObjects
         Boots = Feet,
         Backpack = Storage,
         ThrusterPack = Tank,
-        Flashlight = Belt,
+        Flashlight = Head,
         Pick = Tool,
         Drill = Tool,
         All = Tool,
