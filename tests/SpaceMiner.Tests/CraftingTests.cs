@@ -167,6 +167,24 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void ABiggerBackpackTakesOverTheOldOnesItemsAndGear()
+        {
+            using var game = NewGame(out Player player);
+            var spare = (Tank)ItemFactory.GetItem("Bigboy");
+            player.PersonalStore.GearSlots.Add(spare);
+            player.PersonalStore.Add(ItemFactory.GetItem("Iron Ore", 30));
+            var outlander = (Backpack)ItemFactory.GetItem("Outlander OpPack");
+
+            player.Equip(outlander, true);
+
+            Assert.Same(outlander, player.PersonalStore);
+            Assert.Equal(30, outlander.GetAvailableTypes("Iron Ore").Amount);
+            Assert.Contains(spare, outlander.GearSlots.GetTanks());
+            Assert.Equal(18f, player.GetHoursOfAir(), 3);
+            Assert.Equal("DayTrek II", outlander.GetItem("DayTrek II").Name);
+        }
+
+        [Fact]
         public void ARechargeCraftedChargesTheBatteryInsteadOfGoingToThePack()
         {
             using var game = NewGame(out Player player);

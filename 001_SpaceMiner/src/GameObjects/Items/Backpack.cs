@@ -49,7 +49,7 @@ namespace SpaceMiner.GameObjects.Items
             // Undroppable leftovers are forced into the last slots. Example: Size 10 with 3 of
             // them gives index 7, so slots 7 to 9 take them. If there are more than Size, only the
             // first Size are placed.
-            var moveItems = excessItems.Where(item => !item.Droppable).ToList();
+            var moveItems = excessItems.Where(item => item != null && !item.Droppable).ToList();
             var index = this.Size - moveItems.Count;
             index = index < 0 ? 0 : index;
             for (int i = index; i < this.Size; i++)
