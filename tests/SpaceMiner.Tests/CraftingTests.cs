@@ -50,6 +50,28 @@ namespace SpaceMiner.Tests
         }
 
         /// <summary>
+        /// The Centriforge's repair screen, with its list and Select in reach.
+        /// </summary>
+        class RepairBench : ItemFixScreen
+        {
+            public RepairBench(Player player) : base(player, 1) { }
+
+            public void Pick(BaseItem item)
+            {
+                while (!(ItemList.SelectedItem is RepairEntry entry && entry.Item == item))
+                    Assert.True(ItemList.MoveDown(), item.Name);
+                _update = true;
+                Draw(Frame);
+            }
+
+            public void Press()
+            {
+                Select();
+                Draw(Frame);
+            }
+        }
+
+        /// <summary>
         /// The game with its fonts and resources loaded as its LoadContent loads them.
         /// </summary>
         class Loaded : XenominerGame
@@ -129,6 +151,25 @@ namespace SpaceMiner.Tests
 
             Assert.Equal(0, Held(player, "Concrete"));
             Assert.Equal(4, Held(player, "Surface Regolith"));
+        }
+
+        [Fact]
+        public void RepairScreenMendsADamagedHelmetForPartOfItsRecipe()
+        {
+            using var game = NewGame(out Player player);
+            Gear helmet = player.GetEquipedItem(GearType.Helmet);
+            helmet.SetDamage(40f);
+            player.AddToInventory(ItemFactory.GetItem("Steel Bar", 3));
+            var bench = new RepairBench(player);
+            GlobalHelpers.screenManager.AddScreen(bench, PlayerIndex.One);
+
+            // 40% of the MineXL's 2 steel bars and 2 glass rounds down to none; the largest
+            // ingredient is charged once instead.
+            bench.Pick(helmet);
+            bench.Press();
+
+            Assert.Equal(0f, helmet.Damage);
+            Assert.Equal(2, Held(player, "Steel Bar"));
         }
 
         [Fact]
