@@ -185,26 +185,48 @@ namespace SpaceMiner.Tests
             Assert.Equal(100, (int)player.Oxygen);
         }
 
+        /// <summary>
+        /// As InventoryScreen swaps a held piece of gear with the one worn in a slot of the
+        /// figure; returns the piece taken off.
+        /// </summary>
+        static BaseItem SwapOnFigure(Game game, Player player, Point slot, Gear held)
+        {
+            // As GameWorld sets the view up when play starts; taking a helmet off resets its zoom.
+            player.PlayerController.Camera.ResetCamera(game.GraphicsDevice.Viewport.AspectRatio);
+            var figure = new Avatar(player, new InventoryItems(GameFonts.SmallFont), null);
+            figure.LoadContent(game.Content);
+            figure.Initialize(new Rectangle(0, 0, 160, 300));
+
+            Assert.True(figure.Select(slot));
+            BaseItem worn = figure.Select();
+            Assert.True(figure.CanAdd(held));
+            figure.Add(held);
+            return worn;
+        }
+
         [Fact]
         public void TheInventoryFigureSwapsTheHelmetInItsLampSlot()
         {
             using var game = NewGame(out Player player);
-            var figure = new Avatar(player, new InventoryItems(GameFonts.SmallFont), null);
-            figure.LoadContent(game.Content);
-            figure.Initialize(new Rectangle(0, 0, 160, 300));
             var phoenix = (Helmet)ItemFactory.GetItem("Phoenix Helm");
-            // As GameWorld sets the view up when play starts; taking a helmet off resets its zoom.
-            player.PlayerController.Camera.ResetCamera(game.GraphicsDevice.Viewport.AspectRatio);
 
-            // As InventoryScreen swaps a held helmet with the one worn: the lamp slot gives up the
-            // worn helmet and takes the held one.
-            Assert.True(figure.Select(new Point(100, 130)));
-            BaseItem worn = figure.Select();
-            Assert.True(figure.CanAdd(phoenix));
-            figure.Add(phoenix);
-
-            Assert.Equal("MineXL Helmet", worn.Name);
+            Assert.Equal("MineXL Helmet", SwapOnFigure(game, player, new Point(100, 130), phoenix).Name);
             Assert.Same(phoenix, player.GetEquipedItem(GearType.Helmet));
+        }
+
+        [Fact]
+        public void ATankSwappedOnTheFigureIsTheOneBreathedFrom()
+        {
+            using var game = NewGame(out Player player);
+            var bigboy = (Tank)ItemFactory.GetItem("Bigboy");
+
+            BaseItem worn = SwapOnFigure(game, player, new Point(30, 10), bigboy);
+            float hours = 1f;
+            player.PersonalStore.Breathe(ref hours);
+
+            Assert.Equal("o24u Tank", worn.Name);
+            Assert.Equal(11f, player.GetHoursOfAir(), 3);
+            Assert.Equal(91, (int)player.Oxygen);
         }
 
         [Fact]

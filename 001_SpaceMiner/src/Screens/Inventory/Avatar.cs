@@ -247,6 +247,8 @@ namespace SpaceMiner.Screens.Inventory
             if (gear != null && gear.Type == SelectedType)
             {
                 Player.Equip(gear, false);
+                // The gear slots hold the worn tank and battery, so they take the new one.
+                Player.PersonalStore.Setup();
                 // Equipping a backpack also refreshes the inventory screen's backpack view.
                 if(gear.Type == GearType.Backpack)
                 {
