@@ -43,10 +43,11 @@ namespace SpaceMiner
                 MenuEntries.Add(new AwardEntry(Font, a));
             }
 
-            // Called after the entries are added so a description can show before the first move.
-            UpdateDescription();
-
             base.LoadContent();
+
+            // Called after base.LoadContent selects the first entry, so its description shows
+            // before the first move.
+            UpdateDescription();
         }
 
         protected override bool MoveDown()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -10,8 +11,11 @@ using Prilerel;
 using Prilerel.Network;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
 using SpaceMiner.Screens;
+using SpaceMiner.Statistics;
+using SpaceMiner.Statistics.SpaceMinerAwards;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -24,6 +28,7 @@ namespace SpaceMiner.Tests
     public class MenuJobTests
     {
         static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
+        static readonly PrilerelNetworkGamer Miner = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
 
         /// <summary>
         /// Shows the entries and one menu update.
@@ -179,6 +184,74 @@ namespace SpaceMiner.Tests
             {
                 ActionMap.Map[GameActions.Jump] = jump;
             }
+        }
+
+        [Fact]
+        public void AFirstJumpEarnsOneGiantLeapAtTheNextCheck()
+        {
+            var second = new GameTime(TimeSpan.FromSeconds(1.1), TimeSpan.FromSeconds(1.1));
+            Run((game, players) =>
+            {
+                var player = new Player(Miner, false);
+                Player.PlayerOne = player;
+                try
+                {
+                    // The award as InitializeAwards finds it in the game's assembly; the world
+                    // updates the manager each frame.
+                    var awards = new AwardManager();
+                    var leap = new LeapAward();
+                    awards.AwardLookup.Add(leap.AwardTitle, leap);
+                    awards.Update(second);
+                    Assert.False(leap.Awarded);
+
+                    player.PlayerController.JumpHandler();
+                    awards.Update(second);
+
+                    Assert.True(leap.Awarded);
+                    Assert.Equal(leap.AwardTitle, awards.AwardPopups.Single().AwardTitle);
+                }
+                finally
+                {
+                    Player.PlayerOne = null;
+                }
+            });
+        }
+
+        [Fact]
+        public void ATutorialShowsOnlyWithShowTutorialsOn()
+        {
+            Run((game, players) =>
+            {
+                Player.PlayerOne = new Player(Miner, false);
+                // A page shows while the player stands on solid ground.
+                typeof(Prilerel.GameObjects.PlayerController).GetProperty("FootVoxel").SetValue(Player.PlayerOne.PlayerController, ZalbeTo.VoxelType.Dirt);
+                // The world as its options and tutorials use it, without its terrain.
+                var world = GameWorld.GAMEWORLD = (GameWorld)RuntimeHelpers.GetUninitializedObject(typeof(GameWorld));
+                world.tutorials = new TutorialManager();
+                var options = new OptionsIO();
+                try
+                {
+                    options.ShowTutorials = false;
+                    world.SetOptions(options);
+                    GameWorld.ShowTutorial(TutorialTypes.FirstSunRise);
+                    world.tutorials.Update(Frame);
+                    game.ScreenManager.Update(Frame);
+                    Assert.Empty(game.ScreenManager.GetScreens().OfType<TutorialScreen>());
+
+                    options.ShowTutorials = true;
+                    world.SetOptions(options);
+                    GameWorld.ShowTutorial(TutorialTypes.FirstLoad);
+                    world.tutorials.Update(Frame);
+                    game.ScreenManager.Update(Frame);
+                    Assert.Single(game.ScreenManager.GetScreens().OfType<TutorialScreen>());
+                }
+                finally
+                {
+                    TutorialManager.StopShowing = false;
+                    GameWorld.GAMEWORLD = null;
+                    Player.PlayerOne = null;
+                }
+            });
         }
 
         [Fact]

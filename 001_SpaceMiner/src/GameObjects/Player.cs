@@ -66,7 +66,6 @@ namespace SpaceMiner.GameObjects
         private byte _teamId;
         private bool _lowAirWarned;
         private bool _veryLowAirWarned;
-        private Vector3 _lastPosition;
 
         #endregion
 
@@ -86,7 +85,6 @@ namespace SpaceMiner.GameObjects
             HotItems.SetOwner(this);
             SubSystem = new SubSystem(this);
             HitPoints = MaxHitPoints;
-            _lastPosition = Position;
 
             if (!isNetworkPlayer)
             {
@@ -737,8 +735,7 @@ namespace SpaceMiner.GameObjects
             Logger.AddCeilingTime(dt);
             Logger.AddWallTime(dt);
             if (IsOnGround())
-                Logger.AddMetersWalked(Vector3.Distance(_lastPosition, Position));
-            _lastPosition = Position;
+                Logger.AddMetersWalked((float)PlayerController.MoveDistance);
             Logger.FurthestDistanceTravelled = Math.Max(Logger.FurthestDistanceTravelled, Vector3.Distance(PlayerController.SpawnPosition, Position));
 
             // Air: a game hour of air for each game hour.
