@@ -53,7 +53,7 @@ namespace SpaceMiner.Tests
 
         // The arena's VLock (0, 0), taken from the generation queue and left empty, as a generator
         // that places nothing would leave it. Its neighbours have no data.
-        static VLockData ArenaVlock(out VDataManager_Arena world)
+        internal static VLockData ArenaVlock(out VDataManager_Arena world)
         {
             world = new VDataManager_Arena();
             world.Initialize();

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using Prilerel.Network;
+using Prilerel.Primitive;
+using Prilerel.RenderProcessors;
+using Prilerel.Structures;
+using Prilerel.TerrainSystem;
+using Prilerel.World;
+using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.BotScripts;
+using SpaceMiner.GameObjects.Items;
+using SpaceMiner.XM_TerrainSystem;
+using Xunit;
+using ZalbeTo;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// Bots as the game runs them: a script from the bot screen's list, compiled with its macros,
+    /// given to a bot the player deploys, run frame by frame in a world of known voxels.
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class BotTests : IDisposable
+    {
+        static readonly PrilerelNetworkGamer Host = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
+
+        readonly Game _game = InventoryTests.NewScreenManager();
+        readonly VLockData _vlock;
+        readonly VoxelTypeCodex _codex = VET_TerrainSystem._voxelCodex;
+
+        public BotTests()
+        {
+            NetworkManager.Initialize();
+            // The game world over the arena's VLock (0, 0), all air until a test sets voxels; no
+            // world thread runs.
+            VDataManager_Arena data;
+            _vlock = VoxelWorldTests.ArenaVlock(out data);
+            // The shipped voxel types, as the game loads them (VoxelWorldTests keeps its own).
+            var codex = new Xenominer_VoxelTypeCodex();
+            codex.Initialize(_game.Content);
+            VET_TerrainSystem._voxelCodex = codex;
+            var world = (World)RuntimeHelpers.GetUninitializedObject(typeof(World));
+            Set(world, "_vDataManager", data);
+            Set(world, "_voxelLock", new object());
+            Set(world, "_voxelCmdList", new List<SetVoxelCommand>());
+            world.StructFlowSystem = new StructuresAndSystemsManager();
+            world.StructFlowSystem.InitializeSystems(new StructureSystem());
+            World.WORLD = world;
+            var gameWorld = (GameWorld)RuntimeHelpers.GetUninitializedObject(typeof(GameWorld));
+            gameWorld.world = world;
+            gameWorld.WorldItems = new WorldItems();
+            gameWorld._bots = new BotContainer();
+            gameWorld.botPrograms = new Dictionary<string, BotScript>();
+            GameWorld.GAMEWORLD = gameWorld;
+
+            Player.PlayerOne = new Player(Host, false);
+            Player.PlayerOne.Equip((Backpack)ItemFactory.GetItem("DayTrek II"), false);
+        }
+
+        public void Dispose()
+        {
+            GameWorld.GAMEWORLD = null;
+            World.WORLD = null;
+            VLockChangeLog.FlushLog();
+            VET_TerrainSystem._voxelCodex = _codex;
+            _game.Dispose();
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        /// <summary>
+        /// The player, standing at the cell given and looking along -Z, deploys the bot item with
+        /// the script; the bot is run at 60 frames a second until it has come back.
+        /// </summary>
+        static Bot Run(BotScript script, Vector3 at, BotItem item)
+        {
+            bool valid = false;
+            string program = script.BotCommands(ref valid);
+            Assert.True(valid);
+            Player.PlayerOne.PlayerController.SetPositionOnInit(at + new Vector3(0.5f));
+            Player.PlayerOne.Camera.LookVector = Vector3.Forward;
+            Player.PlayerOne.AddBot(program, script.types, item);
+            Bot bot = GameWorld.GAMEWORLD._bots.GetBot(0);
+
+            var step = TimeSpan.FromSeconds(1 / 60.0);
+            for (int frame = 0; frame < 60 * 60 && !bot.done; frame++)
+                bot.Update(new GameTime(TimeSpan.FromTicks(step.Ticks * frame), step));
+            Assert.True(bot.done);
+            return bot;
+        }
+
+        [Fact]
+        public void BotMovesTurnsAndMinesAsItsScriptSaysAndTheVoxelComesBackInItsCargo()
+        {
+            _vlock.SetVoxel(6, 70, 6, (byte)VoxelType.COPPER_ORE);
+            var script = new BotScript { Name = "Dig", botScript = "0Armfaf" };
+            script.SetMacro('A', "mfmf");
+            var item = new BotItem();
+            Player.PlayerOne.AddToInventory(item);
+
+            Bot bot = Run(script, new Vector3(4, 70, 8), item);
+
+            // Two cells along -Z, a right turn to +X, one cell on; the ore ahead is dug.
+            Assert.Equal(new Vector3(5, 70, 6), bot.Position);
+            Assert.Equal(Vector3.Right, bot.facing);
+            Assert.Equal(1, Player.PlayerOne.PersonalStore.GetItem(ItemFactory.GetItem(VoxelType.COPPER_ORE).Name).Amount);
+            // The bot comes back to its item when the script ends.
+            Assert.False(item.Deployed);
+        }
+    }
+}
