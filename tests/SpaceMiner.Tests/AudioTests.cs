@@ -17,13 +17,18 @@ namespace SpaceMiner.Tests
     {
         public AudioTests()
         {
+            RestartAudio();
+            // The name XenominerGame hands to PrilerelGame; Settings.XML comes from the working folder.
+            AudioManager.LoadAudioContent("spaceminer");
+        }
+
+        internal static void RestartAudio()
+        {
             // A Game disposed by an earlier test shut OpenAL down but left SoundEffect's state at
             // initialized; set it back so Initialize brings OpenAL up again, as a new game would.
             FieldInfo state = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             state.SetValue(null, Enum.ToObject(state.FieldType, 0));
             SoundEffect.Initialize();
-            // The name XenominerGame hands to PrilerelGame; Settings.XML comes from the working folder.
-            AudioManager.LoadAudioContent("spaceminer");
         }
 
         [Fact]

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Storage;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
@@ -13,6 +15,7 @@ using Prilerel.World;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.BotScripts;
 using SpaceMiner.GameObjects.Items;
+using SpaceMiner.IO;
 using SpaceMiner.XM_TerrainSystem;
 using Xunit;
 using ZalbeTo;
@@ -28,13 +31,18 @@ namespace SpaceMiner.Tests
     {
         static readonly PrilerelNetworkGamer Host = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
 
-        readonly Game _game = InventoryTests.NewScreenManager();
+        readonly Game _game;
         readonly VLockData _vlock;
         readonly VoxelTypeCodex _codex = VET_TerrainSystem._voxelCodex;
 
         public BotTests()
         {
+            // The bot's cue plays, so OpenAL must be up again after an earlier test's game.
+            AudioTests.RestartAudio();
+            _game = InventoryTests.NewScreenManager();
+            // The network handler with the signed-in gamer, as after the game's sign-in.
             NetworkManager.Initialize();
+            PrilerelNetworkHandler.NetworkHandler.ThisGamer = Host;
             // The game world over the arena's VLock (0, 0), all air until a test sets voxels; no
             // world thread runs.
             VDataManager_Arena data;
@@ -63,6 +71,8 @@ namespace SpaceMiner.Tests
 
         public void Dispose()
         {
+            // As the game does on leaving the world: the bots' cues stop.
+            GameWorld.GAMEWORLD._bots.StopSound();
             GameWorld.GAMEWORLD = null;
             World.WORLD = null;
             VLockChangeLog.FlushLog();
@@ -113,6 +123,53 @@ namespace SpaceMiner.Tests
             Assert.Equal(1, Player.PlayerOne.PersonalStore.GetItem(ItemFactory.GetItem(VoxelType.COPPER_ORE).Name).Amount);
             // The bot comes back to its item when the script ends.
             Assert.False(item.Deployed);
+        }
+
+        [Fact]
+        public void ScriptsAndBotsSavedWithTheWorldLoadBackAndThePlayersBotIsItsOwnAgain()
+        {
+            string personal = StorageDevice.RootPath;
+            string root = Path.Combine(Path.GetTempPath(), "BotTests-" + Guid.NewGuid().ToString("N"));
+            PlayerTests.OpenWorld(root);
+            PrilerelNetworkHandler.NetworkHandler.ThisGamer = Host;
+            try
+            {
+                var script = new BotScript { Name = "Walk", botScript = "1Ar" };
+                script.SetMacro('A', "mf");
+                script.types[2] = (VoxelTypeItem)ItemFactory.GetItem("Dark Basalt");
+                GameWorld.GAMEWORLD.botPrograms[script.Name] = script;
+                var item = new BotItem();
+                Player.PlayerOne.AddToInventory(item);
+                bool valid = false;
+                Player.PlayerOne.AddBot(script.BotCommands(ref valid), script.types, item);
+                Bot bot = GameWorld.GAMEWORLD._bots.GetBot(0);
+
+                // What GameWorld.Save writes, then what a load reads before the world starts.
+                Assert.True(new PlayerIO(Player.PlayerOne).Save("World1"));
+                Assert.True(new BotIOList(GameWorld.GAMEWORLD._bots).Save("World1"));
+                Assert.True(new BotScriptIOList(GameWorld.GAMEWORLD.botPrograms).Save("World1"));
+                GameWorld.GAMEWORLD._bots = new BotContainer();
+                GameWorld.GAMEWORLD.botPrograms = new Dictionary<string, BotScript>();
+                Player.PlayerOne = new Player(Host, false);
+                Assert.True(new PlayerIO(Player.PlayerOne).Load("World1"));
+                Assert.True(new BotIOList().Load("World1"));
+                Assert.True(new BotScriptIOList().Load("World1"));
+                Player.PlayerOne.ConnectBots(GameWorld.GAMEWORLD._bots);
+
+                BotScript loadedScript = GameWorld.GAMEWORLD.botPrograms["Walk"];
+                Assert.Equal("1Ar", loadedScript.botScript);
+                Assert.Equal("mf", loadedScript.GetMacro('A'));
+                Assert.Equal("Dark Basalt", loadedScript.types[2].Name);
+                Bot loaded = GameWorld.GAMEWORLD._bots.GetBot(0);
+                Assert.Equal(bot.Position, loaded.Position);
+                Assert.Equal("1mfr", loaded.commands);
+                Assert.NotNull(loaded.Item);
+                Assert.Same(loaded.Item, Player.PlayerOne.HotItems.GetBot(loaded.BotId.Value));
+            }
+            finally
+            {
+                PlayerTests.CloseWorld(personal, root);
+            }
         }
     }
 }

@@ -28,10 +28,18 @@ namespace SpaceMiner.Tests
 
         public PlayerTests()
         {
+            OpenWorld(_root);
+        }
+
+        /// <summary>
+        /// Storage in a folder of the test's own, with the world's folder open.
+        /// </summary>
+        internal static void OpenWorld(string root)
+        {
             // As the game's LoadContent: the network handler the player's gear asks about trial mode.
             NetworkManager.Initialize();
-            Directory.CreateDirectory(_root);
-            StorageDevice.RootPath = _root;
+            Directory.CreateDirectory(root);
+            StorageDevice.RootPath = root;
             StorageContainerIO.InitializeDevice();
             StorageContainerIO.InitializeStorageContainer("Xenominer");
             // The world's folder, as a new world has, in a container listed as at start, and the
@@ -44,11 +52,16 @@ namespace SpaceMiner.Tests
         public void Dispose()
         {
             _game.Dispose();
+            CloseWorld(_personal, _root);
+        }
+
+        internal static void CloseWorld(string personal, string root)
+        {
             Prilerel.GlobalHelpers.worldName = null;
             StorageContainerIO.DeInit();
-            StorageDevice.RootPath = _personal;
-            if (Directory.Exists(_root))
-                Directory.Delete(_root, true);
+            StorageDevice.RootPath = personal;
+            if (Directory.Exists(root))
+                Directory.Delete(root, true);
         }
 
         static string[] Inventory(Player player)

@@ -602,6 +602,9 @@ namespace SpaceMiner.GameObjects
         /// </summary>
         public void ConnectBots(BotContainer bots)
         {
+            // Bot items read from a save wait in ItemFactory.InventoryBots; they come back first.
+            while (ItemFactory.InventoryBots.Count > 0)
+                AddToInventory(ItemFactory.InventoryBots.Dequeue());
             for (int i = 0; i < bots.BotCount; i++)
             {
                 var bot = bots.GetBot(i);
