@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
@@ -76,6 +75,7 @@ namespace SpaceMiner.Tests
             GameWorld.GAMEWORLD = null;
             World.WORLD = null;
             VLockChangeLog.FlushLog();
+            VoxelLock.Flush();
             VET_TerrainSystem._voxelCodex = _codex;
             _game.Dispose();
         }
@@ -123,6 +123,38 @@ namespace SpaceMiner.Tests
             Assert.Equal(1, Player.PlayerOne.PersonalStore.GetItem(ItemFactory.GetItem(VoxelType.COPPER_ORE).Name).Amount);
             // The bot comes back to its item when the script ends.
             Assert.False(item.Deployed);
+        }
+
+        [Fact]
+        public void BotBuildsWithTheMaterialItCarriesAndUsesItUp()
+        {
+            var script = new BotScript { Name = "Build", botScript = "0bf2" };
+            script.types[2] = (VoxelTypeItem)ItemFactory.GetItem("Dark Basalt");
+            Player.PlayerOne.PersonalStore.Add(ItemFactory.GetItem("Dark Basalt", 1));
+
+            Run(script, new Vector3(4, 70, 8), null);
+
+            Assert.Null(Player.PlayerOne.PersonalStore.GetItem("Dark Basalt"));
+            // The world takes the placed voxel from the change log, as its vlocks do.
+            VLockChangeLog.ApplyLog(_vlock, new List<Vector3i>(), new List<Vector3i>());
+            Assert.Equal((byte)VoxelType.DARK_BASALT, _vlock.GetVoxel_Forced(4, 70, 7));
+        }
+
+        [Fact]
+        public void ScriptIsRefusedWhenItsMacrosLoopOrACommandLacksItsDirection()
+        {
+            var script = new BotScript { botScript = "0Amf" };
+            script.SetMacro('A', "mfB");
+            script.SetMacro('B', "lA");
+            Assert.Equal(BotScript.BotScriptError.Recurssion, script.Valid());
+
+            script.SetMacro('B', "l");
+            Assert.Equal(BotScript.BotScriptError.None, script.Valid());
+            script.botScript = "0Amfa";
+            Assert.Equal(BotScript.BotScriptError.Badformat, script.Valid());
+            // The bot screen puts the cursor where the script goes wrong: a build needs a
+            // direction and a material 2 to 8.
+            Assert.Equal(3, BotScript.IsValidString("0bf9", 1));
         }
 
         [Fact]
