@@ -470,6 +470,7 @@ namespace SpaceMiner
 
                 if (LifeManager.LifeSystem != null)
                     LifeManager.LifeSystem.Update(gameTime, Player.PlayerOne.Position);
+                BulletManager.Update(gameTime, AIRenderList, Player.PlayerOne.PlayerController.Camera.position);
 
                 // Autosave time is counted only while the game is active.
                 if (gameActive)
@@ -804,6 +805,8 @@ namespace SpaceMiner
                 }
             }
                 
+            BulletManager.Render(Player.PlayerOne.PlayerController.Camera);
+
             EffectsHelper.RenderGlassVChunks(Player.PlayerOne.PlayerController.Camera, _mRenderList,
                 Player.PlayerOne.PersonalDown, dayLightLevel, Brightness, lightColor, lightLevel, LightDir, _drawFrustrum);
             EffectsHelper.RenderVoxelCubesGlass(Player.PlayerOne.PlayerController.Camera.viewMatrix, Player.PlayerOne.PlayerController.Camera.projectionMatrix, Player.PlayerOne.PlayerController.Camera.position);
