@@ -18,6 +18,8 @@ namespace SpaceMiner.Tests
         public AudioTests()
         {
             RestartAudio();
+            // The name XenominerGame hands to PrilerelGame; Settings.XML comes from the working folder.
+            AudioManager.LoadAudioContent("spaceminer");
         }
 
         internal static void RestartAudio()
@@ -27,8 +29,6 @@ namespace SpaceMiner.Tests
             FieldInfo state = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             state.SetValue(null, Enum.ToObject(state.FieldType, 0));
             SoundEffect.Initialize();
-            // The name XenominerGame hands to PrilerelGame; Settings.XML comes from the working folder.
-            AudioManager.LoadAudioContent("spaceminer");
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Prilerel;
+using Prilerel.Audio;
 using Prilerel.Network;
 using Prilerel.Screens;
 using SpaceMiner.GameObjects;
@@ -82,6 +83,7 @@ namespace SpaceMiner.Tests
                 ((IGraphicsDeviceManager)Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
                 GlobalHelpers.screenManager = ScreenManager;
                 AudioTests.RestartAudio();
+                AudioManager.LoadAudioContent("spaceminer");
                 LoadFonts();
                 PrilerelResources.Load(GraphicsDevice, Content);
                 LoadResources();
