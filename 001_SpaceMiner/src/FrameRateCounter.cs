@@ -52,7 +52,7 @@ namespace SpaceMiner
         public FrameRateCounter(Game game, Vector2 position, Color color, Color color2, SpriteFont font)
             : base(game) 
         {   
-            content = game.Content;
+            content = new ContentManager(game.Services, game.Content.RootDirectory);
             this.Position = position;
             // Computed once, one pixel right and down from Position; setting Position later does
             // not move Position2.
@@ -70,8 +70,8 @@ namespace SpaceMiner
         }
 
         /// <summary>
-        /// Unloading the game's ContentManager releases everything loaded through it, not just this
-        /// font.
+        /// Unloads the counter's own ContentManager, which holds only this font. The finalizer runs
+        /// this too, so it must not reach the game's content.
         /// </summary>
         protected override void UnloadContent()
         {
