@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Storage;
+using Prilerel.IO;
+using Prilerel.Network;
+using Prilerel.Primitive;
+using Prilerel.Screens;
+using Prilerel.Screens.Menu;
+using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.BotScripts;
+using SpaceMiner.GameObjects.Players;
+using SpaceMiner.IO;
+using SpaceMiner.Screens;
+using SpaceMiner.XM_TerrainSystem;
+using Xunit;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// Worlds saved by GameWorld.Save, loaded back as the Saved Games menu and the new world do,
+    /// and listed, refused or deleted by the Saved Games menu, in a storage folder of its own.
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class SaveLoadTests : IDisposable
+    {
+        const string World = "World1";
+        static readonly PrilerelNetworkGamer Host = new PrilerelNetworkGamer("Miner", "Miner", 1, true, true);
+        static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
+
+        readonly string _personal = StorageDevice.RootPath;
+        readonly string _root = Path.Combine(Path.GetTempPath(), "SaveLoadTests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Shows the worlds listed and presses X on one.
+        /// </summary>
+        class SavedGames : SavedGamesMenu
+        {
+            public string[] Worlds { get { return MenuEntries.Select(entry => entry.Text).ToArray(); } }
+            public void PressX(string world)
+            {
+                CurrentEntry = MenuEntries.Single(entry => entry.Text == world);
+                OnXPressed(PlayerIndex.One);
+            }
+        }
+
+        /// <summary>
+        /// The storage device and container open as the game opens them, with these world folders.
+        /// </summary>
+        void OpenContainer(params string[] worlds)
+        {
+            Directory.CreateDirectory(_root);
+            StorageDevice.RootPath = _root;
+            StorageContainerIO.InitializeDevice();
+            StorageContainerIO.InitializeStorageContainer("Xenominer");
+            foreach (string world in worlds)
+                StorageContainerIO.SCIO.SC.CreateDirectory(world);
+        }
+
+        public void Dispose()
+        {
+            Prilerel.GlobalHelpers.worldName = null;
+            GameWorld.GAMEWORLD = null;
+            WorldData.WorldItems = null;
+            VLockChangeLog.FlushLog();
+            StorageContainerIO.DeInit();
+            StorageDevice.RootPath = _personal;
+            if (Directory.Exists(_root))
+                Directory.Delete(_root, true);
+        }
+
+        /// <summary>
+        /// A GameWorld with what its save reads (items, bots, scripts, terrain log) and no world
+        /// thread.
+        /// </summary>
+        static GameWorld NewGameWorld()
+        {
+            var gameWorld = (GameWorld)RuntimeHelpers.GetUninitializedObject(typeof(GameWorld));
+            gameWorld.WorldName = World;
+            gameWorld.WorldItems = new WorldItems();
+            gameWorld._bots = new BotContainer();
+            gameWorld.botPrograms = new Dictionary<string, BotScript>();
+            gameWorld._terrainSystem = (Xenominer_TerrainSystem)RuntimeHelpers.GetUninitializedObject(typeof(Xenominer_TerrainSystem));
+            GameWorld.GAMEWORLD = gameWorld;
+            return gameWorld;
+        }
+
+        [Fact]
+        public void SavedWorldLoadsBackWithItsPlacedItemItsVoxelAndThePlayersInventory()
+        {
+            using var game = InventoryTests.NewScreenManager();
+            NetworkManager.Initialize();
+            OpenContainer(World);
+            Prilerel.GlobalHelpers.worldName = World;
+            StorageContainerIO.GetDirectoryNamesOnStartup();
+
+            // Play: the player picks up bars and places a solar array, which logs its voxel.
+            var player = PlayerSystem.GetPlayer(World, Host);
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Copper Bar", 7)));
+            GameWorld gameWorld = NewGameWorld();
+            var placed = (VoxelTypeItem)ItemFactory.GetItem("Class A Solar Array");
+            placed.RenderPosition = new Vector3(70, 41, -20);
+            gameWorld.WorldItems.LoadItem_FromDeserializedList(placed);
+            VLockChangeLog.LogChange(70, 41, -20, (byte)placed.VoxType);
+
+            gameWorld.Save(false);
+            for (int wait = 0; gameWorld.IsSaving && wait < 500; wait++)
+                Thread.Sleep(10);
+            Assert.False(gameWorld.IsSaving);
+
+            // Back at the menu: nothing of the world is left in memory.
+            VLockChangeLog.FlushLog();
+            PlayerSystem.ResetPlayers();
+            GameWorld.GAMEWORLD = null;
+
+            // Load: the menu reads the world file, the new world its player, change log and items.
+            Assert.True(new WorldIO().Load(World));
+            var loaded = PlayerSystem.GetPlayer(World, Host);
+            Assert.True(VLockChangeLog.Load(World));
+            GameWorld loadedWorld = NewGameWorld();
+            WorldData.SyncWorldItems();
+
+            Assert.Equal((byte)placed.VoxType, VLockChangeLog.GatherTypeAt(70, 41, -20));
+            BaseItem item = Assert.Single(loadedWorld.WorldItems.ItemsInWorld.GetAllItemsAsList());
+            Assert.Equal(placed.Name, item.Name);
+            Assert.Equal((70, 41, -20), (item.Position.X, item.Position.Y, item.Position.Z));
+            Assert.Equal(7, loaded.AvailableTypes("Copper Bar").Amount);
+        }
+
+        [Fact]
+        public void AQuitWorldsFrameCounterLeavesTheGamesContentForTheNextWorld()
+        {
+            using var game = InventoryTests.NewScreenManager();
+            var font = game.Content.Load<SpriteFont>("Fonts\\digital-md");
+
+            // What the finalizer does once the quit world's GameplayScreen is collected.
+            new FrameRateCounter(game, Vector2.Zero, Color.White, Color.Black, font).Dispose();
+
+            Assert.False(font.Texture.IsDisposed);
+            Assert.False(BaseModel.g_colorEffect.IsDisposed);
+        }
+
+        [Fact]
+        public void SavedGamesHidesWorldsStartingWithTwoUnderscores()
+        {
+            MenuJobTests.Run((game, players) =>
+            {
+                OpenContainer(World, "__Tutorial");
+                var menu = new SavedGames();
+                game.ScreenManager.AddScreen(menu, PlayerIndex.One);
+
+                Assert.Equal(new[] { World }, menu.Worlds);
+            });
+        }
+
+        [Fact]
+        public void DeletingAWorldAsksAndThenRemovesItFromTheListAndTheStorage()
+        {
+            MenuJobTests.Run((game, players) =>
+            {
+                OpenContainer(World, "World2");
+                var menu = new SavedGames();
+                game.ScreenManager.AddScreen(menu, PlayerIndex.One);
+                menu.PressX(World);
+                game.ScreenManager.Update(Frame);
+
+                MessageBox ask = game.ScreenManager.GetScreens().OfType<MessageBox>().Single();
+                Assert.Equal("Delete", ask.Title);
+                ask.HandleClick(new Button(XenoMinerFonts.MediumDigitalFont, "Yes"));
+
+                Assert.Equal(new[] { "World2" }, menu.Worlds);
+                Assert.Equal(new[] { "World2" }, StorageContainerIO.SCIO.SC.GetDirectoryNames());
+            });
+        }
+
+        [Fact]
+        public void ADamagedWorldFileShowsALoadErrorAndStaysInTheMenu()
+        {
+            MenuJobTests.Run((game, players) =>
+            {
+                OpenContainer(World);
+                using (Stream stream = StorageContainerIO.SCIO.SC.CreateFile(World + "\\WorldInfo.xm"))
+                    stream.Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, 0, 8);
+                var menu = new SavedGames();
+                game.ScreenManager.AddScreen(menu, PlayerIndex.One);
+
+                menu.HandleClick(new Button(XenoMinerFonts.MediumDigitalFont, World));
+                menu.Update(Frame, false, false);
+                game.ScreenManager.Update(Frame);
+
+                Assert.Equal("LOAD ERROR", game.ScreenManager.GetScreens().OfType<MessageBox>().Single().Title);
+                Assert.Empty(game.ScreenManager.GetScreens().OfType<LoadingScreen>());
+                Assert.Equal(new[] { World }, menu.Worlds);
+            });
+        }
+    }
+}
