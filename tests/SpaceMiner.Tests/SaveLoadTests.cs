@@ -5,13 +5,16 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
+using Prilerel;
 using Prilerel.IO;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using Prilerel.TerrainSystem;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.BotScripts;
 using SpaceMiner.GameObjects.Players;
@@ -19,6 +22,7 @@ using SpaceMiner.IO;
 using SpaceMiner.Screens;
 using SpaceMiner.XM_TerrainSystem;
 using Xunit;
+using ZalbeTo;
 
 namespace SpaceMiner.Tests
 {
@@ -143,6 +147,47 @@ namespace SpaceMiner.Tests
 
             Assert.False(font.Texture.IsDisposed);
             Assert.False(BaseModel.g_colorEffect.IsDisposed);
+        }
+
+        [Fact]
+        public void AnOldFormatWorldIsConvertedIntoTheChangeLogAndItsVlockFileRemoved()
+        {
+            if (VET_TerrainSystem._voxelCodex == null)
+            {
+                var codex = new Xenominer_VoxelTypeCodex();
+                codex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
+                VET_TerrainSystem._voxelCodex = codex;
+            }
+            OpenContainer(World);
+            Prilerel.GlobalHelpers.worldName = World;
+            StorageContainerIO.GetDirectoryNamesOnStartup();
+
+            // An old save: vlock 3,2 as generated, with a voxel built on top of the column at 5,7.
+            var generator = (TerrainGenerator)Activator.CreateInstance(typeof(LoadingScreen).Assembly.GetType("Prilerel.TerrainSystem.RockLavaTerrainGenerator"));
+            var vlock = new VLockData();
+            vlock.Init(3, 2, false);
+            generator.Generate(vlock, null);
+            int top = 127;
+            while (vlock.VoxelData[5 + 7 * 16 + top * 256] == (byte)VoxelType.Air)
+                top--;
+            byte built = vlock.VoxelData[5 + 7 * 16 + top * 256];
+            vlock.VoxelData[5 + 7 * 16 + (top + 1) * 256] = built;
+            var writer = new WorldIOManager(World);
+            writer.StartConversion(new List<string>(), generator);
+            Assert.True(writer.SaveVlock(vlock));
+
+            // As the loading screen converts it, with its generator.
+            var converter = new WorldIOManager(World);
+            converter.StartConversion(new List<string> { "3-2" }, generator);
+            for (int wait = 0; converter.ConversionPercent() != 1f && wait < 500; wait++)
+                Thread.Sleep(10);
+            converter.FinalizeConvert();
+
+            Assert.Equal(built, VLockChangeLog.GatherTypeAt(3 * 16 + 5, top + 1, 2 * 16 + 7));
+            Assert.False(StorageContainerIO.SCIO.SC.FileExists(World + "\\3-2"));
+            VLockChangeLog.FlushLog();
+            Assert.True(VLockChangeLog.Load(World));
+            Assert.Equal(built, VLockChangeLog.GatherTypeAt(3 * 16 + 5, top + 1, 2 * 16 + 7));
         }
 
         [Fact]
