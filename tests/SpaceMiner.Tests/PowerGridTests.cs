@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Prilerel;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
-using Prilerel.Structures;
 using Prilerel.TerrainSystem;
 using Prilerel.World;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
-using SpaceMiner.XM_TerrainSystem;
 using Xunit;
 using ZalbeTo;
 
@@ -32,7 +28,7 @@ namespace SpaceMiner.Tests
         sealed class DeviceWorld : IDisposable
         {
             public readonly Game Game;
-            public readonly GameWorld GameWorld = (GameWorld)RuntimeHelpers.GetUninitializedObject(typeof(GameWorld));
+            public readonly GameWorld GameWorld;
             public readonly Player Player = new Player(Gamer, false);
             public readonly VLockData Vlock;
             readonly VDataManager_Arena _data;
@@ -41,37 +37,18 @@ namespace SpaceMiner.Tests
 
             public DeviceWorld()
             {
-                AudioTests.LoadAudio();
+                AudioTests.RestartAudio();
                 Game = InventoryTests.NewScreenManager();
                 NetworkManager.Initialize();
-                Vlock = VoxelWorldTests.ArenaVlock(out _data);
+                // VoxelWorldTests sets its own voxel types when first used; these are put back after.
+                RuntimeHelpers.RunClassConstructor(typeof(VoxelWorldTests).TypeHandle);
                 _previousCodex = VET_TerrainSystem._voxelCodex;
-                var codex = new Xenominer_VoxelTypeCodex();
-                codex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
-                VET_TerrainSystem._voxelCodex = codex;
-                VertexLightProcessor.SetLookups(codex);
-
-                // The world's data manager and edit queue, as its constructor makes them.
-                var world = (World)RuntimeHelpers.GetUninitializedObject(typeof(World));
-                Set(world, "_vDataManager", _data);
-                Set(world, "_voxelLock", new object());
-                Set(world, "_voxelCmdList", _edits);
-                world.StructFlowSystem = new StructuresAndSystemsManager();
-                world.StructFlowSystem.InitializeSystems(new StructureSystem());
-                World.WORLD = world;
-
-                GameWorld.world = world;
-                GameWorld.WorldItems = new WorldItems();
+                GameWorld = BotTests.ArenaGameWorld(Game, _edits, out Vlock, out _data);
+                VertexLightProcessor.SetLookups(VET_TerrainSystem._voxelCodex);
                 GameWorld.gameWorldGameTime = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.Zero);
                 GameWorld.gameplayTime = new DateTime(2000, 1, 1, 12, 0, 0);
-                GameWorld.GAMEWORLD = GameWorld;
                 Player.PlayerOne = Player;
                 Player.PlayerController.SetPosition(new Vector3(40, 64, 40));
-            }
-
-            static void Set(World world, string field, object value)
-            {
-                typeof(World).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, value);
             }
 
             public void Place(BaseItem item, int x, int y, int z)
@@ -127,6 +104,7 @@ namespace SpaceMiner.Tests
                 if (_previousCodex != null)
                     VertexLightProcessor.SetLookups(_previousCodex);
                 VLockChangeLog.FlushLog();
+                VoxelLock.Flush();
                 Game.Dispose();
             }
         }
