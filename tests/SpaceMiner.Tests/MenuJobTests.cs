@@ -58,7 +58,7 @@ namespace SpaceMiner.Tests
         /// textures, the network handler, the options, the screen manager). With a players folder
         /// HOME is a folder of its own holding SavedGames/Xenominer/Xenominer/AllPlayers.
         /// </summary>
-        static void Run(Action<XenominerGame, string> job, bool playersFolder = false)
+        internal static void Run(Action<XenominerGame, string> job, bool playersFolder = false)
         {
             // The storage root is read before HOME changes, so it keeps its own folder.
             _ = StorageDevice.RootPath;

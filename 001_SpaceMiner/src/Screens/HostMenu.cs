@@ -232,6 +232,13 @@ namespace SpaceMiner.Screens
                     this._fullRefresh = true;
                 }
             }
+            // A gamer of the PC handler is kicked by closing its connection; it hears the reason.
+            var pcGamer = gamer as Prilerel.Network.PC.NetworkGamer_PC;
+            if (pcGamer != null && pcGamer.PCGamerConnection != null)
+            {
+                pcGamer.PCGamerConnection.Disconnect("You have been removed by the host");
+                this._fullRefresh = true;
+            }
         }
 
         #endregion

@@ -63,6 +63,8 @@ namespace SpaceMiner.Screens
 
             this._padding = (this.InnerBounds.Width - btn.Width) / 2f;
             btn.Position = new Vector2(InnerBounds.X + this._padding, InnerBounds.Bottom - (this._padding) - btn.Height);
+            // ButtonDialog places its entries from ButtonPosition on every update.
+            this.ButtonPosition = btn.Position;
         }
 
         #endregion
