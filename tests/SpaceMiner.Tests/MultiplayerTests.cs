@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -14,7 +15,9 @@ using Prilerel.Screens.Menu;
 using Prilerel.Structures;
 using Prilerel.TerrainSystem;
 using Prilerel.World;
+using SpaceMiner.GameObjects;
 using SpaceMiner.Networking.GameState;
+using SpaceMiner.Screens;
 using SpaceMiner.Networking.NetMessages;
 using SpaceMiner.XM_TerrainSystem;
 using Xunit;
@@ -44,7 +47,7 @@ namespace SpaceMiner.Tests
                 var position = new Vector3i(37, 60, 41);
                 var world = (World)RuntimeHelpers.GetUninitializedObject(typeof(World));
                 typeof(World).GetField("_voxelLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world, new object());
-                typeof(World).GetField("_voxelCmdList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world, new System.Collections.Generic.List<SetVoxelCommand>());
+                typeof(World).GetField("_voxelCmdList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world, new List<SetVoxelCommand>());
                 world.StructFlowSystem = new StructuresAndSystemsManager();
                 var gameWorld = (GameWorld)RuntimeHelpers.GetUninitializedObject(typeof(GameWorld));
                 gameWorld.WorldItems = new WorldItems();
@@ -89,6 +92,39 @@ namespace SpaceMiner.Tests
                 Until(() => !GlobalHelpers.HostIsSaving);
                 Assert.Contains(Screens(game), screen => screen.GetType().Name == "StartupSignInScreen");
                 Assert.DoesNotContain(game.ScreenManager.GetScreens(), screen => screen is MessageBox);
+            });
+        }
+
+        /// <summary>
+        /// The host's crew list: its entries and the kick key (Y) on one of them.
+        /// </summary>
+        class Crew : HostMenu
+        {
+            public Crew() : base(null) { }
+            public List<string> Names { get { return MenuEntries.Select(entry => entry.Text).ToList(); } }
+            public void Kick(string name)
+            {
+                MenuIndex = Names.IndexOf(name);
+                OnEdit(PlayerIndex.One);
+            }
+        }
+
+        [Fact]
+        public void HostListsTheJoinedGuestAndAKickSendsTheGuestToTheStartScreen()
+        {
+            Play((game, host, client) =>
+            {
+                PrilerelNetworkHandler.NetworkHandler = host;
+                new Player(host.ThisGamer, false);
+                new Player(host.GetAllGamers().Single(gamer => gamer.Gamertag == "Guest"), true);
+                var crew = new Crew();
+                game.ScreenManager.AddScreen(crew, PlayerIndex.One);
+                Assert.Equal(new[] { "Host", "Guest" }, crew.Names);
+
+                crew.Kick("Guest");
+                Screens(game).OfType<MessageBox>().Single().HandleClick(new Button(XenoMinerFonts.MediumDigitalFont, "Yes"));
+                PrilerelNetworkHandler.NetworkHandler = client;
+                Until(() => Screens(game).OfType<MessageBox>().Any(box => box.Title == "DISCONNECTED"));
             });
         }
 

@@ -79,6 +79,9 @@ namespace SpaceMiner.GameObjects
         public Player(PrilerelNetworkGamer gamer, bool isNetworkPlayer)
         {
             Gamer = gamer;
+            // The crew list (HostMenu) finds each gamer's player through its Tag.
+            if (gamer != null)
+                gamer.Tag = this;
             PlayerController = new PlayerController(GlobalHelpers.SpawnPoint);
             Camera = PlayerController.Camera;
             Logger = new PlayerLogger();
