@@ -107,6 +107,10 @@ namespace SpaceMiner.Tests
                 MenuIndex = Names.IndexOf(name);
                 OnEdit(PlayerIndex.One);
             }
+            public void GoPrivate()
+            {
+                MouseEntries.Single(entry => entry.Text == "Go Private").OnSelectEntry(PlayerIndex.One);
+            }
         }
 
         [Fact]
@@ -123,6 +127,22 @@ namespace SpaceMiner.Tests
 
                 crew.Kick("Guest");
                 Screens(game).OfType<MessageBox>().Single().HandleClick(new Button(XenoMinerFonts.MediumDigitalFont, "Yes"));
+                PrilerelNetworkHandler.NetworkHandler = client;
+                Until(() => Screens(game).OfType<MessageBox>().Any(box => box.Title == "DISCONNECTED"));
+            });
+        }
+
+        [Fact]
+        public void HostGoingPrivateEndsTheSessionForTheGuest()
+        {
+            Play((game, host, client) =>
+            {
+                PrilerelNetworkHandler.NetworkHandler = host;
+                var crew = new Crew();
+                game.ScreenManager.AddScreen(crew, PlayerIndex.One);
+                crew.GoPrivate();
+                Assert.False(host.IsNetworkGame);
+
                 PrilerelNetworkHandler.NetworkHandler = client;
                 Until(() => Screens(game).OfType<MessageBox>().Any(box => box.Title == "DISCONNECTED"));
             });

@@ -102,6 +102,15 @@ namespace SpaceMiner.Screens
             int y = bounds.Y - observer.Height;
 
             this._available = new Image { Texture = observer, Position = new Vector2(bounds.Left, y) };
+
+            if (this._isHost)
+            {
+                // The host's way to end the session; HandleClick does it.
+                Button goPrivate = new Button(this.Font, GO_PRIVATE);
+                goPrivate.Position = new Vector2(bounds.Right - goPrivate.Width, y);
+                goPrivate.OnSelected += (sender, e) => this.HandleClick(goPrivate);
+                this.AddMouseEntry(goPrivate);
+            }
         }
 
         #endregion
