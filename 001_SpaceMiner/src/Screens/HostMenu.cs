@@ -107,7 +107,7 @@ namespace SpaceMiner.Screens
             {
                 // The host's way to end the session; HandleClick does it.
                 Button goPrivate = new Button(this.Font, GO_PRIVATE);
-                goPrivate.Position = new Vector2(bounds.Right - goPrivate.Width, y);
+                goPrivate.Position = new Vector2(this.InnerBounds.Right - goPrivate.Width, 0) + new Vector2(-40f, 157) * GameScreen.Scale;
                 goPrivate.OnSelected += (sender, e) => this.HandleClick(goPrivate);
                 this.AddMouseEntry(goPrivate);
             }
