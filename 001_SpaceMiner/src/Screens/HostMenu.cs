@@ -102,6 +102,15 @@ namespace SpaceMiner.Screens
             int y = bounds.Y - observer.Height;
 
             this._available = new Image { Texture = observer, Position = new Vector2(bounds.Left, y) };
+
+            if (this._isHost)
+            {
+                // The host's way to end the session; HandleClick does it.
+                Button goPrivate = new Button(this.Font, GO_PRIVATE);
+                goPrivate.Position = new Vector2(this.InnerBounds.Right - goPrivate.Width, 0) + new Vector2(-40f, 157) * GameScreen.Scale;
+                goPrivate.OnSelected += (sender, e) => this.HandleClick(goPrivate);
+                this.AddMouseEntry(goPrivate);
+            }
         }
 
         #endregion
@@ -231,6 +240,13 @@ namespace SpaceMiner.Screens
                     // rebuilt in UpdateMenu.
                     this._fullRefresh = true;
                 }
+            }
+            // A gamer of the PC handler is kicked by closing its connection; it hears the reason.
+            var pcGamer = gamer as Prilerel.Network.PC.NetworkGamer_PC;
+            if (pcGamer != null && pcGamer.PCGamerConnection != null)
+            {
+                pcGamer.PCGamerConnection.Disconnect("You have been removed by the host");
+                this._fullRefresh = true;
             }
         }
 
