@@ -686,7 +686,7 @@ namespace SpaceMiner.GameObjects
             {
                 var pick = GetTool() as BasicMinerTool;
                 if (pick != null && primary != PressState.NONE)
-                    pick.Dig(dt, primary);
+                    pick.Dig(dt * 1000, primary); // Dig counts in milliseconds
             }
             Activate(gameTime, dt, false, secondary);
         }
