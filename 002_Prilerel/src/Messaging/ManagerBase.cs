@@ -73,7 +73,7 @@ namespace Prilerel.Messaging
 
                 if (!this.m_terminated)
                 {
-                    this.m_thread.Abort();
+                    this.m_thread.Join(); // .NET cannot abort a thread; it ends at its next m_terminate check
                 }
             }
             else
