@@ -298,7 +298,7 @@ def add_cbuffer(cbuffers, cb):
     return cbuffers.index(cb)
 
 
-def build_effect(params, vs_spec, techniques):
+def build_effect(params, vs_spec, techniques, asset):
     index = {p[0]: i for i, p in enumerate(params)}
     cbuffers, shaders = [], []
 
@@ -324,7 +324,9 @@ def build_effect(params, vs_spec, techniques):
     w.i32(len(shaders))
     for s in shaders:
         w.u8(1 if s.vertex else 0)
-        code = s.glsl.encode("ascii")
+        # MonoGame links one program per shader text and sets the attribute locations of the
+        # first effect's shader only, so each effect's text is made its own by naming the effect.
+        code = ("// %s\n" % asset + s.glsl).encode("ascii")
         w.i32(len(code))
         w.b += code
         w.u8(len(s.samplers))
@@ -390,7 +392,7 @@ def main():
         path = os.path.join(CONTENT, *asset.split("/")) + ".xnb"
         os.makedirs(os.path.dirname(path), exist_ok=True)
         with open(path, "wb") as f:
-            f.write(xnb(build_effect(params, vs_spec, techniques)))
+            f.write(xnb(build_effect(params, vs_spec, techniques, asset)))
         print(os.path.relpath(path))
 
 
