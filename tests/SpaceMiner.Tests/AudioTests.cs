@@ -17,6 +17,11 @@ namespace SpaceMiner.Tests
     {
         public AudioTests()
         {
+            BringAudioUp();
+        }
+
+        internal static void BringAudioUp()
+        {
             // A Game disposed by an earlier test shut OpenAL down but left SoundEffect's state at
             // initialized; set it back so Initialize brings OpenAL up again, as a new game would.
             FieldInfo state = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);

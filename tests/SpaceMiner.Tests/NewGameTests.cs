@@ -41,11 +41,11 @@ namespace SpaceMiner.Tests
         public void TheMinerToolHeldOnTheGeneratedSurfaceTakesTheVoxelIntoTheInventoryAndLeavesAir()
         {
             using var game = InventoryTests.NewScreenManager();
+            // Falling onto the ground and digging play sounds.
+            AudioTests.BringAudioUp();
             // As the game's LoadContent: terrain lookups, particles, network handler.
             Xenominer_TerrainSystem.LoadContent(game, game.Content, game.GraphicsDevice);
-            ParticleSystemManager.StaticLoadContent(game.Content);
             ParticleSystemManager.Initialize(game.GraphicsDevice, false, 0);
-            ParticleSystemManager.Manager.LoadContent();
             if (ParticleSystemTaskList.ps_TaskList_ForThread == null)
                 ParticleSystemTaskList.RegisterPSTaskList();
             NetworkManager.Initialize();
@@ -106,7 +106,16 @@ namespace SpaceMiner.Tests
             }
             finally
             {
-                gameWorld.world.Stop();
+                // The world's threads end once their vertex buffer work is done, which the game's
+                // loop keeps running while the world stops.
+                MethodInfo uiThreadWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+                var stop = System.Threading.Tasks.Task.Run(gameWorld.world.Stop);
+                while (!stop.IsCompleted)
+                {
+                    uiThreadWork.Invoke(null, null);
+                    System.Threading.Thread.Sleep(10);
+                }
+                stop.Wait();
                 LifeManager.StopLifeSystem();
                 GameWorld.GAMEWORLD = null;
                 Player.PlayerOne = null;
