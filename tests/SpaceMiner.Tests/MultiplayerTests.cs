@@ -156,12 +156,7 @@ namespace SpaceMiner.Tests
         {
             MenuJobTests.Run((game, players) =>
             {
-                if (VET_TerrainSystem._voxelCodex == null)
-                {
-                    var codex = new Xenominer_VoxelTypeCodex();
-                    codex.Initialize(game.Content);
-                    VET_TerrainSystem._voxelCodex = codex;
-                }
+                TerrainTests.LoadVoxelTypes();
                 ParticleSystemManager.Initialize(game.GraphicsDevice, false, 0);
                 NetworkGameState.Initialize();
                 NetworkHandler_PC host = Handler("Host"), client = Handler("Guest");

@@ -126,12 +126,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void AVlockGeneratedAgainKeepsItsMinedVoxelAndAStructureLoggedBeforeTheWorldThreadSawIt()
         {
-            if (VET_TerrainSystem._voxelCodex == null)
-            {
-                var codex = new Xenominer_VoxelTypeCodex();
-                codex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
-                VET_TerrainSystem._voxelCodex = codex;
-            }
+            TerrainTests.LoadVoxelTypes();
             byte structure = 0;
             while (!VET_TerrainSystem._voxelCodex.IsStructure[structure])
                 structure++;

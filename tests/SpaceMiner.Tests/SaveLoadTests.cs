@@ -152,12 +152,7 @@ namespace SpaceMiner.Tests
         [Fact]
         public void AnOldFormatWorldIsConvertedIntoTheChangeLogAndItsVlockFileRemoved()
         {
-            if (VET_TerrainSystem._voxelCodex == null)
-            {
-                var codex = new Xenominer_VoxelTypeCodex();
-                codex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
-                VET_TerrainSystem._voxelCodex = codex;
-            }
+            TerrainTests.LoadVoxelTypes();
             OpenContainer(World);
             Prilerel.GlobalHelpers.worldName = World;
             StorageContainerIO.GetDirectoryNamesOnStartup();

@@ -17,6 +17,19 @@ namespace SpaceMiner.Tests
     [Collection("GraphicsDevice")]
     public class TerrainTests
     {
+        /// <summary>
+        /// The shipped voxel types as the game loads them, unless a codex is already in place.
+        /// </summary>
+        internal static void LoadVoxelTypes()
+        {
+            if (VET_TerrainSystem._voxelCodex == null)
+            {
+                var codex = new Xenominer_VoxelTypeCodex();
+                codex.Initialize(new ContentManager(new GameServiceContainer(), "Content"));
+                VET_TerrainSystem._voxelCodex = codex;
+            }
+        }
+
         internal static VLockData Generate(int worldSeed, int vlockX, int vlockZ)
         {
             var codex = new Xenominer_VoxelTypeCodex();
