@@ -117,11 +117,6 @@ namespace SpaceMiner.Tests
             return forge;
         }
 
-        static int Held(Player player, string name)
-        {
-            return player.AvailableTypes(name).Amount;
-        }
-
         [Fact]
         public void CraftingScreenMakesTheRecipeAndTakesItsIngredients()
         {
@@ -135,9 +130,9 @@ namespace SpaceMiner.Tests
             forge.Press();
             forge.Press();
 
-            Assert.Equal(4, Held(player, "Concrete"));
-            Assert.Equal(3, Held(player, "Surface Regolith"));
-            Assert.Equal(1, Held(player, "Light Basalt"));
+            Assert.Equal(4, InventoryTests.Held(player, "Concrete"));
+            Assert.Equal(3, InventoryTests.Held(player, "Surface Regolith"));
+            Assert.Equal(1, InventoryTests.Held(player, "Light Basalt"));
         }
 
         [Fact]
@@ -151,8 +146,8 @@ namespace SpaceMiner.Tests
             forge.Press();
             forge.Press();
 
-            Assert.Equal(0, Held(player, "Concrete"));
-            Assert.Equal(4, Held(player, "Surface Regolith"));
+            Assert.Equal(0, InventoryTests.Held(player, "Concrete"));
+            Assert.Equal(4, InventoryTests.Held(player, "Surface Regolith"));
         }
 
         [Fact]
@@ -171,7 +166,7 @@ namespace SpaceMiner.Tests
             bench.Press();
 
             Assert.Equal(0f, helmet.Damage);
-            Assert.Equal(2, Held(player, "Steel Bar"));
+            Assert.Equal(2, InventoryTests.Held(player, "Steel Bar"));
         }
 
         [Fact]
@@ -260,8 +255,8 @@ namespace SpaceMiner.Tests
             Assert.True(RecipeCodex.Codex.Properties["Copper-Zinc Recharge"].Craft(player, 1));
 
             Assert.Equal(100, (int)player.BatteryLevel);
-            Assert.Equal(0, Held(player, "Copper Ore"));
-            Assert.Equal(0, Held(player, "Copper-Zinc Recharge"));
+            Assert.Equal(0, InventoryTests.Held(player, "Copper Ore"));
+            Assert.Equal(0, InventoryTests.Held(player, "Copper-Zinc Recharge"));
         }
 
         [Fact]

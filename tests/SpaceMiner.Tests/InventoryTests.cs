@@ -48,7 +48,7 @@ namespace SpaceMiner.Tests
             return player;
         }
 
-        static int Held(Player player, string name)
+        internal static int Held(Player player, string name)
         {
             return player.AvailableTypes(name).Amount;
         }

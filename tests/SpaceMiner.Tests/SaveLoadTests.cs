@@ -68,14 +68,10 @@ namespace SpaceMiner.Tests
 
         public void Dispose()
         {
-            Prilerel.GlobalHelpers.worldName = null;
             GameWorld.GAMEWORLD = null;
             WorldData.WorldItems = null;
             VLockChangeLog.FlushLog();
-            StorageContainerIO.DeInit();
-            StorageDevice.RootPath = _personal;
-            if (Directory.Exists(_root))
-                Directory.Delete(_root, true);
+            PlayerTests.CloseWorld(_personal, _root);
         }
 
         /// <summary>
