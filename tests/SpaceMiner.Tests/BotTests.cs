@@ -4,7 +4,9 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
+using Prilerel;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
@@ -131,6 +133,36 @@ namespace SpaceMiner.Tests
             Assert.Equal(1, Player.PlayerOne.PersonalStore.GetItem(ItemFactory.GetItem(VoxelType.COPPER_ORE).Name).Amount);
             // The bot comes back to its item when the script ends.
             Assert.False(item.Deployed);
+        }
+
+        /// <summary>
+        /// Holds down the keys given, as the game reads the keyboard at the start of a frame.
+        /// </summary>
+        internal static void Press(params Keys[] keys)
+        {
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new List<Keys>(keys) });
+            InputState.Instance.Update(Rectangle.Empty, new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+        }
+
+        [Fact]
+        public void XOnTheIdleBotInViewTakesItIntoTheHotbarAndTheCrosshairOffersItBeforeTheVoxelBehind()
+        {
+            _vlock.SetVoxel(4, 70, 4, (byte)VoxelType.DARK_BASALT);
+            // The pilon's bot, as GameWorld places it: no script of the player's and no item.
+            var bot = new Bot(new Vector3(4.5f, 70, 6.5f), Vector3.Forward, "1", null, Host);
+            GameWorld.GAMEWORLD._bots.AddBot(bot);
+            Player.PlayerOne.Camera.position = new Vector3(4.5f, 70.5f, 9.5f);
+            Player.PlayerOne.Camera.LookVector = Vector3.Forward;
+
+            Assert.Same(bot, Player.PlayerOne.ObjectIntersect(false, InteractionType.XInteract));
+            Press();
+            Press(ActionMap.Map[GameActions.Interact]);
+            Player.PlayerOne.HandleInput(new GameTime(), InputState.Instance, PlayerIndex.One);
+            Press();
+            bot.Update(new GameTime());
+
+            Assert.True(bot.done);
+            Assert.True(Player.PlayerOne.HotItems.HasBot);
         }
 
         [Fact]

@@ -588,8 +588,8 @@ namespace SpaceMiner.GameObjects
         #region Bots
 
         /// <summary>
-        /// Deploys a bot in front of the player, running the compiled program, tied to its hotbar
-        /// item.
+        /// Deploys a bot in the player's cell, facing the way the player looks, running the compiled
+        /// program, tied to its hotbar item.
         /// </summary>
         public void AddBot(string program, VoxelTypeItem[] types, BotItem botItem)
         {
@@ -630,10 +630,15 @@ namespace SpaceMiner.GameObjects
         {
             Vector3i? voxel;
             Vector3 targetPoint;
-            if (!Prilerel.Helpers.RayTarget.FindVoxelTarget(out voxel, out targetPoint, Camera.position, Camera.LookVector, InteractReach) || voxel == null)
-                return null;
+            bool hit = Prilerel.Helpers.RayTarget.FindVoxelTarget(out voxel, out targetPoint, Camera.position, Camera.LookVector, InteractReach) && voxel != null;
 
-            var interactive = SpaceMiner.GameWorld.GAMEWORLD.WorldItems.ItemsInWorld.FindItem(voxel.Value) as IInteractive;
+            // A bot stands in an open cell, so the cells on the ray before the voxel are asked first.
+            IInteractive interactive = null;
+            float reach = Vector3.Distance(Camera.position, targetPoint);
+            for (float d = 0; interactive == null && d < reach; d += 0.25f)
+                interactive = SpaceMiner.GameWorld.GAMEWORLD.GetInteractive(new Vector3i(Camera.position + Camera.LookVector * d));
+            if (interactive == null && hit)
+                interactive = SpaceMiner.GameWorld.GAMEWORLD.WorldItems.ItemsInWorld.FindItem(voxel.Value) as IInteractive;
             if (interactive == null || !interactive.IsInteractType(type))
                 return null;
 
