@@ -36,7 +36,8 @@ T = {
     'MenuTextures/Inventory/itemDark': (58, 40, PANEL), 'MenuTextures/Inventory/itemLight': (58, 40, BUTTON),  # a cell: 8 with 3 px gaps in 488 x 40
     'MenuTextures/Inventory/itemSelect': (58, 40, LIT), 'MenuTextures/Inventory/spaceman': (160, 300, BUTTON),
     'MenuTextures/Inventory/storageSlot': (48, 48, BUTTON),
-    'MenuTextures/Networking/available-crew': (600, 400, PANEL), 'MenuTextures/Networking/mining-zones': (600, 400, PANEL),
+    # JoinMenu puts these above its list, and the address lines 30 px above them, under the Add button.
+    'MenuTextures/Networking/available-crew': (300, 80, PANEL), 'MenuTextures/Networking/mining-zones': (300, 80, PANEL),
     'MenuTextures/Networking/background-with-title-text': (960, 540, PANEL),
     'Objects/Aliens/Alien1/alien-badlands': (256, 256, (150, 90, 60, 255)), 'Objects/Aliens/Alien1/alien-craters': (256, 256, (110, 110, 120, 255)),
     'Objects/Aliens/Alien1/alien-plateaus': (256, 256, (170, 140, 80, 255)), 'Objects/Aliens/Alien1/alien-skyislands': (256, 256, (90, 130, 160, 255)),
@@ -49,8 +50,9 @@ T = {
     'WorldTextures/GlowCube': (64, 64, (120, 220, 255, 200)), 'WorldTextures/LayeredPlasmaCore': (64, 64, (160, 120, 255, 200)),
     'HUD/HUD_FS_Glass': (1280, 720, CLEAR), 'HUD/Fog': (256, 256, CLEAR), 'HUD/Hot_Bar_Backplate': (512, 80, PANEL),
     'HUD/Actions_Window': (400, 200, PANEL), 'HUD/Health_Battery_O2_Window': (300, 120, PANEL), 'HUD/Item_Dock': (64, 64, PANEL),
-    'HUD/Inner_Rings': (256, 256, (120, 200, 255, 90)), 'HUD/Outter_Rings1': (256, 256, (120, 200, 255, 60)),
-    'HUD/Outter_Rings2': (256, 256, (120, 200, 255, 60)), 'HUD/Reticle_Text_Boxes': (256, 64, (40, 52, 70, 160)),
+    # Drawn over the view's centre: the aimed voxel shows through.
+    'HUD/Inner_Rings': (256, 256, (120, 200, 255, 24)), 'HUD/Outter_Rings1': (256, 256, CLEAR),
+    'HUD/Outter_Rings2': (256, 256, CLEAR), 'HUD/Reticle_Text_Boxes': (256, 64, CLEAR),
     'HUD/Radiation_Horizontal_Meter': (200, 24, (90, 200, 90, 255)), 'HUD/Radiation_Wave': (200, 40, (90, 200, 90, 255)),
     'HUD/Sine_Wave_Bkd': (220, 60, PANEL), 'HUD/feathered_oval': (300, 120, (40, 52, 70, 120)),
     'HUD/HealthBarColor': (200, 16, (200, 60, 60, 255)), 'HUD/Individual_Meter_Frame': (200, 24, PANEL),
@@ -61,7 +63,7 @@ T = {
     'HUD/observation-mode-large': (400, 60, (220, 200, 60, 255)),
     'Hud/MapArrow': (16, 16, WHITE), 'Hud/MapDot': (8, 8, WHITE), 'Hud/MapRangeRing': (256, 256, (120, 200, 255, 60)),
     'Hud/radar-bkg': (256, 256, PANEL), 'Hud/ventFan-4': (128, 32, ICON),  # 4 frames of 32 x 32
-    'Hud/Outter_rings1': (256, 256, (120, 200, 255, 60)),
+    'Hud/Outter_rings1': (256, 256, CLEAR),
 }
 # Same size and colour within each group.
 for name in ['X_Button', 'Flashlight_active', 'Flashlight_inactive', 'Oxygen_Text', 'Battery_Text', 'Radiation_Text',
