@@ -90,9 +90,10 @@ namespace SpaceMiner
 
     public class PressureReleaseEgg : InputEasterEgg
     {
-        // The tree holds no sequence for this egg: typing P R E S S U R E sets it off, again each time.
+        // The tree holds no sequence for this egg: typing P U M P in play, keys that nothing binds
+        // there, sets it off, again each time.
         public PressureReleaseEgg()
-            : base(true, new[] { Keys.P, Keys.R, Keys.E, Keys.S, Keys.S, Keys.U, Keys.R, Keys.E }, new Buttons[0])
+            : base(true, new[] { Keys.P, Keys.U, Keys.M, Keys.P }, new Buttons[0])
         {
         }
 

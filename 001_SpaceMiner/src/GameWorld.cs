@@ -1177,6 +1177,7 @@ namespace SpaceMiner
 
                 Player.PlayerOne = null;
                 GlobalHelpers.SpawnHeight = 0;
+                GlobalHelpers.SpawnHeightSet = false;
 
                 LifeManager.StopLifeSystem();
                 ObjectLogger.DeInit();

@@ -84,6 +84,7 @@ namespace SpaceMiner
 		{                   
             // The spawn height is cleared so the next session does not reuse it.
             GlobalHelpers.SpawnHeight = 0;
+            GlobalHelpers.SpawnHeightSet = false;
 
             if (GameWorld.GAMEWORLD != null && GameWorld.GAMEWORLD.world != null)
             {

@@ -41,7 +41,7 @@ namespace SpaceMiner.Tests
             return game;
         }
 
-        static Player NewPlayer()
+        internal static Player NewPlayer()
         {
             var player = new Player(Gamer, false);
             player.Equip((Backpack)ItemFactory.GetItem("DayTrek II"), false);

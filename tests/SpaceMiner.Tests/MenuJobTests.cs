@@ -2,15 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Prilerel;
+using Prilerel.Audio;
 using Prilerel.Network;
+using Prilerel.Primitive;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using Prilerel.World;
 using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
 using SpaceMiner.Screens;
@@ -47,15 +51,6 @@ namespace SpaceMiner.Tests
         class Controls : ControlChangeDialog
         {
             public IEnumerable<KeyTextbox> Boxes { get { return MenuEntries.OfType<KeyTextbox>(); } }
-        }
-
-        /// <summary>
-        /// Counts the awards in place of the pressure effect, which needs a world.
-        /// </summary>
-        class Pressure : PressureReleaseEgg
-        {
-            public int Awards;
-            public override void Award() { Awards++; }
         }
 
         /// <summary>
@@ -255,17 +250,49 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void PressureSetsOffOnEachWholeSequenceOnly()
+        public void PumpTypedInPlaySetsOffThePressureReleaseOnlyWhenWholeAndOpensNothing()
         {
-            var egg = new Pressure();
-            // A wrong key starts the sequence over; a finished one starts over by itself.
-            foreach (Keys key in new[] { Keys.P, Keys.R, Keys.E, Keys.X, Keys.S })
-                egg.Check(key);
-            Assert.Equal(0, egg.Awards);
-            foreach (string word in new[] { "PRESSURE", "PRESSURE" })
-                foreach (char c in word)
-                    egg.Check((Keys)c);
-            Assert.Equal(2, egg.Awards);
+            Run((game, players) =>
+            {
+                // The pressure cue plays; the player is made with the game's items.
+                AudioTests.RestartAudio();
+                AudioManager.LoadAudioContent("spaceminer");
+                GameModels.LoadContent(game.GraphicsDevice, game.Content);
+                ItemFactory.Initialize(game.Content);
+                NetworkManager.Initialize();
+                PrilerelNetworkHandler.NetworkHandler.ThisGamer = Miner;
+                GameWorld world = BotTests.ArenaGameWorld(game, new List<SetVoxelCommand>(), out _, out _);
+                // Screens the player opens wait in a manager of the world's own.
+                var opened = new ScreenManager(game);
+                typeof(GameWorld).GetField("_screenManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, opened);
+                Player.PlayerOne = InventoryTests.NewPlayer();
+                var screen = new GameplayScreen(game.ScreenManager, PlayerIndex.One, false);
+                // As after the screen's first uncovered update.
+                typeof(GameplayScreen).GetField("hasLostFocus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, false);
+                try
+                {
+                    // A wrong key starts the sequence over; the whole one sets it off.
+                    foreach (Keys key in new[] { Keys.P, Keys.U, Keys.X, Keys.P, Keys.U, Keys.M, Keys.P })
+                    {
+                        Assert.Equal(0f, world.prTime);
+                        foreach (Keys[] held in new[] { new[] { key }, new Keys[0] })
+                        {
+                            BotTests.Press(held);
+                            screen.HandleInput(Frame, InputState.Instance);
+                        }
+                    }
+                    Assert.Equal(4f, world.prTime);
+                    Assert.Equal(4f, world.totalPRTime);
+                    // No key of it is taken in play: nothing opens over the game.
+                    Assert.Empty((List<GameScreen>)typeof(ScreenManager).GetField("ScreensToAdd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opened));
+                }
+                finally
+                {
+                    Player.PlayerOne = null;
+                    GameWorld.GAMEWORLD = null;
+                    World.WORLD = null;
+                }
+            });
         }
     }
 }

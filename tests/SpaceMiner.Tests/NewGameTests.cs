@@ -75,6 +75,8 @@ namespace SpaceMiner.Tests
                     System.Threading.Thread.Sleep(50);
                 }
                 Assert.True(gameWorld.world.InitalLoadFinished);
+                // The crash site at the spawn set the spawn height.
+                Assert.True(GlobalHelpers.SpawnHeightSet);
                 // The player falls onto the surface and aims the tool, as Player.Update moves and aims.
                 for (int i = 0; i < 120; i++)
                 {
@@ -106,10 +108,10 @@ namespace SpaceMiner.Tests
             }
             finally
             {
-                // The world's threads end once their vertex buffer work is done, which the game's
-                // loop keeps running while the world stops.
+                // The world is ended as quitting it does; its threads end once their vertex buffer
+                // work is done, which the game's loop keeps running while the world stops.
                 MethodInfo uiThreadWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
-                var stop = System.Threading.Tasks.Task.Run(gameWorld.world.Stop);
+                var stop = System.Threading.Tasks.Task.Run(() => gameWorld.StopWorld(false));
                 while (!stop.IsCompleted)
                 {
                     uiThreadWork.Invoke(null, null);
@@ -121,6 +123,8 @@ namespace SpaceMiner.Tests
                 Player.PlayerOne = null;
                 VLockChangeLog.FlushLog();
             }
+            // The next world sets its own spawn height.
+            Assert.False(GlobalHelpers.SpawnHeightSet);
         }
 
         [Fact]
