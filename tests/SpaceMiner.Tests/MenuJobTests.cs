@@ -9,11 +9,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Prilerel;
-using Prilerel.Audio;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using Prilerel.TerrainSystem;
 using Prilerel.World;
 using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
@@ -252,47 +252,43 @@ namespace SpaceMiner.Tests
         [Fact]
         public void PumpTypedInPlaySetsOffThePressureReleaseOnlyWhenWholeAndOpensNothing()
         {
-            Run((game, players) =>
+            // The pressure cue plays; the player is made with the game's items.
+            AudioTests.RestartAudio();
+            using var game = InventoryTests.NewScreenManager();
+            NetworkManager.Initialize();
+            PrilerelNetworkHandler.NetworkHandler.ThisGamer = Miner;
+            var codex = VET_TerrainSystem._voxelCodex;
+            GameWorld world = BotTests.ArenaGameWorld(game, new List<SetVoxelCommand>(), out _, out _);
+            // The manager was never initialized, so screens the player opens wait in its list.
+            typeof(GameWorld).GetField("_screenManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, GlobalHelpers.screenManager);
+            Player.PlayerOne = InventoryTests.NewPlayer();
+            var screen = new GameplayScreen(GlobalHelpers.screenManager, PlayerIndex.One, false);
+            // As after the screen's first uncovered update.
+            typeof(GameplayScreen).GetField("hasLostFocus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, false);
+            try
             {
-                // The pressure cue plays; the player is made with the game's items.
-                AudioTests.RestartAudio();
-                AudioManager.LoadAudioContent("spaceminer");
-                GameModels.LoadContent(game.GraphicsDevice, game.Content);
-                ItemFactory.Initialize(game.Content);
-                NetworkManager.Initialize();
-                PrilerelNetworkHandler.NetworkHandler.ThisGamer = Miner;
-                GameWorld world = BotTests.ArenaGameWorld(game, new List<SetVoxelCommand>(), out _, out _);
-                // Screens the player opens wait in a manager of the world's own.
-                var opened = new ScreenManager(game);
-                typeof(GameWorld).GetField("_screenManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, opened);
-                Player.PlayerOne = InventoryTests.NewPlayer();
-                var screen = new GameplayScreen(game.ScreenManager, PlayerIndex.One, false);
-                // As after the screen's first uncovered update.
-                typeof(GameplayScreen).GetField("hasLostFocus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, false);
-                try
+                // A wrong key starts the sequence over; the whole one sets it off.
+                foreach (Keys key in new[] { Keys.P, Keys.U, Keys.X, Keys.P, Keys.U, Keys.M, Keys.P })
                 {
-                    // A wrong key starts the sequence over; the whole one sets it off.
-                    foreach (Keys key in new[] { Keys.P, Keys.U, Keys.X, Keys.P, Keys.U, Keys.M, Keys.P })
+                    Assert.Equal(0f, world.prTime);
+                    foreach (Keys[] held in new[] { new[] { key }, new Keys[0] })
                     {
-                        Assert.Equal(0f, world.prTime);
-                        foreach (Keys[] held in new[] { new[] { key }, new Keys[0] })
-                        {
-                            BotTests.Press(held);
-                            screen.HandleInput(Frame, InputState.Instance);
-                        }
+                        BotTests.Press(held);
+                        screen.HandleInput(Frame, InputState.Instance);
                     }
-                    Assert.Equal(4f, world.prTime);
-                    Assert.Equal(4f, world.totalPRTime);
-                    // No key of it is taken in play: nothing opens over the game.
-                    Assert.Empty((List<GameScreen>)typeof(ScreenManager).GetField("ScreensToAdd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opened));
                 }
-                finally
-                {
-                    Player.PlayerOne = null;
-                    GameWorld.GAMEWORLD = null;
-                    World.WORLD = null;
-                }
-            });
+                Assert.Equal(4f, world.prTime);
+                Assert.Equal(4f, world.totalPRTime);
+                // No key of it is taken in play: nothing opens over the game.
+                Assert.Empty((List<GameScreen>)typeof(ScreenManager).GetField("ScreensToAdd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GlobalHelpers.screenManager));
+            }
+            finally
+            {
+                Player.PlayerOne = null;
+                GameWorld.GAMEWORLD = null;
+                World.WORLD = null;
+                VET_TerrainSystem._voxelCodex = codex;
+            }
         }
     }
 }
