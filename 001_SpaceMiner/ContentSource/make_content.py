@@ -63,7 +63,6 @@ T = {
     'HUD/observation-mode-large': (400, 60, (220, 200, 60, 255)),
     'Hud/MapArrow': (16, 16, WHITE), 'Hud/MapDot': (8, 8, WHITE), 'Hud/MapRangeRing': (256, 256, (120, 200, 255, 60)),
     'Hud/radar-bkg': (256, 256, PANEL), 'Hud/ventFan-4': (128, 32, ICON),  # 4 frames of 32 x 32
-    'Hud/Outter_rings1': (256, 256, CLEAR),
 }
 # Same size and colour within each group.
 for name in ['X_Button', 'Flashlight_active', 'Flashlight_inactive', 'Oxygen_Text', 'Battery_Text', 'Radiation_Text',
@@ -111,16 +110,7 @@ def png(path, w, h, rgba):
 
 
 def sources():
-    # The builder takes two sources that differ only in letter case for one (HUD/Outter_Rings1 and
-    # Hud/Outter_rings1 are both loaded), so the later one gets its own file name.
-    seen, result = set(), {}
-    for name in sorted(T):
-        source = 'Textures/%s.png' % name
-        if source.lower() in seen:
-            source = 'Textures/%s~2.png' % name
-        seen.add(source.lower())
-        result[name] = source
-    return result
+    return {name: 'Textures/%s.png' % name for name in T}
 
 
 def main():

@@ -117,11 +117,18 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void PlayerAtZeroHealthDiesAndRespawnsAtTheSpawnPoint()
+        public void PlayerAtZeroHealthDiesAndRespawnsAtTheSpawnPointWithAirToBreathe()
         {
             GlobalHelpers.SpawnPoint = new Vector3i(24, 40, -8);
             _player.Position = new Vector3(60, 30, 60);
-            _player.TakeDamage(_player.MaxHitPoints);
+            // The starting kit's tank breathed empty, then the rest of the health lost (Normal
+            // halves the damage).
+            Equipinator2000.DefaultEquip(_player);
+            float hours = _player.GetHoursOfAir();
+            _player.PersonalStore.Breathe(ref hours);
+            hours = 1f;
+            Assert.False(_player.PersonalStore.Breathe(ref hours));
+            _player.TakeDamage(2 * _player.MaxHitPoints);
 
             // As GameWorld.Update does when the player's hit points are gone, with the fonts the
             // game loads at start.
@@ -137,6 +144,8 @@ namespace SpaceMiner.Tests
             Assert.Equal(GlobalHelpers.GetSpawnPoint(), _player.Position);
             Assert.Equal(_player.MaxHitPoints, _player.HitPoints);
             Assert.Equal(1, _player.Logger.TotalDeaths);
+            hours = 1f;
+            Assert.True(_player.PersonalStore.Breathe(ref hours));
         }
 
         [Fact]

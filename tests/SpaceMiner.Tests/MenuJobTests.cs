@@ -290,5 +290,38 @@ namespace SpaceMiner.Tests
                 VET_TerrainSystem._voxelCodex = codex;
             }
         }
+
+        [Fact]
+        public void PauseMenuRespawnEmptiesTheBackpackButKeepsItsActiveTank()
+        {
+            using var game = InventoryTests.NewScreenManager();
+            GameFonts.Initialize<XenoMinerFonts>(game.Content);
+            NetworkManager.Initialize();
+            var codex = VET_TerrainSystem._voxelCodex;
+            BotTests.ArenaGameWorld(game, new List<SetVoxelCommand>(), out _, out _);
+            Player player = Player.PlayerOne = new Player(Miner, false);
+            Equipinator2000.DefaultEquip(player);
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Copper Bar", 7), false, false));
+            try
+            {
+                var pause = new PauseMenu();
+                GlobalHelpers.screenManager.AddScreen(pause, PlayerIndex.One);
+                pause.HandleClick(Click("Respawn"));
+                // The manager was never initialized, so the question waits in its list.
+                var screens = (List<GameScreen>)typeof(ScreenManager).GetField("ScreensToAdd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GlobalHelpers.screenManager);
+                screens.OfType<Prilerel.Screens.Menu.MessageBox>().Single().HandleClick(Click("Yes"));
+
+                Assert.Equal(0, InventoryTests.Held(player, "Copper Bar"));
+                Assert.Equal(0, player.PersonalStore.Count);
+                Assert.Equal(100f, player.Oxygen);
+            }
+            finally
+            {
+                Player.PlayerOne = null;
+                GameWorld.GAMEWORLD = null;
+                World.WORLD = null;
+                VET_TerrainSystem._voxelCodex = codex;
+            }
+        }
     }
 }

@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
 using Prilerel.IO;
 using Prilerel.Network;
+using Prilerel.Primitive;
+using Prilerel.TerrainSystem;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Players;
 using SpaceMiner.IO;
@@ -74,12 +79,47 @@ namespace SpaceMiner.Tests
         {
             var player = PlayerSystem.GetPlayer(World, Host);
 
+            // Normal, the mode the game starts in, halves the damage taken.
             player.TakeDamage(30f);
-            player.TakeDamage(80f);
+            Assert.Equal(85f, player.HitPoints);
+            player.TakeDamage(200f);
 
             Assert.Same(player, Player.PlayerOne);
             Assert.Equal(0f, player.HitPoints);
-            Assert.Equal(110f, player.Logger.HealthLost);
+            Assert.Equal(115f, player.Logger.HealthLost);
+        }
+
+        [Fact]
+        public void TheSameGameTimeUsesLessAirOnEasyThanOnHard()
+        {
+            var player = PlayerSystem.GetPlayer(World, Host);
+            var codex = VET_TerrainSystem._voxelCodex;
+            // As GameWorld.Update runs the player, in the arena's air.
+            GameWorld world = BotTests.ArenaGameWorld(_game, new List<SetVoxelCommand>(), out _, out _);
+            typeof(GameWorld).GetField("random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, new Random(1));
+            Prilerel.ParticleSystems.ParticleSystemManager.Initialize(_game.GraphicsDevice, false, 0);
+            var tenSeconds = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(10));
+            float AirUsed(string mode)
+            {
+                PlayerOptions.SetMode(mode);
+                player.Tank.Fill();
+                float before = player.GetHoursOfAir();
+                player.Update(tenSeconds);
+                return before - player.GetHoursOfAir();
+            }
+            try
+            {
+                float hard = AirUsed("Hard");
+                Assert.True(hard > 0);
+                Assert.Equal(hard / 4, AirUsed("Easy"), 4);
+            }
+            finally
+            {
+                PlayerOptions.SetMode("Normal");
+                GameWorld.GAMEWORLD = null;
+                Prilerel.World.World.WORLD = null;
+                VET_TerrainSystem._voxelCodex = codex;
+            }
         }
 
         [Fact]

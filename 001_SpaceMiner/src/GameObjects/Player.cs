@@ -224,10 +224,12 @@ namespace SpaceMiner.GameObjects
         #region Vitals
 
         /// <summary>
-        /// Hit points never fall below zero; the damage taken is logged.
+        /// The damage is scaled by the difficulty; hit points never fall below zero; the damage
+        /// taken is logged.
         /// </summary>
         public void TakeDamage(float amount)
         {
+            PlayerOptions.AdjustDamage(ref amount);
             HitPoints = Math.Max(0, HitPoints - amount);
             Logger.LogDamage(amount);
         }
@@ -243,13 +245,20 @@ namespace SpaceMiner.GameObjects
         }
 
         /// <summary>
-        /// Back to the spawn point with full health and no rads; a death is counted when the
-        /// player had none left.
+        /// The pause menu's respawn: the backpack is emptied (its active tank and battery stay),
+        /// then as Respawn(GameTime).
         /// </summary>
         public void Respawn()
         {
+            if (PersonalStore != null)
+                PersonalStore.RemoveAll();
             Respawn(0f);
         }
+
+        /// <summary>
+        /// Back to the spawn point with full health, no rads and a full tank; a death is counted
+        /// when the player had none left.
+        /// </summary>
 
         public void Respawn(GameTime gameTime)
         {
@@ -264,6 +273,8 @@ namespace SpaceMiner.GameObjects
             PlayerController.ResetForRespawn(dt);
             ResetHitpoints();
             ResetRadLevel();
+            if (Tank != null)
+                Tank.Fill();
         }
 
         /// <summary>
@@ -315,16 +326,22 @@ namespace SpaceMiner.GameObjects
 
         #region Power and thrust
 
+        /// <summary>
+        /// The power drawn is scaled by the difficulty.
+        /// </summary>
         public bool UsePower(float power)
         {
+            PlayerOptions.AdjustPower(ref power);
             return PersonalStore != null && PersonalStore.UsePower(power);
         }
 
         /// <summary>
-        /// Charges the batteries from power and leaves in power what none of them took.
+        /// Charges the batteries from power, scaled by the difficulty, and leaves in power what
+        /// none of them took.
         /// </summary>
         public void Consume(ref float power)
         {
+            PlayerOptions.AdjustCharge(ref power);
             foreach (var battery in GetBatteries())
                 battery.Consume(ref power);
         }
@@ -346,6 +363,7 @@ namespace SpaceMiner.GameObjects
         public bool JetpackThrust(GameTime gameTime)
         {
             float hours = GameHours(gameTime);
+            PlayerOptions.AdjustAir(ref hours);
             if (PersonalStore == null || !PersonalStore.Thrust(ref hours))
                 return false;
 
@@ -749,8 +767,9 @@ namespace SpaceMiner.GameObjects
                 Logger.AddMetersWalked((float)PlayerController.MoveDistance);
             Logger.FurthestDistanceTravelled = Math.Max(Logger.FurthestDistanceTravelled, Vector3.Distance(PlayerController.SpawnPosition, Position));
 
-            // Air: a game hour of air for each game hour.
+            // Air: a game hour of air for each game hour, scaled by the difficulty.
             float hours = GameHours(gameTime);
+            PlayerOptions.AdjustAir(ref hours);
             Logger.AddOxygen(hours);
             if (PersonalStore == null || !PersonalStore.Breathe(ref hours))
             {
@@ -759,8 +778,9 @@ namespace SpaceMiner.GameObjects
             }
             UpdateWarnings();
 
-            // Radiation: what the gear does not stop adds up until treated.
+            // Radiation: what the gear does not stop, scaled by the difficulty, adds up until treated.
             float rads = Math.Max(0, SpaceMiner.GameWorld.GAMEWORLD.GetRadiation(this) - _radResistance) * RadIntake * dt;
+            PlayerOptions.AdjustRadation(ref rads);
             RadLevel += rads;
             Logger.LogRads(rads);
             if (RadLevel > MaxRadLevel)

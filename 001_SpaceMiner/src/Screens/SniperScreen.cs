@@ -13,7 +13,7 @@ namespace SpaceMiner.Screens
         public override void LoadContent()
         {
             this.texture2D_0 = base.Content.Load<Texture2D>("Sniper");
-            this.texture2D_1 = base.Content.Load<Texture2D>(@"Hud\Outter_rings1");
+            this.texture2D_1 = base.Content.Load<Texture2D>(@"HUD\Outter_Rings1");
             // Ring position is given in base-resolution pixels and scaled with the screen. At a
             // scale of 1.5 it becomes (810, 426).
             this.vector2_0 = new Vector2(540f, 284f) * GameScreen.Scale;
