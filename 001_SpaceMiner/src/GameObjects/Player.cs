@@ -259,7 +259,6 @@ namespace SpaceMiner.GameObjects
         /// Back to the spawn point with full health, no rads and a full tank; a death is counted
         /// when the player had none left.
         /// </summary>
-
         public void Respawn(GameTime gameTime)
         {
             Respawn((float)gameTime.ElapsedGameTime.TotalSeconds);
