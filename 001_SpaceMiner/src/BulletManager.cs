@@ -191,8 +191,11 @@ internal class BulletManager
 			// worldAvatar are skipped.
 			if (entity.Position.X > boundsMin.X && entity.Position.X < boundsMax.X && entity.Position.Z > boundsMin.Z && entity.Position.Z < boundsMax.Z && entity.worldAvatar == null)
 			{
-				// The array holds 100 entries, so no more than 100 entities may fall inside the
-				// box.
+				// The array is doubled in size when it is full.
+				if (candidateCount == candidateEntities.Length)
+				{
+					Array.Resize(ref candidateEntities, candidateEntities.Length * 2);
+				}
 				candidateEntities[candidateCount] = entity;
 				candidateCount++;
 			}
@@ -218,8 +221,9 @@ internal class BulletManager
 			direction /= distance;
 			ray.Direction = direction;
 			bool hit = false;
-			foreach (AiLab.EntityObjects.EntityBase entity in entities)
+			for (int k = 0; k < candidateCount; k++)
 			{
+				AiLab.EntityObjects.EntityBase entity = candidateEntities[k];
 				// Passing the segment length limits the test to this frame's travel, LastPosition
 				// to CurrentPosition.
 				if (entity.Intersect(ray, origin, distance, ref hitPoint, ref hitNormal))
