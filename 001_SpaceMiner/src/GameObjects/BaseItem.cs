@@ -433,7 +433,7 @@ namespace SpaceMiner.GameObjects
       buffer.Write(NetworkId);
       buffer.Write(fPosition);
       buffer.Write((Byte)Amount);
-      buffer.Write((byte)(Damage * 255));
+      buffer.Write((byte)Math.Round(Damage * 255 / 100));
       buffer.Write(Rotation);
     }
 
@@ -443,8 +443,8 @@ namespace SpaceMiner.GameObjects
       fPosition = buffer.ReadVector3();
       Position = new Vector3i(fPosition);
       Amount = buffer.ReadByte();
-      // Restores damage on a 0 to 1 scale: 0.5 packs to 127 and unpacks to about 0.498.
-      Damage = buffer.ReadByte() / 255f;
+      // Restores damage on the 0 to 100 scale that SetDamage uses.
+      Damage = buffer.ReadByte() * 100 / 255f;
       Rotation = buffer.ReadFloat();
     }
     #endregion
