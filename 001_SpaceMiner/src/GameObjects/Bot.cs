@@ -288,6 +288,8 @@ namespace SpaceMiner.GameObjects
             {
                 action.action = BotAction.BotActions.Build;
                 i++;
+                if (i >= commands.Length)
+                    return action;
                 if (commands[i] == 'f')
                 {
                     action.actionDirection = BotAction.BotDirections.Forward;
@@ -308,7 +310,7 @@ namespace SpaceMiner.GameObjects
                     action.actionDirection = BotAction.BotDirections.Backward;
                     i++;
                 }
-                if (Char.IsDigit(commands[i]))
+                if (i < commands.Length && Char.IsDigit(commands[i]))
                 {
                     // Only one digit is read, so only indices 0–9 of voxelTypes can be reached.
                     // Without a digit, actionVoxel stays unset and CanDeplete rejects the build.
@@ -321,6 +323,8 @@ namespace SpaceMiner.GameObjects
             {
                 action.action = BotAction.BotActions.Dig;
                 i++;
+                if (i >= commands.Length)
+                    return action;
                 if (commands[i] == 'f')
                 {
                     action.actionDirection = BotAction.BotDirections.Forward;
@@ -346,6 +350,8 @@ namespace SpaceMiner.GameObjects
             {
                 action.action = BotAction.BotActions.Move;
                 i++;
+                if (i >= commands.Length)
+                    return action;
                 if (commands[i] == 'f')
                 {
                     action.actionDirection = BotAction.BotDirections.Forward;
@@ -724,6 +730,7 @@ namespace SpaceMiner.GameObjects
                 NetworkMessage nwMsg = NetworkBot.PackPositionMessage(newPosition);
                 nwMsg.Gamer_From = PrilerelNetworkHandler.NetworkHandler.ThisGamer;
                 nwMsg.Broadcast = true;
+                PrilerelNetworkHandler.NetworkHandler.SendMessageIO(nwMsg);
             }
             return ret;
         }
