@@ -168,6 +168,9 @@ namespace SpaceMiner.GameObjects.BotScripts
 
         // Check for trouble check all macros
         if(Valid(GetMacro(macro), used)) return true;
+
+        // Leave the path so sibling branches may reuse this macro
+        used.Remove(macro);
       }
 
       // No used Macro
