@@ -80,6 +80,7 @@ namespace SpaceMiner.GameObjects.GridItems
                     this._isActivated = false;
                     this._activatedMS = 0;
                     this._curRepeats = 0;
+                    this._queuedRepeats = 0;
                 }
             }
         }
