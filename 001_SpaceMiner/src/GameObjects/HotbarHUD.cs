@@ -97,7 +97,7 @@ namespace SpaceMiner.GameObjects
                 // Both blocks follow the HUD position; the bot block sits 540 px to the right of
                 // the main block.
                 this.inventoryMain.Bounds = new Rectangle((int)value.X, (int)value.Y, this.inventoryMain.Bounds.Width, this.inventoryMain.Bounds.Height);
-                this.inventoryScan.Bounds = new Rectangle((int)value.X + 540, (int)value.Y, this.inventoryScan.Bounds.Height, this.inventoryMain.Bounds.Height);
+                this.inventoryScan.Bounds = new Rectangle((int)value.X + 540, (int)value.Y, this.inventoryScan.Bounds.Width, this.inventoryMain.Bounds.Height);
             }
         }
     }
