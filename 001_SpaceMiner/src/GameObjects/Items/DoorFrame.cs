@@ -476,7 +476,7 @@ namespace SpaceMiner.GameObjects.Items
                     }
                 }
 
-                if (_doorVoxels.Count == _closingDoor.Count)
+                if (_doorVoxels.Count == _closingDoor.Count && !_isBlocked)
                 {
                     _doorVoxels.Clear();
                     _closingDoor.Clear();
