@@ -228,6 +228,7 @@ namespace SpaceMiner.GameObjects.Items
             var ret = this.GetStoredItems();
             for (int i = StartIndex; i < this.Size; i++)
                 StoreItems[i] = null;
+            this.FixLists();
             this.Count = StartIndex;
             return ret;
         }
