@@ -45,7 +45,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
         public override EntityBase Clone(int id, Vector3 pos)
         {
-            return new HunterMob(id, pos);
+            return new NestSwarmerMob(id, pos);
         }
 
         public override int GetHostileRange()
