@@ -83,6 +83,7 @@ namespace SpaceMiner.GameObjects
         {            
             connectedLoads.Clear();
             connectedSupplies.Clear();
+            Active = false;
         }    
 
         public override float PowerLevel
