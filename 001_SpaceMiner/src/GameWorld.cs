@@ -1112,11 +1112,14 @@ namespace SpaceMiner
                         Logger.Log(ex);
                     }
                 }
-                IsSaving = false;
             }
             catch (Exception ex)
             {
                 Logger.Log(ex);
+            }
+            finally
+            {
+                IsSaving = false;
             }
 
 
