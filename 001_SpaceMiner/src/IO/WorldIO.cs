@@ -137,6 +137,7 @@ namespace SpaceMiner.IO
             PlacedBot = io.PlacedBot;
             GameDateTime = io.GameDateTime;
             SerializeVersion = io.SerializeVersion;
+            SaveVersion = io.SaveVersion;
             GameId = io.GameId;
             BotPilonPosition = io.BotPilonPosition;
             SpawnPoint = io.SpawnPoint;
