@@ -67,6 +67,7 @@ namespace SpaceMiner.Screens
             timer.Update(gameTime);
             if (animate)
             {
+                animate = false;
                 // Wraps so the index stays in 0..AnimationImages-1; the source rectangle then
                 // moves 30 px per frame.
                 if (++currentAnimImage == AnimationImages)
