@@ -523,9 +523,9 @@ namespace SpaceMiner.Screens
             _contextMenu.Clear();
             PlayerIndex playerIndex;
 
-            // Cancel is handled here for every mode and returns before the mode-specific handlers
-            // run.
-            if (input.IsMenuCancel(ControllingPlayer, out playerIndex)) {
+            // Cancel is handled here for the list and program modes and returns before the
+            // mode-specific handlers run. Macro mode handles its own cancel.
+            if (Mode != ProgramMode.EditMacro && input.IsMenuCancel(ControllingPlayer, out playerIndex)) {
                 OnCancel(playerIndex);
                 return;
             } 
@@ -785,9 +785,13 @@ namespace SpaceMiner.Screens
             bool mouseLeftClicked = input.IsMouseButtonLeftClicked();
 
             var mpos = new Point((int)MousePos.X, (int)MousePos.Y);
-            int i = 0;
-            for (; i < this._menuRectangles.Count; i++) {
-                if (this._menuRectangles[i].Contains(mpos)) {
+            // Only the visible rows are tested, each at the position of the row it is drawn in.
+            int end = Math.Min(this._menuRectangles.Count, _firstEntry + 20);
+            int i = _firstEntry;
+            for (; i < end; i++) {
+                var rect = this._menuRectangles[i];
+                rect.Y = this._menuRectangles[i - _firstEntry].Y;
+                if (rect.Contains(mpos)) {
                     break;
                 } else {
                     // _mouseSelected stays -1 unless a row under the mouse is found.
@@ -795,7 +799,7 @@ namespace SpaceMiner.Screens
                     _mouseSelected = -1;
                 }
             }
-            if (i < this._menuRectangles.Count) {
+            if (i < end) {
                 _selectedIndex = _mouseSelected = i;
                 if (mouseLeftClicked) {
                     if (i == 0) {
