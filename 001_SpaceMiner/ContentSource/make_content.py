@@ -69,7 +69,7 @@ for name in ['X_Button', 'Flashlight_active', 'Flashlight_inactive', 'Oxygen_Tex
              'Radiation_Icon', 'vitals-o2icon', 'vitals-batteryicon', 'vitals-lifeicon']:
     T['HUD/' + name] = (32, 32, ICON)
 for name in ['a-next', 'a-observer', 'a-reclaim', 'a-repair', 'a-save', 'a-select', 'b-back', 'b-cancel', 'b-exit', 'back-delete',
-             'dpad-cursor', 'lbrb', 'ltrt-centriforge', 'ltrt-scroll', 'ltrt-switch', 'x-ban', 'x-delete', 'x-drop', 'x-rename',
+             'dpad-cursor', 'lbrb', 'ltrt-centriforge', 'ltrt-containment', 'ltrt-repair', 'ltrt-scroll', 'ltrt-switch', 'x-ban', 'x-delete', 'x-drop', 'x-rename',
              'y-copy', 'y-edit', 'y-info', 'y-kick', 'y-refresh']:
     T['ButtonTextures/' + name] = (96, 32, BUTTON)
 for state, colour in [('Up', BUTTON), ('Over', LIT), ('Down', ICON)]:

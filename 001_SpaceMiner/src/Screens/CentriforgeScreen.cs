@@ -63,6 +63,7 @@ namespace SpaceMiner.Screens
             TransitionOnTime = TimeSpan.FromSeconds(0.5);
             TransitionOffTime = TimeSpan.Zero;
             Player = player;
+            closeSwitchGfx = switchGfx;
             DrawSwitch = true;
             new CloseButton(this) {
                 Position = new Vector2(1013f, 97f) * GameScreen.Scale
@@ -215,7 +216,7 @@ namespace SpaceMiner.Screens
             foreach(var button in buttons)
             {
                 button.Position = new Vector2(x, bounds.Y + (bounds.Height - button.Image.Height)/2) * GameScreen.Scale;
-                x += (int)((button.Image.Width + buttonWidth) * GameScreen.Scale);
+                x += button.Image.Width + buttonWidth;
                 AddButton(button);
             }
         }
