@@ -113,7 +113,7 @@ namespace SpaceMiner.Screens
             {
                 return HostString;
             }
-            return observerMode != ObserverMode.Enable ? MuteString : ObserverLockString;
+            return observerMode == ObserverMode.Enable ? MuteString : ObserverLockString;
         }
         #endregion
     }
