@@ -187,7 +187,7 @@ namespace SpaceMiner.Screens
                     {
                         count = cost.CostValue;
                         var item = GetItem(cost.Text, ref count);
-                        RemoveAvailable(item.Name, count);
+                        RemoveAvailable(item.Name, cost.CostValue);
                         while (count-- > 0) Player.RemoveFromInventory(item);
                     }
                     return true;
