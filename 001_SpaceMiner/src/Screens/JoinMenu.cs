@@ -142,7 +142,9 @@ namespace SpaceMiner.Screens
 
         protected override void Update(GameTime gameTime)
         {
-            if (m_markedForRefresh)
+            // The list is read only while no fetch holds the lock; otherwise the rebuild waits
+            // for a later frame.
+            if (m_markedForRefresh && Monitor.TryEnter(m_lockSessionList))
             {
                 m_markedForRefresh = false;
                 // The previous selection is matched by entry text. If several entries share that
@@ -188,6 +190,7 @@ namespace SpaceMiner.Screens
                 {
                     MenuIndex = MenuEntries.Count - 1;
                 }
+                Monitor.Exit(m_lockSessionList);
             }
             base.Update(gameTime);
         }
