@@ -221,6 +221,12 @@ namespace SpaceMiner.Screens
                     this.MoveOneEntry(ScrollDirection.Down, true);
                 }
             }
+            else if (index < this.CurrentIndex)
+            {
+                // An entry above the selection was removed, so the selected entry moved up by one.
+                if (_firstVisibleItemIndex > 0) _firstVisibleItemIndex--;
+                else _currentIndex--;
+            }
             _needUpdate = true;
             return true;
         }
