@@ -333,16 +333,21 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                 VoxLight lightSource;
                 VoxLight.GetVoxLight((VoxelType)baseType, out lightSource, new Vector3i(x, 1, z));
                 vlock.SetLightSource_PreWorldCoord(lightSource);
-                // This branch writes no Air above h, so higher levels keep their previous bytes.
+                // Clears everything above h so reused buffers hold no stale voxels.
                 i += 512;
 
                 for (int level = 2; level <= h; level++)
                 {
                     voxelArray[i] = baseType;
 
-                    VoxLight.GetVoxLight((VoxelType)baseType, out lightSource, new Vector3i(x, 1, z));
+                    VoxLight.GetVoxLight((VoxelType)baseType, out lightSource, new Vector3i(x, level, z));
                     vlock.SetLightSource_PreWorldCoord(lightSource);
 
+                    i += 256;
+                }
+                for (int level = h + 1; level < 128; level++)
+                {
+                    voxelArray[i] = (byte)VoxelType.Air;
                     i += 256;
                 }
             }
