@@ -301,9 +301,9 @@ namespace Prilerel.Audio
                 if( FadeCompleted() )
                 {
                     targetVolume = MusicVolume;
-                    // Still plays the old emotion, since emotion is only updated when the rise
-                    // completes.
-                    StartGameMusic();
+                    // Plays the target emotion's track; emotion itself is only updated when the
+                    // rise completes.
+                    PlayCue( SoundType.GameMusic, targetEmotion.ToString(), true );
                 }
                 else
                 {
