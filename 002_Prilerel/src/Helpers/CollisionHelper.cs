@@ -118,6 +118,8 @@ namespace Prilerel.Helpers
                     // motion along the hit face's axis and leaves the slide.
                     velocity *= normalizedTriedVector;
                     moveDirection *= normalizedTriedVector;
+                    if (moveDirection != Vector3.Zero)
+                        moveDirection = Vector3.Normalize(moveDirection);
                     for (int rayIndex = 0; rayIndex < positionCount; rayIndex++)
                         rays[rayIndex].Direction = moveDirection;
 
