@@ -85,6 +85,21 @@ namespace Prilerel.Helpers
                 if (Single.IsNaN(angle) == false)
                 {
                     Vector3 axis = Vector3.Cross(source, target);
+                    if (axis.LengthSquared() == 0f)
+                    {
+                        // Parallel vectors: any axis perpendicular to source will do.
+                        axis = Vector3.Cross(source, Vector3.UnitX);
+                        if (axis.LengthSquared() == 0f)
+                        {
+                            axis = Vector3.Cross(source, Vector3.UnitY);
+                        }
+
+                        if (axis.LengthSquared() == 0f)
+                        {
+                            return Matrix.Identity;
+                        }
+                    }
+
                     axis.Normalize();
                     Matrix matrix = Matrix.CreateFromAxisAngle(axis, angle);
                     return matrix;
