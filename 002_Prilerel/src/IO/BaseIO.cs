@@ -55,7 +55,6 @@ namespace Prilerel.IO
                 sc.VerifyDirectory(dir);
                 XmlSerializer serializer = new XmlSerializer(GetType());
                 
-                using (Stream stream = sc.CreateFile(filename))
                 {
                     Stream mStream = new MemoryStream();
                     // Extra XML is merged only when a subclass enables AdditionalSave and names at
@@ -69,8 +68,8 @@ namespace Prilerel.IO
                             var root = doc.Root;
                             if (root == null)
                             {
-                                // Returning here leaves the created file empty, because nothing
-                                // has been copied into it yet.
+                                // Returning here leaves the existing file untouched, because it
+                                // has not been opened yet.
                                 return false;
                             }
                             AddExternalSerialization(root);
@@ -96,9 +95,12 @@ namespace Prilerel.IO
                         mStream = compressStream;
                     }
                     mStream.Seek(0, SeekOrigin.Begin);
-                    CopyStream(mStream, stream);
+                    using (Stream stream = sc.CreateFile(filename))
+                    {
+                        CopyStream(mStream, stream);
+                        stream.Dispose();//close stream
+                    }
                     mStream.Dispose();
-                    stream.Dispose();//close stream
                 }
             }
             catch (Exception e)
