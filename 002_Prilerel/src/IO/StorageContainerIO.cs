@@ -328,7 +328,8 @@ namespace Prilerel.IO
 
         public void AddFile(string fileName)
         {
-            Filenames.Add(fileName);
+            if (!Filenames.Contains(fileName))
+                Filenames.Add(fileName);
         }
 
         /// <summary>
@@ -339,6 +340,7 @@ namespace Prilerel.IO
             if (this.CheckFileExists(filename))
             {
                 SC.DeleteFile(filename);
+                Filenames.Remove(filename);
             }
             Stream result = SC.CreateFile(filename);
             Filenames.Add(filename);
