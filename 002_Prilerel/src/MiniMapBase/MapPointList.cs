@@ -60,6 +60,8 @@ namespace Prilerel.MiniMapBase
             {
                 // Copies the count and the first _position references; the MapPoint objects
                 // themselves are shared with the target.
+                if (targetList._mapPoints.Length < _position)
+                    targetList._mapPoints = new MapPoint[_mapPoints.Length];
                 targetList._position = _position;
                 Array.Copy(_mapPoints, targetList._mapPoints, _position);
             }
