@@ -29,6 +29,8 @@ namespace Prilerel.Network
         /// </summary>
         private SignedInGamer signedInGamer;
 
+        private EventHandler<SignedInEventArgs> signInHandler;
+
         private LocalNetworkGamer localNetworkGamer;
 
         private NetworkSession networkSession;
@@ -226,12 +228,19 @@ namespace Prilerel.Network
             {
                 // Otherwise the callback runs later, from the SignedIn event, once the gamer has
                 // signed in.
-                SignedInGamer.SignedIn += (o, e) =>
+                if (signInHandler != null)
                 {
+                    SignedInGamer.SignedIn -= signInHandler;
+                }
+                signInHandler = (o, e) =>
+                {
+                    SignedInGamer.SignedIn -= signInHandler;
+                    signInHandler = null;
                     SetGamer(e.Gamer);
                     // An event will notify you when the gamer is signed in.
                     action();
                 };
+                SignedInGamer.SignedIn += signInHandler;
 
                 // Start the sign-in process
                 try
