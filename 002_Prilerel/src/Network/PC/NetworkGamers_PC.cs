@@ -24,7 +24,7 @@ namespace Prilerel.Network.PC
 
                     if (ng != null &&
                         ng.PCGamerConnection != null && 
-                        ng.PCGamerConnection.RemoteEndPoint == endpoint) return ng;
+                        Equals(ng.PCGamerConnection.RemoteEndPoint, endpoint)) return ng;
                 }
             }
 
