@@ -43,9 +43,9 @@ namespace Prilerel.Primitive
         {
             ms_model = content.Load<Model>(contentPath);
             ms_transforms = new Matrix[ms_model.Bones.Count];
-            // This is sized from the first mesh only. remapBot writes one entry per part across
+            // This is sized from all parts across all meshes. remapBot writes one entry per part across
             // all meshes, so every part must fit in this count.
-            ms_colors = new Vector4[ms_model.Meshes[0].MeshParts.Count];
+            ms_colors = new Vector4[ms_model.Meshes.Sum(m => m.MeshParts.Count)];
             ms_model.CopyAbsoluteBoneTransformsTo(ms_transforms);
 
             m_graphicsDevice = graphicsDevice;
