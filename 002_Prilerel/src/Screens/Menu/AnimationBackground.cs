@@ -53,9 +53,9 @@ namespace Prilerel.Screens.Menu
 
         public override BaseBackground Clone()
         {
-            // Passing the per-frame delay as the total time makes the clone's frames shorter than
-            // the original's by a factor of the frame count.
-            return new AnimationBackground(backgrounds, timer.Delay);
+            // The constructor takes the total time, so the per-frame delay is multiplied back by
+            // the frame count.
+            return new AnimationBackground(backgrounds, timer.Delay * backgrounds.Length);
         }
     }
 }
