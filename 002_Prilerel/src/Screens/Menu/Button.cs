@@ -159,7 +159,7 @@ namespace Prilerel.Screens.Menu
             // Dims only when the disabled look is the same texture as the up look, so a greyed
             // state stays visible; with default textures both are null and the dim applies.
             if (!this.IsEnabled || !this.CanSelect)
-                if (this._disabled == this._up) color *= 0.6f;
+                if ((this._disabled ?? this._up) == this._up) color *= 0.6f;
 
             return color;
         }
