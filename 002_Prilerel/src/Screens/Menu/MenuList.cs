@@ -152,6 +152,15 @@ namespace Prilerel.Screens.Menu
                 if (MenuIndex == 0)
                 {
                     firstMenuEntry = 0;
+                    while (this.MenuIndex < minAllowedIndex)
+                    {
+                        int before = this.MenuIndex;
+                        base.MoveDown();
+                        if (this.MenuIndex <= before)
+                        {
+                            break;
+                        }
+                    }
                 }
                 else if (firstMenuEntry + maxEntries == this.MenuIndex)
                 {
