@@ -160,7 +160,7 @@ namespace Prilerel.Screens.Menu
             else if (MenuIndex == (MenuEntries.Count - 1)) // jump from first entry to last?
             {
                 // After wrapping to the last entry, the window shows the final MaxEntries entries.
-                ScrollIndex = MenuEntries.Count - MaxEntries;
+                ScrollIndex = MaxEntries == 0 ? 0 : MenuEntries.Count - MaxEntries;
             }
 
             return true;
