@@ -93,14 +93,14 @@ namespace Prilerel.Screens.Menu
         {
             get
             {
-                // The low bound is not added, so with bounds 20 and 120 tick 3 reports 30, not 50.
-                return _currentTick*TickValue;
+                // Tick 0 reports the low bound, so with bounds 20 and 120 tick 3 reports 50.
+                return _lowBound + _currentTick*TickValue;
             }
             set
             {
                 // Truncates toward zero, and values that land outside ticks 0 to 10 are ignored,
                 // leaving the slider where it was.
-                TrySlideToTick((int) (value/TickValue));
+                TrySlideToTick((int) ((value - _lowBound)/TickValue));
             }
         }
 
