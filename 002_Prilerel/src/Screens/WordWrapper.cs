@@ -106,7 +106,7 @@ namespace Prilerel.Screens
         /// </summary>
         public static void WrapWord(StringBuilder original, StringBuilder target, SpriteFont font, Rectangle bounds, float scale)
         {
-            var beginWordPos = 0;
+            var beginWordPos = -1;
             var lineWidth = 0.0f;
             var totalWidth = 0.0f;
 
@@ -126,6 +126,7 @@ namespace Prilerel.Screens
                 {
                     totalWidth = 0.0f;
                     lineWidth = 0.0f;
+                    beginWordPos = -1;
                 }
                 else
                 {
@@ -133,7 +134,8 @@ namespace Prilerel.Screens
                     {
                         if ( char.IsWhiteSpace(ch) )
                         {
-                            target.Insert(i, NewLine);
+                            target.Append(NewLine);
+                            beginWordPos = -1;
                             lineWidth = 0.0f;
                             totalWidth = 0.0f;
                             continue;
@@ -142,8 +144,15 @@ namespace Prilerel.Screens
                         {
                             // The break goes at the start of the current word, and the next
                             // character, the whitespace that ended the previous word, is removed.
-                            target.Insert(beginWordPos, NewLine);
-                            target.Remove(beginWordPos + NewLine.Length, 1);
+                            // With no whitespace since the last break, it goes before this character.
+                            if ( beginWordPos < 0 )
+                                target.Append(NewLine);
+                            else
+                            {
+                                target.Insert(beginWordPos, NewLine);
+                                target.Remove(beginWordPos + NewLine.Length, 1);
+                            }
+                            beginWordPos = -1;
                             lineWidth = totalWidth;
                             totalWidth = 0.0f;
                         }
