@@ -152,6 +152,8 @@ namespace Prilerel.Structures
                     amountToDrawFromStorage_kwH = -FlowSystemData[flowInd].StoredAmount_kwH;
                     FlowSystemData[flowInd].StoredAmount_kwH = 0;
                 }
+                else
+                    amountToDrawFromStorage_kwH = 0;
             }
             //push
             if (amountToPushToStorage_kwH > 0 && FlowSystemData[flowInd].StoredAmount_kwH < FlowSystemData[flowInd].StorageCapacity_kwH)
@@ -166,6 +168,8 @@ namespace Prilerel.Structures
                     amountToPushToStorage_kwH = FlowSystemData[flowInd].StoredAmount_kwH - FlowSystemData[flowInd].StorageCapacity_kwH;
                     FlowSystemData[flowInd].StoredAmount_kwH = FlowSystemData[flowInd].StorageCapacity_kwH;
                 }
+                else
+                    amountToPushToStorage_kwH = 0;
             }
 
             //handle the charging requests
@@ -178,6 +182,8 @@ namespace Prilerel.Structures
                     amountToPushToCharge_kwH = FlowSystemData[flowInd].ChargedAmount_kwH - FlowSystemData[flowInd].ChargeRequestAmount_kwH;
                     FlowSystemData[flowInd].ChargedAmount_kwH = FlowSystemData[flowInd].ChargeRequestAmount_kwH;
                 }
+                else
+                    amountToPushToCharge_kwH = 0;
             }
         }
 
