@@ -381,10 +381,11 @@ namespace Prilerel.World
         }
         public static ZalbeTo.VoxelType findBlockWithinRange_UD(Vector3i iPos, ref int steps, int dy)
         {
-            // The step count is clamped so the scan stays within Y 1..128. At Y = 5 this allows 4
-            // steps, and at Y = 120 it allows 8. When nothing is found, steps keeps this clamped
-            // value rather than the caller's value, and the callers read it as a distance.
-            steps = Math.Min(Math.Min(steps, iPos.Y - 1), 128 - iPos.Y);
+            // The step count is clamped so the scan stays within Y 1..128. At Y = 5 a downward
+            // scan allows 4 steps, and at Y = 120 an upward scan allows 8. When nothing is found,
+            // steps keeps this clamped value rather than the caller's value, and the callers read
+            // it as a distance.
+            steps = Math.Min(steps, dy < 0 ? iPos.Y - 1 : 128 - iPos.Y);
             for (int i = 0; i < steps; i++)
             {
                 ZalbeTo.VoxelType block = (ZalbeTo.VoxelType)World.WORLD.VoxelAt(iPos);
