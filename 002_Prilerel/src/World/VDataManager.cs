@@ -148,8 +148,8 @@ namespace Prilerel.World
         {
             int index = (worldX & _XZMask) >> 4;
             int index1 = (worldZ & _XZMask) >> 4;
-            // Passes the ring slot indices, not the world coordinates.
-            return _VlockBuffer[index + index1 * _XZSize].GetTerrainHeight(index, index1);
+            // Passes the world coordinates, not the ring slot indices.
+            return _VlockBuffer[index + index1 * _XZSize].GetTerrainHeight(worldX, worldZ);
         }
 
         /// <summary>
