@@ -109,8 +109,7 @@ namespace Prilerel
                 converted_vlockData.Position.X = vlockX << 4;
                 converted_vlockData.Position.Z = vlockZ << 4;
 
-                // If a load fails the thread returns without counting it, and ConversionPercent
-                // then never reaches 1.
+                // If a load fails the file is counted but kept on disk, and the thread moves on.
                 if( LoadVlock( converted_vlockData ) == true )
                 {
                     VLockData re_vlockData = new VLockData();
@@ -152,7 +151,13 @@ namespace Prilerel
                         completedConversions++;
                 }
                 else
-                    return;
+                {
+                    lock( conversionVlocks )
+                    {
+                        loadedVlocks.Remove( $@"{GameDir}\{filename}" );
+                        completedConversions++;
+                    }
+                }
             }
         }
 
