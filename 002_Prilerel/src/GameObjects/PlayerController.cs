@@ -393,6 +393,8 @@ namespace Prilerel.GameObjects
                     // the slide; at most three passes can remove all axes.
                     playerVelocity *= localNormal;
                     unitMmovement = unitMmovement * localNormal;
+                    if (unitMmovement != Vector3.Zero)
+                        unitMmovement = Vector3.Normalize(unitMmovement);
 
                     // update rays to new directions...
                     for (int j = 0; j < bodyPointCount; j++)
