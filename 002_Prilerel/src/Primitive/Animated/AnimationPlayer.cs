@@ -198,12 +198,11 @@ namespace Prilerel.Primitive.Animated {
     public void UpdateDPos(float pos) {
       this.Position += pos;
 
-      // && binds tighter than ||, so reaching Duration always restarts at SegmentStart, whatever
-      // the looping flags.
-      if (Looping && SegmentEnd != 0 && Position >= SegmentEnd || Position >= Duration) {
+      // Reaching the segment end or Duration restarts at SegmentStart only while looping.
+      if (Looping && (SegmentEnd != 0 && Position >= SegmentEnd || Position >= Duration)) {
         this.Position = SegmentStart;
       }
-      else if (LoopLastFrame && SegmentEnd != 0 && Position >= SegmentEnd || Position >= Duration) {
+      else if (LoopLastFrame && (SegmentEnd != 0 && Position >= SegmentEnd || Position >= Duration)) {
         this.Position = SegmentEnd;
       }
       else if (Position >= SegmentEnd) {
