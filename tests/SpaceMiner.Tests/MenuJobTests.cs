@@ -16,6 +16,7 @@ using Prilerel.Screens.Menu;
 using Prilerel.TerrainSystem;
 using Prilerel.World;
 using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.Items;
 using SpaceMiner.IO;
 using SpaceMiner.Screens;
 using SpaceMiner.Statistics;
@@ -302,6 +303,8 @@ namespace SpaceMiner.Tests
             Player player = Player.PlayerOne = new Player(Miner, false);
             Equipinator2000.DefaultEquip(player);
             Assert.True(player.AddToInventory(ItemFactory.GetItem("Copper Bar", 7), false, false));
+            var spare = (Tank)ItemFactory.GetItem("RJ-45");
+            Assert.True(player.PersonalStore.GearSlots.Add(spare));
             try
             {
                 var pause = new PauseMenu();
@@ -314,6 +317,10 @@ namespace SpaceMiner.Tests
                 Assert.Equal(0, InventoryTests.Held(player, "Copper Bar"));
                 Assert.Equal(0, player.PersonalStore.Count);
                 Assert.Equal(100f, player.Oxygen);
+                // The spare tank went with the backpack: breathing past the full tank finds no other.
+                float hours = 8f;
+                Assert.False(player.PersonalStore.Breathe(ref hours));
+                Assert.NotSame(spare, player.Tank);
             }
             finally
             {

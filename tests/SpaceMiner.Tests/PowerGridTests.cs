@@ -168,6 +168,26 @@ namespace SpaceMiner.Tests
             Assert.Equal((byte)VoxelType.Door_Opening, w.VoxelAt(4, 66, 4));
         }
 
+        [Fact]
+        public void DoorHeldOnItsLastClosingStepClosesOnceThePlayerStepsAway()
+        {
+            using var w = new DeviceWorld();
+            var signal = BuildDoor(w);
+            Press(w, signal);
+            w.Vlock.SetVoxel(4, 69, 4, (byte)VoxelType.LIGHT_BASALT);
+            w.Player.PlayerController.SetPosition(new Vector3(4.5f, 68.5f, 4.5f));
+            float hitPoints = w.Player.HitPoints;
+            Press(w, signal);
+            Assert.True(w.Player.HitPoints < hitPoints);
+
+            w.Player.PlayerController.SetPosition(new Vector3(10.5f, 64.5f, 10.5f));
+            for (int i = 0; i < 8; i++)
+                w.Step(600);
+
+            Assert.Equal((byte)VoxelType.DoorPanel, w.VoxelAt(4, 65, 4));
+            Assert.Equal((byte)VoxelType.DoorPanel, w.VoxelAt(4, 66, 4));
+        }
+
         /// <summary>
         /// A player out of reach of any panel, in reach of a relay, with a battery 200 short of
         /// full.

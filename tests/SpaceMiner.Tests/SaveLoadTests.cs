@@ -167,9 +167,10 @@ namespace SpaceMiner.Tests
             writer.StartConversion(new List<string>(), generator);
             Assert.True(writer.SaveVlock(vlock));
 
-            // As the loading screen converts it, with its generator.
+            // As the loading screen converts it, with its generator; 9-9 fails to load, is counted
+            // and the worker goes on to 3-2.
             var converter = new WorldIOManager(World);
-            converter.StartConversion(new List<string> { "3-2" }, generator);
+            converter.StartConversion(new List<string> { "9-9", "3-2" }, generator);
             for (int wait = 0; converter.ConversionPercent() != 1f && wait < 500; wait++)
                 Thread.Sleep(10);
             converter.FinalizeConvert();
