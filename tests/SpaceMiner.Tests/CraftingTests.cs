@@ -170,6 +170,32 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void RepairScreenRefusesASecondRepairOnceTheFirstTookTheMaterials()
+        {
+            using var game = NewGame(out Player player);
+            Gear helmet = player.GetEquipedItem(GearType.Helmet);
+            // The helmet's resistance takes a tenth off, so 200 clamps to full damage.
+            helmet.SetDamage(200f);
+            var spare = (Gear)ItemFactory.GetItem("MineXL Helmet");
+            spare.SetDamage(200f);
+            Assert.True(player.AddToInventory(spare));
+            player.AddToInventory(ItemFactory.GetItem("Steel Bar", 3));
+            player.AddToInventory(ItemFactory.GetItem("Clear Glass", 3));
+            var bench = new RepairBench(player);
+            GlobalHelpers.screenManager.AddScreen(bench, PlayerIndex.One);
+
+            // Each full repair takes the MineXL's 2 steel bars and 2 glass; one of each is left.
+            bench.Pick(helmet);
+            bench.Press();
+            bench.Pick(spare);
+            bench.Press();
+
+            Assert.Equal(0f, helmet.Damage);
+            Assert.Equal(100f, spare.Damage);
+            Assert.Equal(1, InventoryTests.Held(player, "Steel Bar"));
+        }
+
+        [Fact]
         public void EquippingAFullTankRaisesTheOxygenTheHudReads()
         {
             using var game = NewGame(out Player player);
