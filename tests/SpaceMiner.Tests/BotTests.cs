@@ -181,6 +181,19 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void BotRunsAScriptWhoseMacroEndsOnAMoveWithoutItsDirection()
+        {
+            // Macro bodies are not format-checked, so the program can end on a bare move, which
+            // goes forward.
+            var script = new BotScript { Name = "Walk", botScript = "0A" };
+            script.SetMacro('A', "mfm");
+
+            Bot bot = Run(script, new Vector3(4, 70, 8), null);
+
+            Assert.Equal(new Vector3(4, 70, 6), bot.Position);
+        }
+
+        [Fact]
         public void ScriptIsRefusedWhenItsMacrosLoopOrACommandLacksItsDirection()
         {
             var script = new BotScript { botScript = "0Amf" };
@@ -192,6 +205,12 @@ namespace SpaceMiner.Tests
             Assert.Equal(BotScript.BotScriptError.None, script.Valid());
             script.botScript = "0Amfa";
             Assert.Equal(BotScript.BotScriptError.Badformat, script.Valid());
+            // Two macros that both use a third make no loop.
+            script.botScript = "0AB";
+            script.SetMacro('A', "C");
+            script.SetMacro('B', "Cl");
+            script.SetMacro('C', "mf");
+            Assert.Equal(BotScript.BotScriptError.None, script.Valid());
             // The bot screen puts the cursor where the script goes wrong: a build needs a
             // direction and a material 2 to 8.
             Assert.Equal(3, BotScript.IsValidString("0bf9", 1));
