@@ -96,7 +96,9 @@ namespace SpaceMiner.Tests
             using var game = NewScreenManager();
             var backpack = (Backpack)ItemFactory.GetItem("Outlander OpPack");
             backpack.Add(ItemFactory.GetItem("Iron Ore", 40));
-            backpack.Add(ItemFactory.GetItem("Bigboy"));
+            var bigboy = ItemFactory.GetItem("Bigboy");
+            bigboy.SetDamage(50f);
+            backpack.Add(bigboy);
             backpack.Add(ItemFactory.GetItem("Steel Bar", 7), 5);
             backpack.GearSlots.Add(ItemFactory.GetItem("Celrite+"), 3);
 
@@ -107,6 +109,7 @@ namespace SpaceMiner.Tests
             Assert.Equal(backpack.Items.Select(item => item == null ? null : item.Name + " x" + item.Amount),
                          unpacked.Items.Select(item => item == null ? null : item.Name + " x" + item.Amount));
             Assert.Equal("Steel Bar", unpacked.ItemAt(5).Name);
+            Assert.Equal(50f, unpacked.Items.Single(item => item != null && item.Name == "Bigboy").Damage, 0);
         }
     }
 }
