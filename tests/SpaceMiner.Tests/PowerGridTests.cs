@@ -261,6 +261,11 @@ namespace SpaceMiner.Tests
 
             Assert.True(lifted);
             Assert.True(velocity.Y > falling.Y, velocity + " " + falling);
+
+            // Near the top of the world the scan still reaches a pad ten cells below.
+            w.Place(ItemFactory.GetItem("Xenotech Gravity Platform"), 8, 110, 8);
+            GravityUtility.ApplyGravity(new Vector3d(8.5, 120.5, 8.5), Vector3.Zero, Vector3.Down, 0.1f, out lifted);
+            Assert.True(lifted);
         }
 
         [Fact]
