@@ -64,6 +64,11 @@ namespace SpaceMiner.Tests
             StorageContainerIO.ResetFilenames();
             Assert.True(StorageContainerIO.SCIO.CheckFileExists("World1\\VLock.xm"));
             Assert.Equal(42, ReadBack("World1\\VLock.xm"));
+
+            // Saved over, then deleted: the listing no longer names it.
+            Assert.True(StorageContainerIO.UseStorageContainer(Save, "World1\\VLock.xm"));
+            Assert.True(StorageContainerIO.SCIO.DeleteFile("World1\\VLock.xm"));
+            Assert.False(StorageContainerIO.SCIO.CheckFileExists("World1\\VLock.xm"));
         }
 
         [Fact]
