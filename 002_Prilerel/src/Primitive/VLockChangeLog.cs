@@ -192,7 +192,7 @@ namespace Prilerel.Primitive
         public static Boolean Save()
         {
             DynamicCustomBinaryBuffer buffer = SerializeLog();
-            StorageContainerCallBack mySCCB = delegate(StorageContainerIO storageContainerIO_0, object worldName)
+            StorageContainerCallBack mySCCB = delegate(StorageContainerIO storageContainerIO, object worldName)
             {
                 DynamicCustomBinaryBuffer _buffer = (DynamicCustomBinaryBuffer)worldName;
                 FileStream fileStream = null;
@@ -200,13 +200,13 @@ namespace Prilerel.Primitive
                 {
                     String _fileName = string.Format("{0}\\VLockChangeLog.log", GlobalHelpers.worldName);
                     String _directoryName = Path.GetDirectoryName(_fileName);
-                    if (!storageContainerIO_0.DirectoryExists(_directoryName))
+                    if (!storageContainerIO.DirectoryExists(_directoryName))
                     {
-                        storageContainerIO_0.SC.CreateDirectory(_directoryName);
-                        storageContainerIO_0.AddDirectory(_directoryName);
+                        storageContainerIO.SC.CreateDirectory(_directoryName);
+                        storageContainerIO.AddDirectory(_directoryName);
                     }
-                    fileStream = (FileStream)storageContainerIO_0.SC.CreateFile(_fileName);
-                    storageContainerIO_0.AddFile(_fileName);
+                    fileStream = (FileStream)storageContainerIO.SC.CreateFile(_fileName);
+                    storageContainerIO.AddFile(_fileName);
                     _buffer.WriteToStream(fileStream, 0);
                     return true;
                 }
@@ -232,7 +232,7 @@ namespace Prilerel.Primitive
 
         public static Boolean Load(String worldName)
         {
-            StorageContainerCallBack mySCCB = delegate(StorageContainerIO storageContainerIO_0, object _worldName)
+            StorageContainerCallBack mySCCB = delegate(StorageContainerIO storageContainerIO, object _worldName)
             {
                 String worldName_ = (string)_worldName;
                 String _fileName = string.Format("{0}\\VLockChangeLog.log", worldName_);
@@ -242,9 +242,9 @@ namespace Prilerel.Primitive
                 {
                     try
                     {
-                        if (storageContainerIO_0.CheckFileExists(_fileName))
+                        if (storageContainerIO.CheckFileExists(_fileName))
                         {
-                            fileStream = (FileStream)storageContainerIO_0.SC.OpenFile(_fileName, FileMode.Open);
+                            fileStream = (FileStream)storageContainerIO.SC.OpenFile(_fileName, FileMode.Open);
                             DynamicCustomBinaryBuffer buffer = new DynamicCustomBinaryBuffer(new byte[fileStream.Length]);
                             buffer.ReadFromStream(fileStream, (int)fileStream.Length);
                             DeserializeLog(buffer);
