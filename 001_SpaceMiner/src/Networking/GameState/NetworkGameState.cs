@@ -26,26 +26,25 @@ namespace SpaceMiner.Networking.GameState
         /// Set by RegisterLoadingScreenCall. While it is non-null, world-sync messages and game
         /// settings go to the loading screen instead of the world.
         /// </summary>
-        private LoadingScreen loadingScreen_0;
+        private LoadingScreen loadingScreen;
         /// <summary>
         /// Messages being dispatched this frame. At the end of Update it holds only the messages
         /// deferred from this frame.
         /// </summary>
-        private List<NetworkMessage> list_0;
+        private List<NetworkMessage> pendingMessages;
         public static NetworkGameState NETWORKGameState;
         /// <summary>
         /// Messages deferred this frame because GameWorld.GAMEWORLD was null. They are moved into
-        /// list_0 after the loop, so they are not added to the list while it is being enumerated.
+        /// pendingMessages after the loop, so they are not added to the list while it is being enumerated.
         /// </summary>
-        private List<NetworkMessage> list_1;
+        private List<NetworkMessage> deferredMessages;
 
-        // Methods
         private NetworkGameState()
         {
-            this.list_0 = new List<NetworkMessage>();
-            this.list_1 = new List<NetworkMessage>();
-            this.list_0.Clear();
-            this.list_1.Clear();
+            this.pendingMessages = new List<NetworkMessage>();
+            this.deferredMessages = new List<NetworkMessage>();
+            this.pendingMessages.Clear();
+            this.deferredMessages.Clear();
         }
 
         /// <summary>
@@ -62,9 +61,9 @@ namespace SpaceMiner.Networking.GameState
         /// </summary>
         public void Reset()
         {
-            this.loadingScreen_0 = null;
-            this.list_0 = new List<NetworkMessage>();
-            this.list_1 = new List<NetworkMessage>();
+            this.loadingScreen = null;
+            this.pendingMessages = new List<NetworkMessage>();
+            this.deferredMessages = new List<NetworkMessage>();
         }
 
         /// <summary>
@@ -75,15 +74,15 @@ namespace SpaceMiner.Networking.GameState
         /// </summary>
         public void Update(GameTime gameTime)
         {
-            // When this runs, list_0 already holds the messages deferred last frame.
-            PrilerelNetworkHandler.NetworkHandler.ReceiveMessages(this.list_0);
+            // When this runs, pendingMessages already holds the messages deferred last frame.
+            PrilerelNetworkHandler.NetworkHandler.ReceiveMessages(this.pendingMessages);
             // Captured once before the loop. Only MSG_HOST_FIN uses this copy. The other cases
             // re-read GameWorld.GAMEWORLD, so they see any change a handler earlier in the same
             // batch makes to it.
             GameWorld gameWorld_ = GameWorld.GAMEWORLD;
-            foreach (NetworkMessage networkMessage_ in this.list_0)
+            foreach (NetworkMessage networkMessage in this.pendingMessages)
             {
-                switch (networkMessage_.Code)
+                switch (networkMessage.Code)
                 {
                     // The game is reset before the dialog is queued. The dialog is ownerless
                     // because the screens that would own it may be gone after the reset.
@@ -94,7 +93,7 @@ namespace SpaceMiner.Networking.GameState
                             // The box also appears only when the message carries a string reason.
                             if (GlobalHelpers.HostIsSaving == false)
                             {
-                                string err = networkMessage_.Object as string;
+                                string err = networkMessage.Object as string;
 
                                 if (err != null)
                                 {
@@ -114,15 +113,15 @@ namespace SpaceMiner.Networking.GameState
                             // still removed once the world exists.
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            GameWorld.GAMEWORLD.RemoveNetworkPlayer(networkMessage_.Gamer_From);
+                            GameWorld.GAMEWORLD.RemoveNetworkPlayer(networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_GATHER_KICK_REQUEST:
                         {
-                            string err = networkMessage_.Object as string;
+                            string err = networkMessage.Object as string;
                             DebugInGameConsole.HostKickedPlayer(err);
                             break;
                         }
@@ -130,7 +129,7 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
                             GameWorld.GAMEWORLD.GameStarted();
@@ -138,12 +137,12 @@ namespace SpaceMiner.Networking.GameState
                         }
                     case NetCode.MSG_CLIENT_REQUEST_INFO:
                         {
-                            this.method_0(networkMessage_);
+                            this.AnswerInfoRequest(networkMessage);
                             break;
                         }
                     case NetCode.MSG_HOST_AUTOSAVE:
                         {
-                            GameWorld.GAMEWORLD.HostAutoSavesClient(networkMessage_);
+                            GameWorld.GAMEWORLD.HostAutoSavesClient(networkMessage);
                             break;
                         }
                     // World-state replies to the info request. They are applied only through the
@@ -155,9 +154,9 @@ namespace SpaceMiner.Networking.GameState
                     case NetCode.MSG_HOST_MobInfoSync:
                     case NetCode.MSG_BROADCASTED_LOCK_LOG:
                         {
-                            if (this.loadingScreen_0 != null)
+                            if (this.loadingScreen != null)
                             {
-                                this.loadingScreen_0.SyncUpdate(networkMessage_);
+                                this.loadingScreen.SyncUpdate(networkMessage);
                             }
                             break;
                         }
@@ -174,9 +173,9 @@ namespace SpaceMiner.Networking.GameState
                         {
                             // Dropped, not deferred, when there is no world or no sender. A later
                             // update replaces a lost one.
-                            if (GameWorld.GAMEWORLD != null && networkMessage_.Gamer_From != null) //pause for guest bug
+                            if (GameWorld.GAMEWORLD != null && networkMessage.Gamer_From != null) //pause for guest bug
                             {
-                                PlayerUpdateMessage newPosition = PlayerUpdateMessage.UnPackMessage(networkMessage_, gameTime);
+                                PlayerUpdateMessage newPosition = PlayerUpdateMessage.UnPackMessage(networkMessage, gameTime);
                                 PlayerSystem.Network_PlayerUpdate(newPosition);
                             }
                             break;
@@ -185,12 +184,12 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            DropItemMessage_Drop drop = DropItemMessage_Drop.UnPackMessage(networkMessage_);
+                            DropItemMessage_Drop drop = DropItemMessage_Drop.UnPackMessage(networkMessage);
 
-                            GameWorld.GAMEWORLD.DropItem_DROP_FromNetwork(drop, networkMessage_.Gamer_From);
+                            GameWorld.GAMEWORLD.DropItem_DROP_FromNetwork(drop, networkMessage.Gamer_From);
 
                             break;
                         }
@@ -198,22 +197,22 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            DropItemMessage_PickUp drop = DropItemMessage_PickUp.UnPackMessage(networkMessage_);
+                            DropItemMessage_PickUp drop = DropItemMessage_PickUp.UnPackMessage(networkMessage);
 
-                            GameWorld.GAMEWORLD.WorldItems.DropItem_PICKUP_FromNetwork(drop, networkMessage_.Gamer_From);
+                            GameWorld.GAMEWORLD.WorldItems.DropItem_PICKUP_FromNetwork(drop, networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_DROP_ACK:
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            DropItemMessage_ACK drop = DropItemMessage_ACK.UnPackMessage(networkMessage_);
+                            DropItemMessage_ACK drop = DropItemMessage_ACK.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.DropItem_ACK_FromNetwork(drop);
                             break;
                         }
@@ -221,10 +220,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            DropItemMessage_Rewind drop = DropItemMessage_Rewind.UnPackMessage(networkMessage_);
+                            DropItemMessage_Rewind drop = DropItemMessage_Rewind.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.WorldItems.DropItem_REWIND_FromNetwork(drop);
                             break;
                         }
@@ -232,10 +231,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            DropItemMessage_Delete drop = DropItemMessage_Delete.UnPackMessage(networkMessage_);
+                            DropItemMessage_Delete drop = DropItemMessage_Delete.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.WorldItems.DropItem_DELETE_FromNetwork(drop);
                             break;
                         }
@@ -243,10 +242,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            TerraingGenMessage_NotifyClient msg = TerraingGenMessage_NotifyClient.UnPackMessage(networkMessage_);
+                            TerraingGenMessage_NotifyClient msg = TerraingGenMessage_NotifyClient.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.WorldItems.TerrainGen_UpdateClient(msg);
                             break;
                         }
@@ -254,10 +253,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            TerraingGenMessage_NotifyHost msg = TerraingGenMessage_NotifyHost.UnPackMessage(networkMessage_);
+                            TerraingGenMessage_NotifyHost msg = TerraingGenMessage_NotifyHost.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.WorldItems.TerrainGen_NotifyHost(msg);
                             break;
                         }
@@ -265,11 +264,11 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            RemoveVoxelMessage msg = RemoveVoxelMessage.UnPackMessage(networkMessage_);
-                            GameWorld.GAMEWORLD.WorldItems.RemoveVoxel_FromNetwork(msg, networkMessage_.Gamer_From);
+                            RemoveVoxelMessage msg = RemoveVoxelMessage.UnPackMessage(networkMessage);
+                            GameWorld.GAMEWORLD.WorldItems.RemoveVoxel_FromNetwork(msg, networkMessage.Gamer_From);
 
                             break;
                         }
@@ -277,10 +276,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            RemoveVoxelMessage_ACK msg = RemoveVoxelMessage_ACK.UnPackMessage(networkMessage_);
+                            RemoveVoxelMessage_ACK msg = RemoveVoxelMessage_ACK.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.WorldItems.RemoveVoxel_ACK(msg);
 
                             break;
@@ -289,10 +288,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            RemoveVoxelMessage_REWIND msg = RemoveVoxelMessage_REWIND.UnPackMessage(networkMessage_);
+                            RemoveVoxelMessage_REWIND msg = RemoveVoxelMessage_REWIND.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.WorldItems.RemoveVoxel_REWIND(msg);
 
                             break;
@@ -301,43 +300,43 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            SetVoxelMessage msg = SetVoxelMessage.UnPackMessage(networkMessage_);
-                            GameWorld.GAMEWORLD.WorldItems.SetVoxel_FromNetwork(msg, networkMessage_.Gamer_From);
+                            SetVoxelMessage msg = SetVoxelMessage.UnPackMessage(networkMessage);
+                            GameWorld.GAMEWORLD.WorldItems.SetVoxel_FromNetwork(msg, networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_SETVOXEL_ACK:
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            SetVoxelMessage_ACK msg = SetVoxelMessage_ACK.UnPackMessage(networkMessage_);
-                            GameWorld.GAMEWORLD.WorldItems.SetVoxel_ACK(msg, networkMessage_.Gamer_From);
+                            SetVoxelMessage_ACK msg = SetVoxelMessage_ACK.UnPackMessage(networkMessage);
+                            GameWorld.GAMEWORLD.WorldItems.SetVoxel_ACK(msg, networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_SETVOXEL_REWIND:
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            SetVoxelMessage_REWIND msg = SetVoxelMessage_REWIND.UnPackMessage(networkMessage_);
-                            GameWorld.GAMEWORLD.WorldItems.SetVoxel_REWIND(msg, networkMessage_.Gamer_From);
+                            SetVoxelMessage_REWIND msg = SetVoxelMessage_REWIND.UnPackMessage(networkMessage);
+                            GameWorld.GAMEWORLD.WorldItems.SetVoxel_REWIND(msg, networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_WORLDCHANGE_DOOR_OPERATE:
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            DoorOperateMsg msg = DoorOperateMsg.UnPackMessage(networkMessage_);
+                            DoorOperateMsg msg = DoorOperateMsg.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.OperateDoor(msg);
                             break;
                         }
@@ -345,22 +344,22 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            Vector3 pos = NetworkBot.UnPackPositionMessage(networkMessage_);
-                            GameWorld.GAMEWORLD._bots.BotPosition_FromNetwork(pos, networkMessage_.Gamer_From);
+                            Vector3 pos = NetworkBot.UnPackPositionMessage(networkMessage);
+                            GameWorld.GAMEWORLD._bots.BotPosition_FromNetwork(pos, networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_BOT_ROTATION:
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            float rot = NetworkBot.UnPackRotationMessage(networkMessage_);
-                            GameWorld.GAMEWORLD._bots.BotRotation_FromNetwork(rot, networkMessage_.Gamer_From);
+                            float rot = NetworkBot.UnPackRotationMessage(networkMessage);
+                            GameWorld.GAMEWORLD._bots.BotRotation_FromNetwork(rot, networkMessage.Gamer_From);
                             break;
                         }
                     case NetCode.MSG_SENDING_GAMETIME:
@@ -371,7 +370,7 @@ namespace SpaceMiner.Networking.GameState
                                 // is never overwritten by a peer.
                                 if (PrilerelNetworkHandler.NetworkHandler.IsHost == false)
                                 {
-                                    GameWorld.GAMEWORLD.gameplayTime = SetTimeOfDayMessage.UnPack(networkMessage_);
+                                    GameWorld.GAMEWORLD.gameplayTime = SetTimeOfDayMessage.UnPack(networkMessage);
                                 }
                             }
                             break;
@@ -380,10 +379,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            SpaceMiner.Networking.NetMessages.WorldChange.DoorInteractMsg msg = SpaceMiner.Networking.NetMessages.WorldChange.DoorInteractMsg.UnPackMessage(networkMessage_);
+                            SpaceMiner.Networking.NetMessages.WorldChange.DoorInteractMsg msg = SpaceMiner.Networking.NetMessages.WorldChange.DoorInteractMsg.UnPackMessage(networkMessage);
                             GameWorld.GAMEWORLD.InteractDoorNetwork(msg);
                             break;
                         }
@@ -394,14 +393,14 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
                             // Only the host acts on spawn requests. It answers with a spawn
                             // message, which clients apply.
                             if (PrilerelNetworkHandler.NetworkHandler.IsHost)
                             {
-                                MobSpawnRequestMsg msg = MobSpawnRequestMsg.UnPack(networkMessage_);
+                                MobSpawnRequestMsg msg = MobSpawnRequestMsg.UnPack(networkMessage);
                                 LifeManager.LifeSystem.HostHandleSpawnRequest(msg.EntityType, msg.Position, msg.ClientUniqueId);
                             }
                             break;
@@ -410,10 +409,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            MobSpawnMsg msg = MobSpawnMsg.UnPack(networkMessage_);
+                            MobSpawnMsg msg = MobSpawnMsg.UnPack(networkMessage);
                             // The host ignores spawn messages here, because it already created the
                             // mob when it handled the request.
                             if (PrilerelNetworkHandler.NetworkHandler.IsHost == false)
@@ -426,10 +425,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            MobReleaseMsg msg = MobReleaseMsg.UnPack(networkMessage_);
+                            MobReleaseMsg msg = MobReleaseMsg.UnPack(networkMessage);
                             // Only the host reassigns a released mob. Clients learn the new owner
                             // from MSG_MOB_ASSIGN.
                             if (PrilerelNetworkHandler.NetworkHandler.IsHost)
@@ -442,10 +441,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            MobAssignMsg msg = MobAssignMsg.UnPack(networkMessage_);
+                            MobAssignMsg msg = MobAssignMsg.UnPack(networkMessage);
 
                             if (PrilerelNetworkHandler.NetworkHandler.IsHost == false)
                             {
@@ -466,12 +465,12 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
                             // Applied on host and clients alike. The update is unpacked with this
                             // frame's game time.
-                            MobUpdateMsg msg = MobUpdateMsg.UnPack(networkMessage_, gameTime);
+                            MobUpdateMsg msg = MobUpdateMsg.UnPack(networkMessage, gameTime);
                             LifeManager.LifeSystem.NetworkUpdateEntity(msg);
                             break;
                         }
@@ -479,10 +478,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            MobHitPlayer msg = MobHitPlayer.UnPack(networkMessage_);
+                            MobHitPlayer msg = MobHitPlayer.UnPack(networkMessage);
                             PlayerSystem.Net_MobHitPlayer(msg);
                             break;
                         }
@@ -492,7 +491,7 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD != null)
                             {
-                                Message_FireBegin msg = Message_FireBegin.UnPackMessage(networkMessage_);
+                                Message_FireBegin msg = Message_FireBegin.UnPackMessage(networkMessage);
                                 PlayerSystem.Net_ReceiveFireBegin(msg);
                             }
                             break;
@@ -501,7 +500,7 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD != null)
                             {
-                                Message_FireStop msg = Message_FireStop.UnPackMessage(networkMessage_);
+                                Message_FireStop msg = Message_FireStop.UnPackMessage(networkMessage);
                                 PlayerSystem.Net_ReceiveFireStop(msg);
                             }
                             break;
@@ -510,7 +509,7 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD != null)
                             {
-                                Message_FireOnce msg = Message_FireOnce.UnPackMessage(networkMessage_);
+                                Message_FireOnce msg = Message_FireOnce.UnPackMessage(networkMessage);
                                 PlayerSystem.Net_ReceiveFireOnce(msg);
                             }
                             break;
@@ -519,10 +518,10 @@ namespace SpaceMiner.Networking.GameState
                         {
                             if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
-                            Message_FireHit_Mob msg = Message_FireHit_Mob.UnPackMessage(networkMessage_);
+                            Message_FireHit_Mob msg = Message_FireHit_Mob.UnPackMessage(networkMessage);
                             LifeManager.LifeSystem.NetworkHitMob(msg.HitMobID, msg.Damage, msg.FiringPlayerID);
                             break;
                         }
@@ -531,25 +530,25 @@ namespace SpaceMiner.Networking.GameState
                     // PeacefulMode.
                     case (NetCode)60://NetCode.MSG_UPDATEGAMESETTINGS:
                         {
-                            if (loadingScreen_0 != null)
+                            if (loadingScreen != null)
                             {
-                                this.loadingScreen_0.SyncUpdate(networkMessage_);
+                                this.loadingScreen.SyncUpdate(networkMessage);
                             }
                             else if (GameWorld.GAMEWORLD == null)
                             {
-                                this.list_1.Add(networkMessage_);
+                                this.deferredMessages.Add(networkMessage);
                                 break;
                             }
                             else
                             {
-                                LifeManager.PeacefulMode = UpdateGameSettings.UnPack(networkMessage_);
+                                LifeManager.PeacefulMode = UpdateGameSettings.UnPack(networkMessage);
                             }
                             break;
                         }
                     // Applied even when there is no game world, directly to PlayerOne.
                     case (NetCode)72: //NetCode.MSG_SET_OBSERVATION_STATE:
                         {
-                            SpaceMiner.GameObjects.Player.PlayerOne.ObservationMode = ObserverMessage.UnPack(networkMessage_);
+                            SpaceMiner.GameObjects.Player.PlayerOne.ObservationMode = ObserverMessage.UnPack(networkMessage);
                             break;
                         }
                     // These codes are received and discarded. They are listed so that each one is
@@ -686,11 +685,11 @@ namespace SpaceMiner.Networking.GameState
                         }
                 }
             }
-            // Rebuilds list_0 from the deferred messages only. Everything dispatched this frame is
+            // Rebuilds pendingMessages from the deferred messages only. Everything dispatched this frame is
             // dropped.
-            this.list_0.Clear();
-            this.list_0.AddRange(this.list_1);
-            this.list_1.Clear();
+            this.pendingMessages.Clear();
+            this.pendingMessages.AddRange(this.deferredMessages);
+            this.deferredMessages.Clear();
         }
 
         /// <summary>
@@ -698,7 +697,7 @@ namespace SpaceMiner.Networking.GameState
         /// </summary>
         public void RegisterLoadingScreenCall(LoadingScreen loadingScreen)
         {
-            this.loadingScreen_0 = loadingScreen;
+            this.loadingScreen = loadingScreen;
         }
 
         /// <summary>
@@ -706,49 +705,49 @@ namespace SpaceMiner.Networking.GameState
         /// each addressed only to the requester. Any peer with a mob system also rebroadcasts its
         /// mobs, whether or not it is the host.
         /// </summary>
-        private void method_0(NetworkMessage networkMessage_0)
+        private void AnswerInfoRequest(NetworkMessage request)
         {
             if (PrilerelNetworkHandler.NetworkHandler.IsHost)
             {
                 // Needs a live world, because the world name selects the stored player record.
-                PlayerBase player = PlayerSystem.GetPlayer(GameWorld.GAMEWORLD.WorldName, networkMessage_0.Gamer_From);
+                PlayerBase player = PlayerSystem.GetPlayer(GameWorld.GAMEWORLD.WorldName, request.Gamer_From);
 
                 NetworkMessage newMessage = player.PackMessage(NetCode.MSG_GATHER_RESPONSE);
-                newMessage.Gamer_To = networkMessage_0.Gamer_From;
+                newMessage.Gamer_To = request.Gamer_From;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(newMessage);
                 // The id is looked up by the requester's gamertag, so the same gamertag always
                 // maps to the same stored id.
-                int uniqueID = Prilerel.Network.IO.HostIO.HostInfo.GetUniqueId(networkMessage_0.Gamer_From.Gamertag);
+                int uniqueID = Prilerel.Network.IO.HostIO.HostInfo.GetUniqueId(request.Gamer_From.Gamertag);
 
                 NetworkMessage uniqueIDMessage = SyncUniqueID.PackMessage(uniqueID);
-                uniqueIDMessage.Gamer_To = networkMessage_0.Gamer_From;
+                uniqueIDMessage.Gamer_To = request.Gamer_From;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(uniqueIDMessage);
 
 
                 // Narrowing casts keep only the low bits. For example, a spawn height of 300 sent
                 // as a byte arrives as 44, and a Spawn value of 70000 as a ushort arrives as 4464.
                 NetworkMessage newMessage_INFO = WorldInfo.PackMessage(GlobalHelpers.WorldSeed, GameWorld.GAMEWORLD.GameId, GameWorld.GAMEWORLD.gameplayTime, (byte)GlobalHelpers.SpawnHeight, (ushort)GlobalHelpers.Spawn, (byte)Xenominer_TerrainSystem._TerrainVersion);
-                newMessage_INFO.Gamer_To = networkMessage_0.Gamer_From;
+                newMessage_INFO.Gamer_To = request.Gamer_From;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(newMessage_INFO);
                 NetworkMessage itemOperationMessage = GameWorld.GAMEWORLD.WorldItems.PackItems();
 
-                itemOperationMessage.Gamer_To = networkMessage_0.Gamer_From;
+                itemOperationMessage.Gamer_To = request.Gamer_From;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(itemOperationMessage);
 
                 NetworkMessage lockLogMessage = SpaceMiner.Networking.NetMessages.VLockChangeLogMsg.PackMessage();
-                lockLogMessage.Gamer_To = networkMessage_0.Gamer_From;
+                lockLogMessage.Gamer_To = request.Gamer_From;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(lockLogMessage);
 
 
                 // Settings and biome log are marked non-broadcast so they reach only the
                 // requester.
                 NetworkMessage gameSettingsMessage = SpaceMiner.Networking.NetMessages.UpdateGameSettings.PackMessage(LifeManager.PeacefulMode);
-                gameSettingsMessage.Gamer_To = networkMessage_0.Gamer_From;
+                gameSettingsMessage.Gamer_To = request.Gamer_From;
                 gameSettingsMessage.Broadcast = false;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(gameSettingsMessage);
 
                 NetworkMessage biomeTypeMessage = BiomeTypeLogMessage.PackMessage(GameWorld.GAMEWORLD._terrainSystem.BiomeTypeLog);
-                biomeTypeMessage.Gamer_To = networkMessage_0.Gamer_From;
+                biomeTypeMessage.Gamer_To = request.Gamer_From;
                 biomeTypeMessage.Broadcast = false;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(biomeTypeMessage);
             }
