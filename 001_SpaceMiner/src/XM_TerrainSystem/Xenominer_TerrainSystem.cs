@@ -34,13 +34,13 @@ namespace SpaceMiner.XM_TerrainSystem
         /// subclass constructor overwrites it with its own version.
         /// </summary>
         public static TerrainVersion _TerrainVersion;
-        private BiomeTypeLogger biomeTypeLogger_0;
+        private BiomeTypeLogger biomeTypeLogger;
 
 
         public BiomeTypeLogger BiomeTypeLog
         {
-            get { return biomeTypeLogger_0; }
-            protected set { biomeTypeLogger_0 = value; }
+            get { return biomeTypeLogger; }
+            protected set { biomeTypeLogger = value; }
         }
         public virtual void LogClientVoxelChange(Vector3i voxelPosition)
         {

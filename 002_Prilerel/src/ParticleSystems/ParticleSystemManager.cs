@@ -160,20 +160,19 @@ namespace Prilerel.ParticleSystems
             {
                 if (ParticleSystemTaskList.ps_TaskList_ForThread[pCounterID].Position != 0)
                 {
-                    bool obj_2_lockTaken = false;
-                    ParticleSystemManager obj_2 = this;
+                    bool lockTaken = false;
                     try
                     {
-                        Monitor.Enter((object)(obj_2), ref obj_2_lockTaken);
+                        Monitor.Enter(this, ref lockTaken);
 
                         this.queuedTasks.MergeAndFlush(ParticleSystemTaskList.ps_TaskList_ForThread[pCounterID]);
                         t = true;
                     }
                     finally
                     {
-                        if (obj_2_lockTaken)
+                        if (lockTaken)
                         {
-                            Monitor.Exit((object)(obj_2));
+                            Monitor.Exit(this);
                         }
                     }
                 }

@@ -14,10 +14,10 @@ namespace SpaceMiner.Networking.NetMessages
         /// </summary>
         public const int MSGPackLength = 10;
         #region variables
-        private DoorState doorState_0;
+        private DoorState doorState;
         private Vector3i vector3i_0;
 
-        public DoorState State { get { return this.doorState_0; } private set { this.doorState_0 = value; } }
+        public DoorState State { get { return this.doorState; } private set { this.doorState = value; } }
 
         public Vector3i Position { get { return this.vector3i_0; } private set { this.vector3i_0 = value; } }
         #endregion
