@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 internal class ShaderParticle : SpaceMiner.ArtificialWater
 {
-    // Methods
     public override void Draw(SpriteBatch spriteBatch, GameTime gameTime)
     {
         // Close the caller's batch so this sprite can get its own batch with the shader.

@@ -118,17 +118,16 @@ namespace Prilerel.ParticleSystems
         {
             int pCounterID;
             bool lockTaken = false;
-            ParticleSystemManager obj = this;
             try
             {
-                System.Threading.Monitor.Enter((object)(obj), ref lockTaken);
+                System.Threading.Monitor.Enter(this, ref lockTaken);
                 this.workingTasks.MergeAndFlush(this.queuedTasks);
             }
             finally
             {
                 if (lockTaken)
                 {
-                    System.Threading.Monitor.Exit((object)(obj));
+                    System.Threading.Monitor.Exit(this);
                 }
             }
             // Position is the count of valid entries. Entries past it are stale and never read.
