@@ -194,7 +194,7 @@ namespace SpaceMiner.GameObjects.Items
                     };
 
                     var systemType = 
-                        GameWorld.world.StructFlowSystem.DuctAndAirSystem.GetIdAndFlowStats(CurrentTargetVoxel.Value, ref id, ref stats);
+                        GameWorld.world.StructFlowSystem.GetIdAndFlowStats(FlowSystem.FlowSystemType.AIR, CurrentTargetVoxel.Value, ref id, ref stats, false);
 
                     // A zero or negative system type leaves the previous network id and strength
                     // on the crosshairs.
