@@ -15,11 +15,11 @@ namespace SpaceMiner.Networking.NetMessages
         public const int MSGPackLength = 10;
         #region variables
         private DoorState doorState;
-        private Vector3i vector3i_0;
+        private Vector3i position;
 
         public DoorState State { get { return this.doorState; } private set { this.doorState = value; } }
 
-        public Vector3i Position { get { return this.vector3i_0; } private set { this.vector3i_0 = value; } }
+        public Vector3i Position { get { return this.position; } private set { this.position = value; } }
         #endregion
 
         #region static methods

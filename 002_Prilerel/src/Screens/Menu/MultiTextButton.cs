@@ -13,10 +13,10 @@ namespace Prilerel.Screens.Menu
     public class MultiTextButton : Button
     {
         private static readonly SpriteFont titleFont = GameFonts.SmallFont;
-        private Vector2 vector2_3;
-        private Vector2 vector2_4;
-        private Vector2 vector2_5;
-        private Vector2 vector2_6;
+        private Vector2 textPosition;
+        private Vector2 textSize;
+        private Vector2 titlePosition;
+        private Vector2 titleSize;
 
         public string Title { get; private set; }
 
@@ -33,23 +33,23 @@ namespace Prilerel.Screens.Menu
             {
                 return;
             }
-            this.vector2_6 = titleFont.MeasureString(this.Title) * MenuEntry.Scale;
-            this.vector2_4 = Font.MeasureString(this.Text) * MenuEntry.Scale;
-            this.Width = MathHelper.Max(this.vector2_4.X, this.vector2_6.X);
+            this.titleSize = titleFont.MeasureString(this.Title) * MenuEntry.Scale;
+            this.textSize = Font.MeasureString(this.Text) * MenuEntry.Scale;
+            this.Width = MathHelper.Max(this.textSize.X, this.titleSize.X);
             // Height is both text heights plus 5 scaled units: 2 above the title, 1 between the
             // lines, 2 below the text.
-            this.Height = this.vector2_4.Y + this.vector2_6.Y + (5f * MenuEntry.Scale);
+            this.Height = this.textSize.Y + this.titleSize.Y + (5f * MenuEntry.Scale);
             float y = 2f * MenuEntry.Scale;
             // Each line is centered horizontally within the wider of the two.
-            this.vector2_5 = new Vector2((this.Width - this.vector2_6.X) / 2f, y);
-            y += this.vector2_6.Y + (1f * MenuEntry.Scale);
-            this.vector2_3 = new Vector2((this.Width - this.vector2_4.X) / 2f, y);
+            this.titlePosition = new Vector2((this.Width - this.titleSize.X) / 2f, y);
+            y += this.titleSize.Y + (1f * MenuEntry.Scale);
+            this.textPosition = new Vector2((this.Width - this.textSize.X) / 2f, y);
         }
         public override void Draw(MenuScreen screen, GameTime gameTime)
         {
             var spriteBatch = screen.SpriteBatch;
-            spriteBatch.DrawShadowString(titleFont, this.Title, Position + this.vector2_5, MenuEntry.Scale, Color.Orange, screen.TransitionAlpha);
-            spriteBatch.DrawShadowString(this.Font, this.Text, Position + this.vector2_3, MenuEntry.Scale, this.TextColor, screen.TransitionAlpha);
+            spriteBatch.DrawShadowString(titleFont, this.Title, Position + this.titlePosition, MenuEntry.Scale, Color.Orange, screen.TransitionAlpha);
+            spriteBatch.DrawShadowString(this.Font, this.Text, Position + this.textPosition, MenuEntry.Scale, this.TextColor, screen.TransitionAlpha);
         }
     }
 }
