@@ -93,11 +93,6 @@ namespace Prilerel.Helpers
                         {
                             axis = Vector3.Cross(source, Vector3.UnitY);
                         }
-
-                        if (axis.LengthSquared() == 0f)
-                        {
-                            return Matrix.Identity;
-                        }
                     }
 
                     axis.Normalize();

@@ -98,7 +98,6 @@ namespace Prilerel.IO
                     using (Stream stream = sc.CreateFile(filename))
                     {
                         CopyStream(mStream, stream);
-                        stream.Dispose();//close stream
                     }
                     mStream.Dispose();
                 }

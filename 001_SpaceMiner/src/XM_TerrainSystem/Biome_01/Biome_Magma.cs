@@ -333,7 +333,6 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                 VoxLight lightSource;
                 VoxLight.GetVoxLight((VoxelType)baseType, out lightSource, new Vector3i(x, 1, z));
                 vlock.SetLightSource_PreWorldCoord(lightSource);
-                // Clears everything above h so reused buffers hold no stale voxels.
                 i += 512;
 
                 for (int level = 2; level <= h; level++)
@@ -345,6 +344,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
 
                     i += 256;
                 }
+                // Clears everything above h so reused buffers hold no stale voxels.
                 for (int level = h + 1; level < 128; level++)
                 {
                     voxelArray[i] = (byte)VoxelType.Air;
