@@ -61,7 +61,7 @@ namespace SpaceMiner
         {
             switch (def.Style)
             {
-                case VETTextureSheetDef.SheetStyle.PackedBasic:
+                case VETTextureSheetDef.SheetStyle.PackedNormal_Aligned:
                     EffectsHelper = new EffectVoxMap_Normal_Aligned(xnaGame);
                     EffectsHelper.Init(xnaGame);
                     break;
@@ -73,7 +73,7 @@ namespace SpaceMiner
 
                 case VETTextureSheetDef.SheetStyle.PackedNormal:
                     break;
-                case VETTextureSheetDef.SheetStyle.PackedNormal_Aligned:
+                case VETTextureSheetDef.SheetStyle.PackedBasic:
                     EffectsHelper = new EffectVoxMap_Normal(xnaGame);
                     EffectsHelper.Init(xnaGame);
                     break;

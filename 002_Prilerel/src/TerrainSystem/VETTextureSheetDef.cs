@@ -14,7 +14,7 @@ namespace Prilerel.TerrainSystem
         /// the plain normal effect for NORMAL_UNALIGNED, none for COLOR126.
         /// </summary>
         public enum SheetStyle { NORMAL_ALIGNED , COLOR62, COLOR126, NORMAL_UNALIGNED,
-            PackedBasic = NORMAL_ALIGNED, Color_6x2 = COLOR62, PackedNormal = COLOR126, PackedNormal_Aligned = NORMAL_UNALIGNED }
+            PackedBasic = NORMAL_UNALIGNED, Color_6x2 = COLOR62, PackedNormal = COLOR126, PackedNormal_Aligned = NORMAL_ALIGNED }
         private string _textureSetName;
         private SheetStyle _sheetStyle;
 
