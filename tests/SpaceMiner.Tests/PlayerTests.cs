@@ -10,6 +10,7 @@ using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.TerrainSystem;
 using SpaceMiner.GameObjects;
+using SpaceMiner.GameObjects.Items;
 using SpaceMiner.GameObjects.Players;
 using SpaceMiner.IO;
 using Xunit;
@@ -116,6 +117,38 @@ namespace SpaceMiner.Tests
             finally
             {
                 PlayerOptions.SetMode("Normal");
+                GameWorld.GAMEWORLD = null;
+                Prilerel.World.World.WORLD = null;
+                VET_TerrainSystem._voxelCodex = codex;
+            }
+        }
+
+        [Fact]
+        public void GravityBootsTurnDownTowardTheSideOfTheArrowPressed()
+        {
+            var player = PlayerSystem.GetPlayer(World, Host);
+            var codex = VET_TerrainSystem._voxelCodex;
+            BotTests.ArenaGameWorld(_game, new List<SetVoxelCommand>(), out VLockData vlock, out _);
+            var frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(16));
+            try
+            {
+                // A wall four cells to the left of a player looking along -Z.
+                for (int y = 66; y <= 74; y++)
+                    for (int z = 4; z <= 12; z++)
+                        vlock.SetVoxel(4, y, z, (byte)ZalbeTo.VoxelType.DARK_BASALT);
+                player.PlayerController.SetPositionOnInit(new Vector3(8.5f, 70.5f, 8.5f));
+                var boots = (GravityBoots)ItemFactory.GetItem("Gravity Boots");
+                player.Equip(boots, false);
+
+                BotTests.Press(Prilerel.ActionMap.Map[Prilerel.GameActions.GravityLeft]);
+                Assert.True(boots.HandleInteraction(frame, Prilerel.InputState.Instance, PlayerIndex.One));
+                BotTests.Press();
+                player.PlayerController.HandleInput(frame, Prilerel.InputState.Instance, PlayerIndex.One);
+
+                Assert.Equal(Vector3.Left, player.PlayerController.PersonalDown);
+            }
+            finally
+            {
                 GameWorld.GAMEWORLD = null;
                 Prilerel.World.World.WORLD = null;
                 VET_TerrainSystem._voxelCodex = codex;

@@ -45,14 +45,14 @@ namespace SpaceMiner.GameObjects.Items
             AddInteraction(Buttons.DPadLeft, GameActions.GRAVITY_LEFT,
                 (player, time) =>
                 {
-                    Owner.ApplyGravity(GravityShift.RIGHT);
+                    Owner.ApplyGravity(GravityShift.LEFT);
                 });
 
             // DPAD-RIGHT
             AddInteraction(Buttons.DPadRight, GameActions.GRAVITY_RIGHT,
                 (player, time) =>
                 {
-                    Owner.ApplyGravity(GravityShift.LEFT);
+                    Owner.ApplyGravity(GravityShift.RIGHT);
                 });
         }
 
