@@ -279,14 +279,15 @@ namespace SpaceMiner
 			firstPass = firstPassRT;
 			if (doNoisePostProcess)
 			{
-				if (AudioManager.PlaySounds)
-					AudioManager.PlayCue(SoundType.UnderWaterWiggle, null, false);
+				effect.CurrentTechnique = effect.Techniques["PostProcessNoise"];
 			}
 			else
 			{
+				if (AudioManager.PlaySounds)
+					AudioManager.PlayCue(SoundType.UnderWaterWiggle, null, false);
 				effect.CurrentTechnique = effect.Techniques["PostProcessWiggle"];
-				effect.Parameters["fNoiseAmount"].SetValue(World.noiseAmount);
 			}
+			effect.Parameters["fNoiseAmount"].SetValue(World.noiseAmount);
 			effect.Parameters["fTimer"].SetValue((float)gameTime.TotalGameTime.TotalSeconds);
 			effect.Parameters["iSeed"].SetValue(124);
 

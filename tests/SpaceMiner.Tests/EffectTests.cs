@@ -32,7 +32,7 @@ namespace SpaceMiner.Tests
             new[] { "Modeleffects", "xWorld xView xProjection xColor xTexture xTextureNormal xSunDir xSunPower xLightPos xLightDir xLightColor xLightRadius xBrightness xAmbientColor xEyePosition xSunPos xLightPower", "Textured TexturedNormal" },
             new[] { "ModelShaders/CustomSkinnedCollapsed", "Texture TextureNorm World WorldViewProj xEyePosition Bones xSunDir xSunPower xBrightness xLightDir xLightPos xLightColor xLightRadius xAmbientColor", "" },
             new[] { "MinimapEffect", "xTexture xWorldViewProjection xColor", "Technique_MapDot TechniqueTextured_Disk TechniqueTextured" },
-            new[] { "PostProcessEffects", "fNoiseAmount fTimer iSeed", "PostProcessWiggle" },
+            new[] { "PostProcessEffects", "fNoiseAmount fTimer iSeed", "PostProcessNoise PostProcessWiggle" },
             new[] { "ParticleSystem/ParticleEffect", "xWorldViewProjection CurrentTime ViewportScale Duration SpritesWide2 Texture", "Particles" },
         };
         const string VoxMap = "xViewProjection xWorld xTexture xTextureCylinder xSunLight xSunPos xLightPos xLightDir xLightColor xLightRadius xBrightness xGlowRetical xGlowFace xCornerInColor xCenterOutColor xCrackColor xBeamColor xBeamPulseColor xBeamPulseInnerColor xBeamPointing xBeamPulsePosition xBeamPulseLength xPlayerY";

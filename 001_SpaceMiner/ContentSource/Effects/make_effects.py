@@ -152,7 +152,7 @@ EFFECTS = [
      [("Technique_MapDot", ("tex", "xTexture", "xColor")), ("TechniqueTextured_Disk", ("tex", "xTexture")),
       ("TechniqueTextured", ("tex", "xTexture"))]),
 
-    # GameplayScreen draws with technique 0 until it selects PostProcessWiggle.
+    # GameplayScreen selects PostProcessNoise while the player takes damage, else PostProcessWiggle.
     ("PostProcessEffects",
      [("fNoiseAmount", "float"), ("fTimer", "float"), ("iSeed", "int"), ("Texture", "texture")],
      None,
