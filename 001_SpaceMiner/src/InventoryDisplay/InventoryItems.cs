@@ -115,10 +115,10 @@ namespace SpaceMiner.InventoryDisplay
             Color color = Color.White * transitionAlpha;
 
             Rectangle srcRectangle = ItemFactory.GetBounds(item.DrawName);
-            // Source width is padded by 4. A 48-wide slot over a 40-wide source gives 48/44, about
-            // 1.09, so the bar and count still show. Above 1.1 they are skipped.
+            // Source width is padded by 4. A 58-wide slot over a 40-wide source gives 58/44, about
+            // 1.32, so the bar and count show. Below 1.1 they are skipped.
             float imageScaleRatio = dstRect.Width / (float)(srcRectangle.Width + 4);
-            bool verySmall = imageScaleRatio > 1.1f;
+            bool verySmall = imageScaleRatio < 1.1f;
             // -1 means the item has no amount to meter.
             if (item.NormalizedAmount != -1 && !verySmall)
             {
