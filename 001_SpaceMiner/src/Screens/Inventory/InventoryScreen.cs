@@ -228,10 +228,10 @@ namespace SpaceMiner.Screens.Inventory
 		{
 			var fadeColor = Color.White * TransitionAlpha;
 
+			SpriteBatch.Draw(_backgroundTexture, _backgroundRect, Scale, fadeColor);
+
 			if (_sourceItem != null)
 				SpriteBatch.DrawString(normalFont, _sourceItem.Name, _infoPos, Scale, fadeColor);
-
-			SpriteBatch.Draw(_backgroundTexture, _backgroundRect, Scale, fadeColor);
 
 			// Contents and highlights are drawn in two passes so no panel's contents cover another
 			// panel's highlight.
