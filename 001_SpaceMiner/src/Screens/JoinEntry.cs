@@ -2,6 +2,7 @@ namespace SpaceMiner.Screens
 {
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
+    using Prilerel;
     using Prilerel.Network;
     using Prilerel.Screens;
     using Prilerel.Screens.Menu;
@@ -26,8 +27,8 @@ namespace SpaceMiner.Screens
         // Formatting (gamer score, ping) properties.
         private readonly StringBuilder m_PingString = new StringBuilder(3);
         /// <summary>
-        /// Holds the MaxGamers text so the measured width below fits the widest count and the count
-        /// column stays right-aligned.
+        /// Starts as the MaxGamers text so the measured width below fits the widest count and the
+        /// count column stays right-aligned; Update then holds the session's player count in it.
         /// </summary>
         private readonly StringBuilder m_GamerString = new StringBuilder(PrilerelNetworkHandler.MaxGamers.ToString());
         /// <summary>
@@ -62,6 +63,8 @@ namespace SpaceMiner.Screens
         {
             // Call base.
             base.Update(screen, hasFocus, gameTime);
+            this.m_GamerString.Length = 0;
+            this.m_GamerString.AppendNumber(this.Session.CurrentGamerCount);
         }
 
         public override void Draw(MenuScreen screen, GameTime gameTime)
