@@ -241,14 +241,14 @@ namespace SpaceMiner
                             {
                                 AudioManager.PlaySound(SoundType.PICK_UP_ITEM);
                                 _droppedItems.RemoveAt(i);
-                            }                                
 
-                            var networkMessage = DropItemMessage_Delete.PackMessage(item);
-                            networkMessage.Broadcast = true;
-                            networkMessage.Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host;
-                            PrilerelNetworkHandler.NetworkHandler.SendMessageR(networkMessage);
+                                var networkMessage = DropItemMessage_Delete.PackMessage(item);
+                                networkMessage.Broadcast = true;
+                                networkMessage.Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host;
+                                PrilerelNetworkHandler.NetworkHandler.SendMessageR(networkMessage);
 
-                            item.NetworkId = 0;
+                                item.NetworkId = 0;
+                            }
                         }
                         else
                         {

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Prilerel;
+using Prilerel.Audio;
 using Prilerel.Network;
 using Prilerel.Network.PC;
 using Prilerel.ParticleSystems;
@@ -78,6 +79,41 @@ namespace SpaceMiner.Tests
                     GameWorld.GAMEWORLD = null;
                     VoxelLock.UnLockVoxel(VoxelLock.GetLockKey(position));
                     VLockChangeLog.FlushLog();
+                }
+            });
+        }
+
+        [Fact]
+        public void HostWithAFullPackLeavesTheItemItWalksOntoForEveryone()
+        {
+            Play((game, host, client) =>
+            {
+                var gameWorld = (GameWorld)RuntimeHelpers.GetUninitializedObject(typeof(GameWorld));
+                gameWorld.WorldItems = new WorldItems();
+                GameWorld.GAMEWORLD = gameWorld;
+                try
+                {
+                    PrilerelNetworkHandler.NetworkHandler = host;
+                    // What the game has loaded before it makes any item (InventoryTests.NewScreenManager).
+                    AudioManager.LoadAudioContent("spaceminer");
+                    GameModels.LoadContent(game.GraphicsDevice, game.Content);
+                    ItemFactory.Initialize(game.Content);
+                    Player player = InventoryTests.NewPlayer();
+                    for (int i = 0; i < 100 && player.AddToInventory(ItemFactory.GetItem("Bigboy")); i++) { }
+                    BaseItem item = ItemFactory.GetItem("Bigboy");
+                    item.NetworkId = 7;
+                    item.fPosition = player.Position;
+                    gameWorld.WorldItems.LoadDroppedItem_FromDeserializeList(item);
+
+                    // Six minutes on, long enough lying there to be picked up.
+                    gameWorld.WorldItems.MaybePickupItem(player, gameWorld.gameplayTime.AddMinutes(6));
+
+                    Assert.Same(item, gameWorld.WorldItems.DroppedItem(0));
+                    Assert.Equal(7, item.NetworkId);
+                }
+                finally
+                {
+                    GameWorld.GAMEWORLD = null;
                 }
             });
         }
