@@ -36,8 +36,8 @@ namespace SpaceMiner.XM_TerrainSystem
             int floorY = StructureLocation.Y;
             // The difference here is the vlock minus the structure, so -1 is the chunk on the
             // lower side. Local coordinates run from 0 to 15.
-            int xDiff = vlock.VLockX - (StructureLocation.X / VLockData.XZ_SIZE);
-            int zDiff = vlock.VLockZ - (StructureLocation.Z / VLockData.XZ_SIZE);
+            int xDiff = vlock.VLockX - (StructureLocation.X >> 4);
+            int zDiff = vlock.VLockZ - (StructureLocation.Z >> 4);
 
             // Looked up once and passed to every CreateWorldItem call made for this chunk.
             bool vlockChange = VLockChangeLog.VLockInLog(vlock);
