@@ -173,8 +173,8 @@ namespace Prilerel.Primitive.Models
                                     if (state != null)
                                     {
                                         player.PlayerModel.PlayClipSegment(state.StartFrame, state.EndFrame, state.Loop, false, false);
-                                        return;
                                     }
+                                    return;
                                 }
                             }
                             else
