@@ -133,6 +133,39 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void AVlockWithMoreEditsThanSixteenBitsOfLogLengthSavesAndLoadsWithTheVlocksAfterIt()
+        {
+            OpenContainer(World);
+            Prilerel.GlobalHelpers.worldName = World;
+            StorageContainerIO.GetDirectoryNamesOnStartup();
+
+            // Vlock 0,0 built over 65 layers (16 640 edits), then one edit in vlock 1,0.
+            for (int y = 60; y < 125; y++)
+                for (int x = 0; x < 16; x++)
+                    for (int z = 0; z < 16; z++)
+                        VLockChangeLog.LogChange(x, y, z, (byte)VoxelType.GRANITE);
+            VLockChangeLog.LogChange(20, 41, 3, (byte)VoxelType.DARK_BASALT);
+            Assert.True(VLockChangeLog.Save());
+            VLockChangeLog.FlushLog();
+
+            Assert.True(VLockChangeLog.Load(World));
+            Assert.Equal((byte)VoxelType.GRANITE, VLockChangeLog.GatherTypeAt(15, 124, 15));
+            Assert.Equal((byte)VoxelType.DARK_BASALT, VLockChangeLog.GatherTypeAt(20, 41, 3));
+
+            // A log saved before, with 16-bit lengths, still loads.
+            var old = new DynamicCustomBinaryBuffer(new byte[22]);
+            old.Write(0x7BCD0003);
+            old.Write(1);
+            old.Write(1);
+            old.Write(0);
+            old.Write((ushort)4);
+            foreach (byte value in new byte[] { 4, 41, 3, (byte)VoxelType.GRANITE })
+                old.Write(value);
+            VLockChangeLog.DeserializeLog(new DynamicCustomBinaryBuffer(old.Data));
+            Assert.Equal((byte)VoxelType.GRANITE, VLockChangeLog.GatherTypeAt(20, 41, 3));
+        }
+
+        [Fact]
         public void AQuitWorldsFrameCounterLeavesTheGamesContentForTheNextWorld()
         {
             using var game = InventoryTests.NewScreenManager();

@@ -22,7 +22,8 @@ namespace Prilerel.Primitive
         private static object logSync = new object();
         private static Dictionary<Int64, VLockChangeLog> LOGS = new Dictionary<Int64, VLockChangeLog>();
 
-        private const Int32 magicNumber = 0x7BCD0003;
+        // 0x7BCD0003 logs (older saves) hold each vlock's byte length in 16 bits, this one in 32.
+        private const Int32 magicNumber = 0x7BCD0004;
         private const byte AIR = 254;
         
 
@@ -119,7 +120,7 @@ namespace Prilerel.Primitive
                 {
                     bufferSize += 4; //for vlockX
                     bufferSize += 4; //for vlockZ
-                    bufferSize += 2; //seperator
+                    bufferSize += 4; //seperator
                     bufferSize += logger.byteLength(); //each vlock
                 }
                 buffer = new DynamicCustomBinaryBuffer(new byte[bufferSize]);
@@ -131,7 +132,7 @@ namespace Prilerel.Primitive
                 {
                     buffer.Write(logger.vlockX); //4
                     buffer.Write(logger.vlockZ); //8
-                    buffer.Write((UInt16)logger.byteLength());
+                    buffer.Write(logger.byteLength());
                     foreach (var pair in logger.log)
                     {
                         UInt16 key = pair.Key;
@@ -163,7 +164,7 @@ namespace Prilerel.Primitive
                     int vlckX = buffer.ReadInt32(); //4
                     int vlckZ = buffer.ReadInt32(); //8
                     Int64 hashKey = GenerateVLockHashKey(vlckX, vlckZ);
-                    int changes = buffer.ReadUshort();
+                    int changes = magic == magicNumber ? buffer.ReadInt32() : buffer.ReadUshort();
                     VLockChangeLog hashedLog = new VLockChangeLog(vlckX, vlckZ);
                     for (int c = 0; c < changes; c+=4)
                     {
