@@ -121,6 +121,46 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void ARightClickOnAListOpensItsContextMenuAndTheChoiceRunsItsAction()
+        {
+            Run((game, players) =>
+            {
+                var input = InputState.Instance;
+                void Mouse(string state, int at, ButtonState right)
+                {
+                    var mouse = new MouseState(at, at, 0, ButtonState.Released, ButtonState.Released, right, ButtonState.Released, ButtonState.Released);
+                    typeof(InputState).GetField(state, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(input, mouse);
+                }
+                try
+                {
+                    var news = new NewsDialog();
+                    game.ScreenManager.AddScreen(news, PlayerIndex.One);
+                    var list = new MenuEntryList(XenoMinerFonts.MediumDigitalFont);
+                    bool copied = false;
+                    list.AddContext("Copy", () => copied = true);
+
+                    // The pointer comes over the list, then the right button goes down.
+                    Mouse("LastMouseState", 190, ButtonState.Released);
+                    Mouse("CurrentMouseState", 190, ButtonState.Released);
+                    list.HandleInput(news, Frame, input);
+                    Mouse("CurrentMouseState", 200, ButtonState.Pressed);
+                    Assert.True(list.HandleInput(news, Frame, input));
+
+                    game.ScreenManager.Update(Frame);
+                    var context = game.ScreenManager.GetScreens().OfType<ContextMenu>().Single();
+                    var entries = (List<MenuEntry>)typeof(MenuScreen).GetField("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context);
+                    entries.Single(entry => entry.Text == "Copy").OnSelectEntry(PlayerIndex.One);
+                    Assert.True(copied);
+                }
+                finally
+                {
+                    Mouse("LastMouseState", 0, ButtonState.Released);
+                    Mouse("CurrentMouseState", 0, ButtonState.Released);
+                }
+            });
+        }
+
+        [Fact]
         public void NewsOpensEachChapter()
         {
             Run((game, players) =>

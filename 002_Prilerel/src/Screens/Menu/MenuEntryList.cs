@@ -581,6 +581,9 @@ namespace Prilerel.Screens.Menu
             if (!entries.Any())
                 return false;
 
+            // The context menu reports the chosen text to the screen, which runs the action under it.
+            foreach (var context in this.contextMenu)
+                menuScreen.AddContext(context.Key, context.Value);
             // The context menu opens over this screen without removing it.
             var screen = new ContextMenu(menuScreen, position);
             screen.AddText(entries);
