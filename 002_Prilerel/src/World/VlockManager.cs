@@ -45,6 +45,9 @@ namespace Prilerel.World
         /// </summary>
         protected override bool DoWork()
         {
+            // Reset before the queues are checked, so a WakeUp that comes while they are checked
+            // is kept and the worker does not wait with a task queued.
+            this.m_arEvent.Reset();
             VLockData data = this.dataManager.VBuffQueue.DeQueueTask();
             if (data != null)
             {
@@ -122,9 +125,6 @@ namespace Prilerel.World
                     return true;
                 }
             }
-            // Resetting the event when every queue is empty lets the worker wait until WakeUp is
-            // called.
-            this.m_arEvent.Reset();
             return false;
         }
     }
