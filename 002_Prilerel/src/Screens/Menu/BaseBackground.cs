@@ -71,14 +71,11 @@ namespace Prilerel.Screens.Menu
         {
             if (this.Backplate != null)
             {
-                // A zero size falls back to the backplate size. Both values are then scaled by
-                // GameScale, so 200 at a scale of 1.5 gives 300.
-                if (width == 0) width = this.Backplate.Width;
-                if (height == 0) height = this.Backplate.Height;
+                // A zero size falls back to the backplate size, scaled by GameScale, so 200 at a
+                // scale of 1.5 gives 300. A size given is already scaled (BaseDialog.SetWidth).
+                if (width == 0) width = ScaleValue(this.Backplate.Width);
+                if (height == 0) height = ScaleValue(this.Backplate.Height);
             }
-
-            width = ScaleValue(width);
-            height = ScaleValue(height);
         }
 
         protected static int ScaleValue(int size)
