@@ -4,6 +4,7 @@ using Prilerel.Audio;
 using Prilerel.World;
 using SpaceMiner.GameObjects.GridItems.Signals;
 using SpaceMiner.GameObjects.Items;
+using ZalbeTo;
 
 
 namespace SpaceMiner.GameObjects.GridItems
@@ -22,7 +23,7 @@ namespace SpaceMiner.GameObjects.GridItems
         protected int _queuedRepeats;
         protected bool _isActivated;
 
-        public Repeater()
+        public Repeater() : base("Signal Repeater", VoxelType.SIGNAL_REPEAT)
         {
             
         }
