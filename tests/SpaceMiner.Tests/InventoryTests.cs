@@ -35,10 +35,18 @@ namespace SpaceMiner.Tests
             var game = new HiddenGame();
             ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
             GlobalHelpers.screenManager = new ScreenManager(game);
+            LoadItemContent(game);
+            return game;
+        }
+
+        /// <summary>
+        /// The sounds, models and item data the game loads before it makes any item.
+        /// </summary>
+        internal static void LoadItemContent(Game game)
+        {
             AudioManager.LoadAudioContent("spaceminer");
             GameModels.LoadContent(game.GraphicsDevice, game.Content);
             ItemFactory.Initialize(game.Content);
-            return game;
         }
 
         internal static Player NewPlayer()

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Prilerel;
-using Prilerel.Audio;
 using Prilerel.Network;
 using Prilerel.Network.PC;
 using Prilerel.ParticleSystems;
@@ -94,10 +93,7 @@ namespace SpaceMiner.Tests
                 try
                 {
                     PrilerelNetworkHandler.NetworkHandler = host;
-                    // What the game has loaded before it makes any item (InventoryTests.NewScreenManager).
-                    AudioManager.LoadAudioContent("spaceminer");
-                    GameModels.LoadContent(game.GraphicsDevice, game.Content);
-                    ItemFactory.Initialize(game.Content);
+                    InventoryTests.LoadItemContent(game);
                     Player player = InventoryTests.NewPlayer();
                     for (int i = 0; i < 100 && player.AddToInventory(ItemFactory.GetItem("Bigboy")); i++) { }
                     BaseItem item = ItemFactory.GetItem("Bigboy");

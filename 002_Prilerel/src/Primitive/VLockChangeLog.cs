@@ -120,7 +120,7 @@ namespace Prilerel.Primitive
                 {
                     bufferSize += 4; //for vlockX
                     bufferSize += 4; //for vlockZ
-                    bufferSize += 4; //seperator
+                    bufferSize += 4; //byte length
                     bufferSize += logger.byteLength(); //each vlock
                 }
                 buffer = new DynamicCustomBinaryBuffer(new byte[bufferSize]);
